@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+
+public class AnimatedTexture2D : MonoBehaviour
+{
+	public Texture2D[] targets;
+	public float frameTime = 0.01f;
+	private int idx;
+	private float lastTime;
+	public AnimatedTextureType type;
+	public int playDirection = 1;
+	private float currentTime;
+
+	/// <summary>
+	/// idx is wrapped by the length; an empty targets array throws.
+	/// </summary>
+	public Texture2D Current {
+		get { return targets[idx % targets.Length]; }
+	}
+
+	public float Value {
+		get { return (float)idx / (float)targets.Length; }
+	}
+
+	void Start()
+	{
+		// Random.Range with ints excludes the maximum, so the last frame is never the starting
+		// one.
+		idx = UnityEngine.Random.Range(0, targets.Length - 1);
+	}
+
+	void Update()
+	{
+		currentTime = Time.realtimeSinceStartup;
+		if(currentTime - lastTime > frameTime) {
+			switch(type) {
+				case AnimatedTextureType.LOOP:
+					// The loop wraps at Length - 1, so the last texture is skipped while looping.
+					// Example: 4 textures cycle 0, 1, 2.
+					idx = (int)Mathf.Repeat((float)(idx += playDirection), targets.Length - 1);
+					break;
+				case AnimatedTextureType.FORWARDREVERSE:
+					// Clamped at the ends; playDirection never flips here, so the animation stops
+					// on the end frame.
+					idx = Mathf.Clamp((idx += playDirection), 0, targets.Length - 1);
+					break;
+				default:
+					break;
+			}
+			lastTime = currentTime;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// An unset field reads as LOOP, the zero value.
+/// </summary>
+public enum AnimatedTextureType
+{
+	LOOP,
+	FORWARDREVERSE
+}
