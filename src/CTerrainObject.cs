@@ -216,8 +216,9 @@ public class CTerrainObject : MonoBehaviour, GLRenderer {
 			TerrainCallbackArgs args = (TerrainCallbackArgs) data;
 
 			// get the bytes out
-			mRoot = ReadQuadTree( www.bytes, args.level, args.cellX, args.cellY, args.tObj, transform );
-			mRoot.mActive = true;
+			CTerrainQuad quad = ReadQuadTree( www.bytes, args.level, args.cellX, args.cellY, args.tObj, args.parent );
+			quad.mActive = true;
+			if ( args.level == 0 ) mRoot = quad; else args.parent.GetComponent<CTerrainQuad>().mChildren[args.quadRefIdx] = quad;
 		}
 	}
 	

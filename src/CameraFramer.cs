@@ -50,4 +50,14 @@ public class CameraFramer : MonoBehaviour {
 	public Vector4 GetMEC(){
 		return Vector4.zero;
 	}
+	
+	/// <summary>
+	/// Centre and radius of the first count boats (the whole fleet when count is 0 or covers it);
+	/// limits are the square around them: min x, max x, min z, max z.
+	/// </summary>
+	public void getListBounds(out Vector3 center, out float radius, out Vector4 limits, int count){
+		center = StateController.Instance.getAverageFirst(count);
+		radius = StateController.Instance.getTargetedDistance(count) / 2;
+		limits = new Vector4(center.x - radius, center.x + radius, center.z - radius, center.z + radius);
+	}
 }

@@ -44,7 +44,7 @@ public class Camera_Follow : CameraBehaviour
 	
 	private Vector4 cameraLimits;
 	private Vector3 localCameraOffset;
-	private Vector3 cameraCenter;
+	protected Vector3 cameraCenter;
 	protected float groupRadius;
 	public bool bLerpZero = true;
 	public bool bScaleZero = false;
@@ -111,7 +111,7 @@ public class Camera_Follow : CameraBehaviour
 		cameraInterfaceLink = CameraFramer.Instance;
 	}
 	
-	private void getCameraInterfaceValues(){
+	protected virtual void getCameraInterfaceValues(){
 		cameraInterfaceLink.getListBounds(out cameraCenter, out groupRadius, out cameraLimits, followTargets);
 	}
 	

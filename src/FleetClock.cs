@@ -95,7 +95,7 @@ public class FleetClock : MonoBehaviour {
 
 		float raceElapsedTime = stateLink.getRaceElapsedTime();
 		
-		if ( stateLink.getStatus() == (int)(StatusValues.RACING)) {
+		if ( stateLink.getStatus() == YachtRace.NORMSTAT) {
 			
 			if (stateLink.IsSpeedTrial()) {
 				float stLapsedTime = stateLink.GetElapsedSpeedTrialTime();

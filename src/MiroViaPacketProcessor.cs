@@ -29,7 +29,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override bool PromptedProcessPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		PID = (int)packet [0];
+		PID = packet [0];
 
 		if (PID == BoatV2)
 		{
@@ -48,7 +48,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override bool CheckRaceID(YachtRace race, byte[] packet)
 	{
-		PID = (int)packet [0];
+		PID = packet [0];
 
 		RID = this.GetRaceIDFromPacket(packet);
 
@@ -57,7 +57,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	public override int GetRaceIDFromPacket(byte[] packet)
 	{
-		PID = (int)packet[0];
+		PID = packet[0];
 
 		if (PID == MarkV2 || PID == BoatV2)
 		{

@@ -102,7 +102,7 @@ public class NGUI_MainMenuHandler : MonoBehaviour
 			if(name != String.Empty)		dataBar.loadingText.text	= name;
 		}
 	}
-	public void	setHardLoadingDetails(string name, float progress, bool bFading)
+	public void	setHardLoadingDetails(string name, float progress, bool bFading = false)
 	{
 	    if(dataBar)
 		{		

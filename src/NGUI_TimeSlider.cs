@@ -43,7 +43,7 @@ public class NGUI_TimeSlider : NGUI_Base
     private void Update()
     {
         if (StateController.Instance 
-            && StateController.Instance.getStatus() == StateController.stateStatus.showTrack
+            && StateController.Instance.getStatus() == YachtRace.NORMSTAT
             && !StateController.Instance.IsSpeedTrial() 
             && StateController.Instance.HasActiveYachtRace())
         {

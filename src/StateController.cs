@@ -1179,7 +1179,7 @@ public class StateController : MonoBehaviour {
 		forceLVFleetRacing = textureBank.lvFleetRacing;
 		
 
-		if (textureBank.packetProcessorType != StartupConfig.ePacketProcessorType.eUnknown)
+		if (textureBank.packetProcessorType != PacketProcessorType.NONE)
 		{
 			packetProcessor = Instance.textureBank.GeneratePacketProcessor;
 		}
@@ -1467,7 +1467,7 @@ public class StateController : MonoBehaviour {
 
 
 
-		if (textureBank.packetProcessorType != StartupConfig.ePacketProcessorType.eUnknown)
+		if (textureBank.packetProcessorType != PacketProcessorType.NONE)
 		{
 			packetProcessor = Instance.textureBank.GeneratePacketProcessor;
 		}

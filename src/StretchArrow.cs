@@ -57,7 +57,7 @@ public class StretchArrow : SpeedStretchArrow
 	//Label Set up
 	public override void setupLabel()
 	{
-		if (StateController.Instance.deviceType != DEVICE.PHONE)
+		if (StateController.Instance.deviceType != StateController.enDeviceType.PHONE)
 		{
 			StateController.Instance.getActiveYachtRace().registerFreeLabel(labelTran.gameObject,labelPrefab,this);
 		}

@@ -65,7 +65,7 @@ public class TrailMesh : MonoBehaviour
     {
         // Must run before MakeStart, which bakes the radius into the ring shape. Example: 2
         // becomes 3.
-        if (StateController.Instance.deviceType == DeviceType.DESKTOP)
+        if (StateController.Instance.deviceType == StateController.enDeviceType.WEB)
             trailPointRadius *= 1.5f;
 
         MakeStart();

@@ -86,7 +86,7 @@ public class TrailMeshLine : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-        if (StateController.Instance.deviceType == DeviceType.Tablet)
+        if (StateController.Instance.deviceType == StateController.enDeviceType.TABLET)
             trailPointRadius *= 1.5f;
 
 		MakeStart(ourYachtController.colour);

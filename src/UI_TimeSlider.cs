@@ -61,7 +61,7 @@ public class UI_TimeSlider : MonoBehaviour
 	
 	void Update () 
 	{
-		if(StateController.Instance && StateController.Instance.getStatus() == StateController.eStatus.LIVE  && !StateController.Instance.IsSpeedTrial() && StateController.Instance.HasActiveYachtRace())
+		if(StateController.Instance && StateController.Instance.getStatus() == YachtRace.NORMSTAT  && !StateController.Instance.IsSpeedTrial() && StateController.Instance.HasActiveYachtRace())
 		{
 			timeMarkerSystem.SetActive(true);
 

@@ -18,7 +18,7 @@ public class UI_freeLabelBase : MonoBehaviour
 	public virtual void setupLabel()
 	{
 		// Non-STANDARD devices get labelPrefab; STANDARD gets phoneLabelPrefab.
-		if(StateController.Instance.deviceType != HUD_SPM.enScreenType.STANDARD)
+		if(StateController.Instance.deviceType != StateController.enDeviceType.PHONE)
 		{
 			StateController.Instance.getActiveYachtRace().registerFreeLabel(gameObject,labelPrefab,this);
 		}

@@ -17,7 +17,8 @@ public enum FileType
 	EVENTSETTINGS,
 	EVENTEQUIPMENT,
 	ADHOCREQUEST,
-	COURSEDATA
+	COURSEDATA,
+	TERRAIN
 }
 
 public struct FileRequest
@@ -28,14 +29,14 @@ public struct FileRequest
     public object feedThroughData;
 }
 
-public class QueueFileLoadManager : MonoBehaviour
+public class FileLoadManager : MonoBehaviour
 {
     #region Singleton
     /// <summary>
     /// Only the first instance to wake is kept; later ones destroy themselves in Awake.
     /// </summary>
-    static QueueFileLoadManager instance = null;
-    public static QueueFileLoadManager Instance
+    static FileLoadManager instance = null;
+    public static FileLoadManager Instance
     {
         get
         {
@@ -321,6 +322,7 @@ public class QueueFileLoadManager : MonoBehaviour
 			case FileType.TRIANGLES:
 			case FileType.EVENTSETTINGS:
 			case FileType.COURSEDATA:
+			case FileType.TERRAIN:
 				return (prepend + folder + slash + file.Replace("/", slash));
             default:
                 Debug.Log("Unhandled Filetype: " + type.ToString());
@@ -329,5 +331,26 @@ public class QueueFileLoadManager : MonoBehaviour
                 return string.Empty;
         }
     }
+
+	/// <summary>
+	/// A path under the event data folder, as a file:// URL when addPrefix is set.
+	/// </summary>
+	public string FormDownLoadFileString(string path, bool addPrefix)
+	{
+		return (addPrefix ? "file://" : string.Empty) + folder + FORWARDSLASH + path;
+	}
+
+	public string FormDownLoadFileString(string eventFolder, string file, bool addPrefix = true)
+	{
+		return FormDownLoadFileString(eventFolder + FORWARDSLASH + file, addPrefix);
+	}
+
+	/// <summary>
+	/// A local file path as a file:// URL.
+	/// </summary>
+	public string FormatFolderString(string path)
+	{
+		return "file://" + path;
+	}
 
 }

@@ -1,0 +1,5 @@
+// Stand-in for the NGUI library: UILabel, a text widget.
+public class UILabel : UIWidget
+{
+	public string text = "";
+}

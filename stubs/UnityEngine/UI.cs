@@ -1,0 +1,65 @@
+// Stand-in for the game engine: the uGUI components (UnityEngine.UI) plus CanvasGroup, RectTransform, ICanvasRaycastFilter.
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+	public class RectTransform : Transform
+	{
+		public Vector2 sizeDelta;
+	}
+
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha = 1f;
+	}
+
+	public interface ICanvasRaycastFilter
+	{
+		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : MonoBehaviour
+	{
+		public Color color = Color.white;
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+	}
+
+	public class Image : Graphic
+	{
+		public Sprite sprite;
+	}
+
+	public class Text : Graphic
+	{
+		public string text = "";
+	}
+
+	public class Button : MonoBehaviour
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class Slider : MonoBehaviour
+	{
+		public float value;
+	}
+
+	public class ToggleGroup : MonoBehaviour { }
+
+	public class Toggle : MonoBehaviour
+	{
+		public bool isOn = true;
+		public ToggleGroup group;
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : MonoBehaviour
+	{
+		public float spacing;
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+}
