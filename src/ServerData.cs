@@ -776,8 +776,8 @@ public class ServerData : MonoBehaviour
 			bytesAvail = stream.Read(data, 0, data.Length);
 		}
 
-		// Bytes left from an earlier read are put in front of the new data. Nothing in this method
-		// fills remainingBytes.
+		// Bytes left from an earlier read (an unterminated frame kept by process33Data) are put in
+		// front of the new data.
 		if(remainingBytes != null) {
 
 			byte[] fulldata = new byte[remainingBytes.Length+data.Length];
@@ -815,7 +815,7 @@ public class ServerData : MonoBehaviour
 		
 		int zeroIdx = 0;
 		int idx = 0;
-		for(; zeroIdx < (data.Length-4); )
+		for(; zeroIdx < (data.Length-1); )
 		{
 			idx = zeroIdx + 4;
 			
@@ -842,6 +842,12 @@ public class ServerData : MonoBehaviour
 					}
 
 				}else{
+					// A tail without its 16,3 is kept for the next read to complete.
+					if(data[data.Length-2] != 16 || data[data.Length-1] != 3){
+						remainingBytes = new byte[data.Length-zeroIdx];
+						Array.Copy(data, zeroIdx, remainingBytes, 0, remainingBytes.Length);
+						return;
+					}
 					idx = data.Length-1;
 					bPacketEnd = true;
 				}
@@ -857,6 +863,7 @@ public class ServerData : MonoBehaviour
 			processNoWrap(retData, true);
 				
 		}
+		if(zeroIdx == data.Length-1 && data[zeroIdx] == 16) remainingBytes = new byte[] {16};
 
 	}
 }

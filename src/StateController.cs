@@ -625,7 +625,7 @@ public class StateController : MonoBehaviour {
 	{
 		foreach (YachtWrapper y in activeYachtRace.Yachts)
 		{
-			if (y.contr.teamAcr.Equals(acr))
+			if (y.contr.teamName.Equals(acr))
 			{
 				camControl.SetTargetMode(y.contr.viewTarget);
 			}
