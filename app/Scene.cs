@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
-// The scene and prefab templates the engine would load, made in code.
+// The scene and the prefab templates the engine would load, made in code; templates sit under the inactive "Prefabs".
 public static class Scene
 {
 	static Transform prefabs;
@@ -18,25 +19,26 @@ public static class Scene
 		prefabs = Go("Prefabs", null).transform;
 		prefabs.gameObject.SetActive(false);
 
-		// Startup configuration and file loading
+		// Start-up configuration and file loading
 		GameObject cfg = Go("StartupConfig", null, typeof(StartupConfig), typeof(FileLoadManager));
 		cfg.tag = "StartupConfig";
 		StartupConfig sc = cfg.GetComponent<StartupConfig>();
 		sc.menuItems = new PostRacesMenuItem[0];
 		sc.textureBanks = new GameObject[0];
+		sc.packetProcessorType = sc.writeOutPacketProcessorType = PacketProcessorType.ACUPV2;
 		sc.TextureBankPrefab = TextureBank();
 
 		// Cameras
-		GameObject cam = Go("MainCamera", null, typeof(Camera), typeof(CameraManager), typeof(MouseOrbitZoom), typeof(RenderGL), typeof(CameraFramer));
+		GameObject cam = Go("MainCamera", null, typeof(Camera), typeof(CameraManager), typeof(MouseOrbitZoom), typeof(CameraFramer), typeof(RenderGL));
 		cam.tag = "MainCamera";
 		cam.GetComponent<Camera>().farClipPlane = 100000f;
-		cam.transform.position = new Vector3(0, 1500, 0);
-		cam.transform.rotation = Quaternion.Euler(90, 0, 0);
-		Go("GUICAM", null, typeof(Camera)).tag = "GUICAM";
+		GameObject gui = Go("GUICAM", null, typeof(Camera), typeof(OrthoGUItweaks));
+		gui.tag = "GUICAM";
+		gui.GetComponent<Camera>().orthographic = true;
 		GameObject patchCam = Go("PatchCamera", null, typeof(Camera));
 		patchCam.GetComponent<Camera>().enabled = false;
 
-		// Global services
+		// Services the code waits for
 		Go("InputManager", null, typeof(InputManager));
 		Go("GlobalSettings", null, typeof(GlobalSettings)).GetComponent<GlobalSettings>().quadMaterial = mat;
 		Go("UTRterrainLoader", null, typeof(UTRterrainLoader)).GetComponent<UTRterrainLoader>().terrainObjectPrefab = Go("TerrainPiece", prefabs, typeof(fileWriter));
@@ -47,71 +49,73 @@ public static class Scene
 		pi.captureCam = patchCam.GetComponent<Camera>();
 		pi.planePrefab = Go("PatchPlane", prefabs, typeof(MeshFilter), typeof(MeshRenderer));
 		pi.textPrefab = Go("PatchText", prefabs, typeof(TextMesh), typeof(MeshRenderer));
+		Go("Scores", null, typeof(OnGUIDisplaySolvetro)).GetComponent<OnGUIDisplaySolvetro>().boatRecords = new List<string>();
+		DidYouKnow dyk = Go("DidYouKnow", null, typeof(DidYouKnow)).GetComponent<DidYouKnow>();
+		dyk.thisHint = new HintWrapper[] { new HintWrapper { hintString = "Double-click a boat to follow it", hintGraphic = new Texture2D(1, 1) } };
+		dyk.arrowTexture = new Texture2D(1, 1);
+		dyk.hintGUISkin = new GUISkin();
 
-		// The engine: state, data feed, native bridge and course overlays
+		// The engine: state, data feed, native bridge and the course overlays it broadcasts to
 		GameObject engine = Go("Engine", null, typeof(StateController), typeof(ServerData), typeof(nativeProxy));
 		engine.tag = "Engine";
 		StateController state = engine.GetComponent<StateController>();
-		state.racePrefab = RacePrefab();
+		state.racePrefab = Race();
 		StartArea sa = Go("StartArea", engine.transform, typeof(StartArea)).GetComponent<StartArea>();
 		sa.startLineMat = new Material(mat);
 		sa.startAreaMaterial = new Material(mat);
 		Go("LayLines", engine.transform, typeof(LayLines)).GetComponent<LayLines>().mat = mat;
 		Go("FinishLine", engine.transform, typeof(FinishLine)).GetComponent<FinishLine>().mat = mat;
+		Go("Wind", engine.transform, typeof(Wind)).GetComponent<Wind>().windArrow = Go("WindArrow", prefabs, typeof(MeshFilter), typeof(MeshRenderer), typeof(WindArrow));
 
-		// uGUI canvas
+		// uGUI canvas: the menu handler on its root broadcasts SetMenu to the leaderboard and baseline key below it
 		GameObject ui = Ui("UI", null);
 		ui.tag = "UIObject";
 		state.tabletGUI = ui;
 		state.phoneGUI = Ui("PhoneUI", null);
 		UI_MainMenuHandler mm = ui.AddComponent<UI_MainMenuHandler>();
-		GameObject menu = Ui("MainMenu", ui.transform);
-		mm.MainMenu_Base = menu;
+		GameObject menu = mm.MainMenu_Base = Ui("MainMenu", ui.transform);
 		mm.menuButtons = Ui("MenuButtons", menu.transform);
-		mm.eventButtonPrefab = UiButton("EventButton", prefabs, "");
-		mm.loadingBar = Ui("LoadingBar", menu.transform, typeof(Image)).GetComponent<Image>();
+		Button("Live", mm.menuButtons.transform, mm.liveRaceSelection);
+		mm.eventButtonPrefab = Button("EventButton", prefabs, null);
+		mm.loadingBar = Img("LoadingBar", menu.transform);
 		mm.loadingText = Txt("LoadingText", menu.transform);
 		mm.loadingComments = Txt("LoadingComments", menu.transform);
-		mm.loadingButton = Ui("LoadingButton", menu.transform, typeof(Image)).GetComponent<Image>();
-		UI_DropDown_Historical hist = Ui("HistoricalList", menu.transform, typeof(UI_DropDown_Historical)).GetComponent<UI_DropDown_Historical>();
-		hist.buttonPrefab = mm.eventButtonPrefab;
-		GameObject prompt = UiButton("LiveRacePrompt", ui.transform, "New live race available");
-		prompt.GetComponent<Button>().onClick.AddListener(mm.acceptLiveRace);
-		prompt.SetActive(false);
-		mm.liveRacePrompt = prompt;
-
-		GameObject view = Ui("Viewer", ui.transform);
-		mm.ViewerUI_Base = view;
+		mm.loadingButton = Img("LoadingButton", menu.transform);
+		Ui("Events", menu.transform, typeof(UI_DropDown_Historical)).GetComponent<UI_DropDown_Historical>().buttonPrefab = mm.eventButtonPrefab;
+		mm.liveRacePrompt = Button("LiveRacePrompt", ui.transform, mm.acceptLiveRace);
+		mm.liveRacePrompt.SetActive(false);
+		GameObject view = mm.ViewerUI_Base = Ui("Viewer", ui.transform);
 		UI_LeaderBoard lb = Ui("LeaderBoard", ui.transform, typeof(UI_LeaderBoard)).GetComponent<UI_LeaderBoard>();
 		lb.leaderboardEntry = LegendRow();
+		mm.legendToggle = Ui("Legend", ui.transform, typeof(UI_ToggleMove)).GetComponent<UI_ToggleMove>();
+		lb.transform.SetParent(mm.legendToggle.transform);
 		UI_BaselineKey bk = Ui("BaselineKey", ui.transform, typeof(UI_ToggleMove), typeof(UI_BaselineKey)).GetComponent<UI_BaselineKey>();
 		bk.header = Txt("Header", bk.transform);
 		bk.message = Txt("Message", bk.transform);
-		mm.legendToggle = lb.gameObject.AddComponent<UI_ToggleMove>();
 		mm.settingsToggle = Ui("Settings", view.transform, typeof(UI_ToggleMove)).GetComponent<UI_ToggleMove>();
-		mm.flyTimePanel = FlyTimePanel(ui.transform);
+		mm.flyTimePanel = FlyTimes(view.transform);
 		TimeControls(view.transform);
 		UI_TopBar top = Ui("TopBar", view.transform, typeof(UI_TopBar)).GetComponent<UI_TopBar>();
 		top.titleBarTitle = Txt("Title", top.transform);
 		top.raceTimeLabel = Txt("RaceTime", top.transform);
+		Ui("FPS", view.transform, typeof(Text), typeof(FPS));
 		UI_FleetClock fc = Ui("FleetClock", view.transform, typeof(UI_FleetClock)).GetComponent<UI_FleetClock>();
 		fc.clockLabel = Txt("Clock", fc.transform);
 		UI_LabelHandler lh = Ui("Labels", ui.transform, typeof(UI_LabelHandler)).GetComponent<UI_LabelHandler>();
 		lh.labelPrefab = Label(typeof(UI_LabelBoat));
 		lh.buoyLabelPrefab = Label(typeof(UI_LabelBuoy));
-		UI_audioControlMaster au = Ui("Audio", view.transform, typeof(UI_audioControlMaster), typeof(UI_ToggleMove), typeof(CanvasGroup), typeof(ToggleGroup), typeof(Toggle)).GetComponent<UI_audioControlMaster>();
-		au.buttonsBase = Ui("AudioButtons", au.transform);
-		au.ourToggleGroup = au.GetComponent<ToggleGroup>();
-		au.ourToggleMove = au.GetComponent<UI_ToggleMove>();
-		au.audioButtonCanvas = au.GetComponent<CanvasGroup>();
-		au.ourToggleButton = au.GetComponent<Toggle>();
-		au.audioButtonPrefab = AudioButton();
-		GameObject camBar = Ui("CameraButtons", view.transform, typeof(UI_CameraHandler));
-		for (int i = 1; i <= 6; i++) Ui("Camera" + i, camBar.transform, typeof(UI_CameraButton)).GetComponent<UI_CameraButton>().camState = i;
-		Ui("RaceList", view.transform, typeof(UI_DropDown_Races)).GetComponent<UI_DropDown_Races>().buttonPrefab = mm.eventButtonPrefab;
-		UI_LegendValues[] toggles = new UI_LegendValues[0];
+		Audio(view.transform);
+		UI_CameraHandler ch = Ui("CameraButtons", view.transform, typeof(UI_CameraHandler)).GetComponent<UI_CameraHandler>();
+		Button("ZoomIn", ch.transform, ch.onZoomIn);
+		Button("ZoomOut", ch.transform, ch.onZoomOut);
+		for (int i = 0; i <= 6; i++)
+		{
+			UI_CameraButton cb = Ui("Camera" + i, ch.transform, typeof(UI_CameraButton)).GetComponent<UI_CameraButton>();
+			cb.camState = i;
+			Button("Camera" + i + "Button", cb.transform, () => cb.trigger(true));
+		}
+		Ui("Races", view.transform, typeof(UI_DropDown_Races)).GetComponent<UI_DropDown_Races>().buttonPrefab = mm.eventButtonPrefab;
 
-		// NGUI root
 		NGUI();
 		EngineHost.EndScene();
 	}
@@ -130,11 +134,14 @@ public static class Scene
 		return g;
 	}
 
-	static Text Txt(string name, Transform parent, string text = "")
+	static T Ng<T>(string name, Transform parent) where T : Component
 	{
-		Text t = Ui(name, parent, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
+		return Go(name, parent, typeof(T)).GetComponent<T>();
+	}
+
+	static Text Txt(string name, Transform parent)
+	{
+		return Ui(name, parent, typeof(Text)).GetComponent<Text>();
 	}
 
 	static Image Img(string name, Transform parent)
@@ -142,11 +149,17 @@ public static class Scene
 		return Ui(name, parent, typeof(Image)).GetComponent<Image>();
 	}
 
-	static GameObject UiButton(string name, Transform parent, string text)
+	static GameObject Button(string name, Transform parent, UnityAction call)
 	{
 		GameObject b = Ui(name, parent, typeof(Image), typeof(Button));
-		Txt("Text", b.transform, text);
+		Txt("Text", b.transform).text = name;
+		if (call != null) b.GetComponent<Button>().onClick.AddListener(call);
 		return b;
+	}
+
+	static GameObject Model(string name, Transform parent)
+	{
+		return Go(name, parent, typeof(MeshFilter), typeof(MeshRenderer));
 	}
 
 	static GameObject TextureBank()
@@ -161,36 +174,49 @@ public static class Scene
 		return tc.gameObject;
 	}
 
+	// A boat: hull with its heel, a morphing mainsail (placeholder meshes), mast tip and a name label
 	static GameObject Yacht()
 	{
 		YachtController yc = Go("Yacht", prefabs, typeof(YachtController)).GetComponent<YachtController>();
 		yc.frontMarkers = new GameObject[0];
-		yc.trajMat = mat;
-		yc.lineMat = mat;
+		yc.trajMat = yc.lineMat = mat;
 		GameObject hull = Go("Hull", yc.transform, typeof(YachtAttitude), typeof(MeshFilter), typeof(MeshRenderer), typeof(HullTexture));
 		hull.GetComponent<HullTexture>().ignores = new List<string>();
+		MainSailMorph sail = Model("Mainsail", hull.transform).AddComponent<MainSailMorph>();
+		sail.m_Meshes = new Mesh[] { Sail(-1f), Sail(1f) };
 		yc.mastTip = Go("MastTip", hull.transform).transform;
 		yc.mastTip.localPosition = new Vector3(0, 20, 0);
-		Go("NameLabel", yc.mastTip, typeof(TextMesh), typeof(MeshRenderer), typeof(Fader), typeof(BoatLabelText));
+		Go("NameLabel", yc.transform, typeof(TextMesh), typeof(MeshRenderer), typeof(Fader), typeof(BoatLabelText));
 		return yc.gameObject;
+	}
+
+	static Mesh Sail(float side)
+	{
+		Mesh m = new Mesh();
+		m.vertices = new Vector3[] { Vector3.zero, new Vector3(0, 20, 0), new Vector3(side * 2, 0, -6) };
+		m.normals = new Vector3[] { Vector3.right, Vector3.right, Vector3.right };
+		m.triangles = new int[] { 0, 1, 2 };
+		return m;
 	}
 
 	static GameObject Buoy()
 	{
 		BuoyController bc = Go("Buoy", prefabs, typeof(BuoyController), typeof(BuoyLayLines), typeof(LineRenderer), typeof(BuoyHalo)).GetComponent<BuoyController>();
 		bc.buoyEntries = new buoyEntry[0];
-		bc.sfLineMat = mat;
-		bc.GetComponent<BuoyLayLines>().mat = mat;
-		bc.GetComponent<BuoyHalo>().mat = mat;
-		bc.buoyPrefab = Go("BuoyModel", prefabs, typeof(MeshFilter), typeof(MeshRenderer));
-		bc.RCBoatPrefab = Go("CommitteeBoat", prefabs, typeof(MeshFilter), typeof(MeshRenderer));
+		bc.sfLineMat = bc.GetComponent<BuoyLayLines>().mat = bc.GetComponent<BuoyHalo>().mat = mat;
+		bc.buoyPrefab = Model("BuoyModel", prefabs);
+		bc.RCBoatPrefab = Model("CommitteeBoat", prefabs);
 		return bc.gameObject;
 	}
 
-	static GameObject RacePrefab()
+	// A race: its clock starts above any data time so the first sample sets the start of play
+	static GameObject Race()
 	{
-		GameObject r = Go("Race", prefabs, typeof(YachtRace), typeof(TimeController), typeof(Active));
+		GameObject r = Go("Race", prefabs, typeof(YachtRace), typeof(TimeController), typeof(Active), typeof(AdvantageLine), typeof(LadderLines));
 		r.GetComponent<TimeController>().minTime = 100000f;
+		AdvantageLine al = r.GetComponent<AdvantageLine>();
+		al.mat = al.advLMat = al.arrowMat = r.GetComponent<LadderLines>().mat = mat;
+		al.labelPrefab = al.phoneLabelPrefab = Label(typeof(AdvantageBillboard));
 		return r;
 	}
 
@@ -214,34 +240,55 @@ public static class Scene
 			b.speed = Txt("Speed", l.transform);
 			b.colorTabs = new Image[0];
 		}
-		else
+		UI_LabelBuoy y = l as UI_LabelBuoy;
+		if (y != null)
 		{
-			UI_LabelBuoy y = (UI_LabelBuoy)l;
 			y.number = Txt("Number", l.transform);
 			y.stem = Ui("Stem", l.transform);
 		}
 		return l.gameObject;
 	}
 
-	static GameObject AudioButton()
+	static void Audio(Transform parent)
 	{
+		UI_audioControlMaster au = Ui("Audio", parent, typeof(UI_audioControlMaster), typeof(UI_ToggleMove), typeof(CanvasGroup), typeof(ToggleGroup), typeof(Toggle)).GetComponent<UI_audioControlMaster>();
+		au.buttonsBase = Ui("AudioButtons", au.transform);
+		au.ourToggleGroup = au.GetComponent<ToggleGroup>();
+		au.ourToggleMove = au.GetComponent<UI_ToggleMove>();
+		au.audioButtonCanvas = au.GetComponent<CanvasGroup>();
+		au.ourToggleButton = au.GetComponent<Toggle>();
 		UI_audioControlButton b = Ui("AudioButton", prefabs, typeof(Toggle), typeof(UI_audioControlButton)).GetComponent<UI_audioControlButton>();
 		b.labelText = Txt("Label", b.transform);
 		b.colorTab = Img("Colour", b.transform);
 		b.toggleTab = Img("Toggle", b.transform);
 		b.commentaryIcon = Img("Commentary", b.transform);
-		return b.gameObject;
+		au.audioButtonPrefab = b.gameObject;
 	}
 
-	static GameObject FlyTimePanel(Transform parent)
+	static GameObject FlyTimes(Transform parent)
 	{
 		flyTimeControl f = Ui("FlyTimes", parent, typeof(flyTimeControl), typeof(CanvasGroup)).GetComponent<flyTimeControl>();
 		f.flyTimeArea = Ui("FlyTimeArea", f.transform);
 		f.flyTimeCanvas = f.GetComponent<CanvasGroup>();
-		f.entryLeft = Ui("Left", f.flyTimeArea.transform, typeof(flyTimeItem)).GetComponent<flyTimeItem>();
-		f.entryRight = Ui("Right", f.flyTimeArea.transform, typeof(flyTimeItem)).GetComponent<flyTimeItem>();
+		f.entryLeft = FlyTimeItem("Left", f);
+		f.entryRight = FlyTimeItem("Right", f);
 		f.gameObject.SetActive(false);
 		return f.gameObject;
+	}
+
+	static flyTimeItem FlyTimeItem(string name, flyTimeControl f)
+	{
+		flyTimeItem i = Ui(name, f.flyTimeArea.transform, typeof(flyTimeItem), typeof(FlyTimeAnimator), typeof(Image)).GetComponent<flyTimeItem>();
+		i.ourControl = f;
+		i.mainAnimator = i.GetComponent<FlyTimeAnimator>();
+		i.teamFlag = Img("Flag", i.transform);
+		i.arrowUp = Img("Up", i.transform);
+		i.arrowDown = Img("Down", i.transform);
+		i.flyPercentage = Txt("FlyPercentage", i.transform);
+		i.boatNumber = Txt("Speed", i.transform);
+		i.fadeableText = i.colorChanges = new Text[0];
+		i.fadeableImages = new Image[0];
+		return i;
 	}
 
 	static void TimeControls(Transform parent)
@@ -251,47 +298,113 @@ public static class Scene
 		tc.stopButton = StateButton("Stop", tc.transform, tc.setStop);
 		tc.fastForwardButton = StateButton("FastForward", tc.transform, tc.setFastForward);
 		tc.fastRewindButton = StateButton("FastRewind", tc.transform, tc.setFastRewind);
-		StateButton("StepForward", tc.transform, tc.stepForward);
-		StateButton("StepBack", tc.transform, tc.stepBack);
-		StateButton("Rewind", tc.transform, tc.rewind);
-		StateButton("ToFinish", tc.transform, tc.toRaceFinish);
-		StateButton("ToEnd", tc.transform, tc.end);
+		Button("StepForward", tc.transform, tc.stepForward);
+		Button("StepBack", tc.transform, tc.stepBack);
+		Button("Rewind", tc.transform, tc.rewind);
+		Button("ToStart", tc.transform, tc.rewindStart);
+		Button("ToFinish", tc.transform, tc.toRaceFinish);
+		Button("ToEnd", tc.transform, tc.end);
 		UI_TimeSlider ts = Ui("TimeSlider", parent, typeof(UI_TimeSlider)).GetComponent<UI_TimeSlider>();
 		ts.timeMarkerSystem = Ui("Markers", ts.transform);
 		ts.timeMarkerBase = Ui("MarkerBase", ts.timeMarkerSystem.transform, typeof(HorizontalLayoutGroup));
-		ts.timeMarker_Prefab = UiButton("TimeMarker", prefabs, "");
-		ts.legMarker_Prefab = UiButton("LegMarker", prefabs, "");
+		ts.timeMarker_Prefab = Button("TimeMarker", prefabs, null);
+		ts.legMarker_Prefab = Button("LegMarker", prefabs, null);
 		ts.timeMarkerArray = new GameObject[0];
 		ts.timeSlider = Ui("Slider", ts.transform, typeof(Slider), typeof(UI_SelectHandler)).GetComponent<Slider>();
 	}
 
-	static UI_StateButton StateButton(string name, Transform parent, UnityEngine.Events.UnityAction call)
+	static UI_StateButton StateButton(string name, Transform parent, UnityAction call)
 	{
-		GameObject b = UiButton(name, parent, name);
-		b.GetComponent<Button>().onClick.AddListener(call);
+		GameObject b = Button(name, parent, call);
 		UI_StateButton s = b.AddComponent<UI_StateButton>();
 		s.buttonimg = b.GetComponent<Image>();
 		return s;
 	}
 
+	// NGUI root: the time control sits on the tagged root (TimeController looks it up there), the rest below it
 	static void NGUI()
 	{
-		GameObject root = Go("NGUI", null, typeof(UIRoot));
+		GameObject root = Go("NGUI", null, typeof(UIRoot), typeof(NGUI_Main), typeof(NGUI_TimeControl));
 		root.tag = "NGUI";
-		NGUI_MainMenuHandler mm = root.AddComponent<NGUI_MainMenuHandler>();
-		mm.MainMenu_Base = Go("NGUIMainMenu", root.transform);
-		mm.ViewerNGUI_Base = Go("NGUIViewer", root.transform);
+		Transform r = root.transform;
+		NGUI_TimeControl tc = root.GetComponent<NGUI_TimeControl>();
+		tc.playButton = Go("NGUIPlay", r);
+		tc.playButtonActive = Go("NGUIPlayActive", r);
+		tc.stopButton = Go("NGUIStop", r);
+		tc.stopButtonActive = Go("NGUIStopActive", r);
+		tc.fastForwardButton = Go("NGUIFastForward", r);
+		tc.fastForwardButtonActive = Go("NGUIFastForwardActive", r);
+		tc.fastRewindButton = Go("NGUIFastRewind", r);
+		tc.fastRewindButtonActive = Go("NGUIFastRewindActive", r);
+
+		NGUI_MainMenuHandler mm = Ng<NGUI_MainMenuHandler>("NGUIMenu", r);
+		mm.MainMenu_Base = Go("NGUIMainMenu", mm.transform);
+		mm.ViewerNGUI_Base = Go("NGUIViewer", mm.transform);
 		mm.menuButtons = Go("NGUIMenuButtons", mm.MainMenu_Base.transform);
-		mm.loadingComments = Go("NGUILoadingComments", mm.MainMenu_Base.transform, typeof(UILabel)).GetComponent<UILabel>();
-		mm.loadingButton = Go("NGUILoadingButton", mm.MainMenu_Base.transform, typeof(UISprite)).GetComponent<UISprite>();
-		NGUILeaderBoard lb = Go("NGUILeaderBoard", root.transform, typeof(NGUILeaderBoard)).GetComponent<NGUILeaderBoard>();
-		lb.ourGrid = Go("Grid", lb.transform, typeof(UIGrid)).GetComponent<UIGrid>();
-		lb.timesCheckbox = Go("TimesCheckbox", lb.transform, typeof(UICheckbox)).GetComponent<UICheckbox>();
-		lb.legendTitle = Go("LegendTitle", lb.transform, typeof(UITexture)).GetComponent<UITexture>();
-		NGUI_LegendValues row = Go("NGUILegendRow", prefabs, typeof(NGUI_LegendValues)).GetComponent<NGUI_LegendValues>();
+		mm.postRaceList = Ng<UIPopupList>("NGUIEventList", mm.menuButtons.transform);
+		mm.loadingComments = Ng<UILabel>("NGUILoadingComments", mm.MainMenu_Base.transform);
+		mm.loadingButton = Ng<UISprite>("NGUILoadingButton", mm.MainMenu_Base.transform);
+		NGUI_Loadingbar bar = mm.dataBar = Go("NGUILoadingBar", mm.MainMenu_Base.transform, typeof(UIPanel), typeof(NGUI_Loadingbar)).GetComponent<NGUI_Loadingbar>();
+		bar.background = Ng<UISprite>("Background", bar.transform);
+		bar.fillbar = Ng<UISprite>("Fill", bar.transform);
+		bar.loadingText = Ng<UILabel>("Text", bar.transform);
+
+		NGUILeaderBoard lb = Ng<NGUILeaderBoard>("NGUILeaderBoard", r);
+		lb.ourGrid = Ng<UIGrid>("Grid", lb.transform);
+		lb.timesCheckbox = Ng<UICheckbox>("TimesCheckbox", lb.transform);
+		lb.legendTitle = Ng<UITexture>("LegendTitle", lb.transform);
+		lb.raceActualTitle = Ng<UILabel>("RaceTitle", lb.transform);
+		lb.raceInfoTitle = Ng<UILabel>("RaceInfo", lb.transform);
+		lb.raceTimeLabel = Ng<UILabel>("RaceTime", lb.transform);
+		NGUI_LegendValues row = Ng<NGUI_LegendValues>("NGUILegendRow", prefabs);
+		row.name = Ng<UILabel>("Name", row.transform);
+		row.place = Ng<UILabel>("Place", row.transform);
+		row.time = Ng<UILabel>("Time", row.transform);
 		row.labelOn = Go("LabelOn", row.transform);
 		row.labelOff = Go("LabelOff", row.transform);
 		lb.leaderboardEntry = row.gameObject;
-		Go("NGUITimeControl", mm.ViewerNGUI_Base.transform, typeof(NGUI_TimeControl));
+
+		NGUI_TimeSlider ts = Go("NGUITimeSlider", r, typeof(NGUI_TimeSlider), typeof(UISlider), typeof(NGUI_ButtonPressed)).GetComponent<NGUI_TimeSlider>();
+		ts.timeSlider = ts.GetComponent<UISlider>();
+		ts.slideBarToggle = ts.GetComponent<NGUI_ButtonPressed>();
+		ts.timeMarkerSystem = Go("NGUIMarkers", ts.transform);
+		ts.timeMarkerArray = new GameObject[0];
+		NGUI_TimeButton tb = Ng<NGUI_TimeButton>("NGUITimeMarker", prefabs);
+		tb.buttonLabel = Ng<UILabel>("Label", tb.transform);
+		ts.timeMarker_Prefab = tb.gameObject;
+
+		NGUI_BoatLabelSystem bl = Ng<NGUI_BoatLabelSystem>("NGUIBoatLabels", r);
+		bl.boatLabels = new boatLabelList[0];
+		NGUI_BoatLabel label = Ng<NGUI_BoatLabel>("NGUIBoatLabel", prefabs);
+		label.boatName = Ng<UILabel>("Name", label.transform);
+		label.boatTab = Ng<UISprite>("Tab", label.transform);
+		label.additionalSprites = new UISprite[0];
+		bl.boatLabelPrefab = label.gameObject;
+
+		NGUI_FleetClock fc = Ng<NGUI_FleetClock>("NGUIFleetClock", r);
+		fc.clockLabel = Ng<UILabel>("Clock", fc.transform);
+		fc.clockBacking = Ng<UISprite>("Backing", fc.transform);
+		fc.clockLogo = Ng<UISprite>("Logo", fc.transform);
+		NGUI_TopBar top = Ng<NGUI_TopBar>("NGUITopBar", r);
+		top.raceListPopup = Ng<UIPopupList>("NGUIRaceList", top.transform);
+		top.terrainButton = Go("NGUITerrainButton", top.transform);
+		NGUI_CameraHandler ch = Ng<NGUI_CameraHandler>("NGUICameraHandler", r);
+		ch.cameraCommands = new cameraReturnValues[0];
+		NGUI_MaximizeFunction mf = Ng<NGUI_MaximizeFunction>("NGUIMaximize", r);
+		mf.maximizeButton = Go("NGUIMaximizeButton", mf.transform);
+		mf.minimizeButton = Go("NGUIMinimizeButton", mf.transform);
+		mf.ourUIRoot = root.GetComponent<UIRoot>();
+
+		// The overlay toggles: a click flips the box and sends the state to NGUI_Main
+		NGUI_ToggleMenu settings = Go("NGUISettings", r, typeof(UIPanel), typeof(NGUI_ToggleMenu)).GetComponent<NGUI_ToggleMenu>();
+		settings.animPositions = new Vector3[] { Vector3.zero, new Vector3(0, -200, 0) };
+		string[] names = { "Trail", "Wind", "AdvantageLine", "Labels", "AdvantageLineDistance", "SpeedArrow", "DistanceArrow" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			UICheckbox box = Ng<UICheckbox>(names[i] + "Toggle", settings.transform);
+			box.isChecked = i != 1 && i < 5;
+			box.eventReceiver = root;
+			box.functionName = "set" + names[i] + "Value";
+		}
 	}
 }

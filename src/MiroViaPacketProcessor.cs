@@ -352,7 +352,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	public override void SetupYacht(YachtController yc, int key)
 	{
-		;
+		new MiroViaPacketProcessorV2().SetupYacht(yc, key);
 	}
 
 	protected override void WriteCourseinfoPackets(BinaryGenerator bg, YachtRace race)

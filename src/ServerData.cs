@@ -70,7 +70,7 @@ public class ServerData : MonoBehaviour
 		new int[] {0,17,15,2,16,5,6,14,9,3,13,10,11,1,8,4,12,7},
 		new int[] {0,2,11,7,17,8,6,9,15,10,1,13,3,14,5,12,16,4},
 		new int[] {0,12,9,1,8,13,6,7,14,4,17,16,2,10,11,3,15,5},
-		new int[] {0,5,12,4,13,16,6,1,3,11,8,2,10,15,7,6,14,9},
+		new int[] {0,5,12,4,13,16,6,1,3,11,8,2,10,15,7,17,14,9},
 		new int[] {0,13,7,5,3,14,6,12,4,17,10,11,1,8,16,9,2,15},
 		new int[] {0,10,5,11,9,4,6,3,17,12,14,1,8,7,2,15,13,16},
 		new int[] {0,7,17,14,11,1,6,5,10,15,4,9,12,16,13,2,8,3}
@@ -535,6 +535,7 @@ public class ServerData : MonoBehaviour
 				case 0:
 				case 1:
 				case 2:
+				case 3:
 				case 4:
 					receiveHeartBeat();
 					break;
@@ -803,15 +804,6 @@ public class ServerData : MonoBehaviour
 	private void process33Data(byte[] data)
 	{
 		if(checkData) checkLine(data);
-		
-		// A 4-byte read is processed only when it is a bare 16,3-terminated frame.
-		if(bytesAvail == 4)
-		{
-			if(data[2] == 16 && data[3] == 3){
-				processNoWrap(data, true);
-			}
-			return;
-		}
 		
 		int zeroIdx = 0;
 		int idx = 0;

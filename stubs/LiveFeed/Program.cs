@@ -14,7 +14,8 @@ static class Program
 	// seconds for boat (0xB3) and wind (0xB2) packets, NaN for frames sent as soon as reached.
 	class Frame { public byte[] Raw; public double Time; }
 
-	static readonly byte[] HeartBeat = { 16, 96, 0, 0, 16, 3 }; // type 96 'server heartbeat'; 3-byte body so the viewer's framing (terminator searched from the 5th byte) ends it
+	// Type 96, the server heartbeat; a 3-byte body because the viewer seeks 16,3 from a frame's 5th byte.
+	static readonly byte[] HeartBeat = { 16, 96, 0, 0, 16, 3 };
 
 	static int Main(string[] args)
 	{
