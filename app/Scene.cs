@@ -13,7 +13,8 @@ public static class Scene
 	public static void Build(string dataPath)
 	{
 		EngineHost.Reset();
-		Application.dataPath = dataPath.TrimEnd('/', '\\');
+		Application.dataPath = Application.persistentDataPath = dataPath.TrimEnd('/', '\\');
+		System.IO.Directory.CreateDirectory(Application.streamingAssetsPath = Application.dataPath + "/StreamingAssets");
 		EngineHost.BeginScene();
 		mat = new Material(Shader.Find("Standard"));
 		prefabs = Go("Prefabs", null).transform;
@@ -49,6 +50,11 @@ public static class Scene
 		pi.captureCam = patchCam.GetComponent<Camera>();
 		pi.planePrefab = Go("PatchPlane", prefabs, typeof(MeshFilter), typeof(MeshRenderer));
 		pi.textPrefab = Go("PatchText", prefabs, typeof(TextMesh), typeof(MeshRenderer));
+		CTerrainObject quads = cam.GetComponent<CameraManager>().terrain = Go("QuadTerrain", null, typeof(CTerrainObject)).GetComponent<CTerrainObject>();
+		quads.terrainIndex = "events/Demo/DemoBank/quads/index.txt";
+		GameObject pe = Model("PatchExport", null);
+		pe.AddComponent<PatchExport>().exportFile = new TextAsset("");
+		pe.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "hull" };
 		Go("Scores", null, typeof(OnGUIDisplaySolvetro)).GetComponent<OnGUIDisplaySolvetro>().boatRecords = new List<string>();
 		DidYouKnow dyk = Go("DidYouKnow", null, typeof(DidYouKnow)).GetComponent<DidYouKnow>();
 		dyk.thisHint = new HintWrapper[] { new HintWrapper { hintString = "Double-click a boat to follow it", hintGraphic = new Texture2D(1, 1) } };
@@ -85,10 +91,8 @@ public static class Scene
 		mm.liveRacePrompt = Button("LiveRacePrompt", ui.transform, mm.acceptLiveRace);
 		mm.liveRacePrompt.SetActive(false);
 		GameObject view = mm.ViewerUI_Base = Ui("Viewer", ui.transform);
-		UI_LeaderBoard lb = Ui("LeaderBoard", ui.transform, typeof(UI_LeaderBoard)).GetComponent<UI_LeaderBoard>();
-		lb.leaderboardEntry = LegendRow();
 		mm.legendToggle = Ui("Legend", ui.transform, typeof(UI_ToggleMove)).GetComponent<UI_ToggleMove>();
-		lb.transform.SetParent(mm.legendToggle.transform);
+		Ui("LeaderBoard", mm.legendToggle.transform, typeof(UI_LeaderBoard)).GetComponent<UI_LeaderBoard>().leaderboardEntry = LegendRow();
 		UI_BaselineKey bk = Ui("BaselineKey", ui.transform, typeof(UI_ToggleMove), typeof(UI_BaselineKey)).GetComponent<UI_BaselineKey>();
 		bk.header = Txt("Header", bk.transform);
 		bk.message = Txt("Message", bk.transform);
@@ -110,9 +114,9 @@ public static class Scene
 		Button("ZoomOut", ch.transform, ch.onZoomOut);
 		for (int i = 0; i <= 6; i++)
 		{
-			UI_CameraButton cb = Ui("Camera" + i, ch.transform, typeof(UI_CameraButton)).GetComponent<UI_CameraButton>();
+			UI_CameraButton cb = Button("Camera" + i, ch.transform, null).AddComponent<UI_CameraButton>();
 			cb.camState = i;
-			Button("Camera" + i + "Button", cb.transform, () => cb.trigger(true));
+			cb.GetComponent<Button>().onClick.AddListener(() => cb.trigger(true));
 		}
 		Ui("Races", view.transform, typeof(UI_DropDown_Races)).GetComponent<UI_DropDown_Races>().buttonPrefab = mm.eventButtonPrefab;
 
@@ -280,7 +284,9 @@ public static class Scene
 	{
 		flyTimeItem i = Ui(name, f.flyTimeArea.transform, typeof(flyTimeItem), typeof(FlyTimeAnimator), typeof(Image)).GetComponent<flyTimeItem>();
 		i.ourControl = f;
-		i.mainAnimator = i.GetComponent<FlyTimeAnimator>();
+		FlyTimeAnimator a = i.mainAnimator = i.GetComponent<FlyTimeAnimator>();
+		Sprite frame = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+		a.transitionOnFoilOn = a.transitionOnFoilOff = a.OnFoil2OffFoil = a.OffFoil2OnFoil = new Sprite[] { frame, frame };
 		i.teamFlag = Img("Flag", i.transform);
 		i.arrowUp = Img("Up", i.transform);
 		i.arrowDown = Img("Down", i.transform);
