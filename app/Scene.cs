@@ -55,7 +55,9 @@ public static class Scene
 		GameObject pe = Model("PatchExport", null);
 		pe.AddComponent<PatchExport>().exportFile = new TextAsset("");
 		pe.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "hull" };
-		Go("Scores", null, typeof(OnGUIDisplaySolvetro)).GetComponent<OnGUIDisplaySolvetro>().boatRecords = new List<string>();
+		OnGUIDisplaySolvetro scores = Go("Scores", null, typeof(OnGUIDisplaySolvetro)).GetComponent<OnGUIDisplaySolvetro>();
+		scores.boatRecords = new List<string>();
+		scores.scoresFile = "events/SolvetroScores.txt";
 		DidYouKnow dyk = Go("DidYouKnow", null, typeof(DidYouKnow)).GetComponent<DidYouKnow>();
 		dyk.thisHint = new HintWrapper[] { new HintWrapper { hintString = "Double-click a boat to follow it", hintGraphic = new Texture2D(1, 1) } };
 		dyk.arrowTexture = new Texture2D(1, 1);
@@ -276,6 +278,7 @@ public static class Scene
 		f.flyTimeCanvas = f.GetComponent<CanvasGroup>();
 		f.entryLeft = FlyTimeItem("Left", f);
 		f.entryRight = FlyTimeItem("Right", f);
+		f.IXVIVANButton = Button("FlyTimeButton", f.transform, () => f.setFlyTimeActive(!f.bDisplayState)).GetComponent<Image>();
 		f.gameObject.SetActive(false);
 		return f.gameObject;
 	}

@@ -67,7 +67,7 @@ public class PatchExport : MonoBehaviour {
 			}
 			
 			outputFile.WriteLine("\t</boat>");
-			outputFile.WriteLine("<boats/>");
+			outputFile.WriteLine("</boats>");
 		}
 		
 		

@@ -628,7 +628,7 @@ public class StateController : MonoBehaviour {
 		{
 			if (y.contr.teamName.Equals(acr))
 			{
-				camControl.SetTargetMode(y.contr.viewTarget);
+				CameraManager.Instance.followTarget(y.contr.viewTarget, y.contr.GetComponent<Collider>());
 			}
 		}
 	}

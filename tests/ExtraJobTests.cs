@@ -1,0 +1,145 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ExtraJobTests
+{
+	static void Edit(string file, string find, string put)
+	{
+		File.WriteAllText(file, File.ReadAllText(file).Replace(find, put));
+	}
+
+	static string Children(Transform t)
+	{
+		return string.Join(",", t.Cast<Transform>().Select(c => c.name + (c.gameObject.activeSelf ? "" : "(off)")));
+	}
+
+	[Fact]
+	public void Job15DemoBringsItsTerrainAndOceanTheToggleHidesTheTerrainAndAnotherEventClearsIt()
+	{
+		TestScene.Start();
+		string bank = Path.Combine(TestScene.Folder, "events", "Demo", "DemoBank");
+		File.WriteAllText(Path.Combine(bank, "ocean.xml"), "<oceanbank><values base=\"demo_colours.png\"/></oceanbank>");
+		Edit(Path.Combine(bank, "DemoBank.xml"), "<coords ", "<ocean details=\"ocean.xml\"/><coords ");
+		TestScene.Load("Demo Venue");
+		TestScene.Until(() => StateController.Instance.terrainLink != null);
+		Transform terrain = StateController.Instance.terrainLink.transform;
+		Assert.Equal("land,tower", Children(terrain));
+		Assert.Equal("demo_colours", GameObject.Find("Water").GetComponent<cubeWaterDriver>().waterMaterial.mainTexture.name);
+		Vector3 pt = new Vector3(130, 0, 70);
+		int level = -1;
+		GlobalSettings.Instance.TheTerrain.PointSampleHeight(ref pt, ref level);
+		Assert.Equal(2 + 0.1f * 130 + 0.05f * 70 + 0.001f * 130 * 70, pt.y, 2);
+
+		EngineHost.Command("send NGUITopBar toggleTerrain");
+		Assert.Equal("land(off),tower(off)", Children(terrain));
+		EngineHost.Command("key \\");
+		Assert.Equal("land,tower", Children(terrain));
+
+		// The host's clear empties the races and brings the menu back; another event dismantles the bank and clears memory.
+		EngineHost.Command("send Engine clearAll");
+		Assert.False(StateController.Instance.HasActiveYachtRace());
+		Assert.True(UI_MainMenuHandler.Instance.mainMenuState);
+		StringWriter log = new StringWriter();
+		TextWriter was = EngineHost.Log;
+		EngineHost.Log = log;
+		try { TestScene.Load("Demo2 Venue"); }
+		finally { EngineHost.Log = was; }
+		Assert.Contains("Stripping Memory", log.ToString());
+		Assert.Null(GameObject.Find("DemoBank"));
+		Assert.Equal(0, GameObject.Find("UTRterrainLoader").transform.childCount);
+	}
+
+	[Fact]
+	public void Job17ABankWithFlyTimesShowsThePanelWithBothBoats()
+	{
+		TestScene.Start();
+		Edit(Path.Combine(TestScene.Folder, "events", "Demo2", "Demo2Bank", "Demo2Bank.xml"), "<customsettings ", "<customsettings flytime=\"true\" ");
+		Assert.Null(GameObject.Find("FlyTimes"));
+		YachtRace race = TestScene.Load("Demo2 Venue");
+		EngineHost.Command("click Stop");
+		EngineHost.Command("click FlyTimeButton");
+		EngineHost.Frames(30);
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			YachtController boat = race.Yachts[side == "Left" ? 0 : 1].contr;
+			Assert.Equal(boat.GetBoatSpeed(SpeedUnit.MPH).ToString("F1"), TestScene.Text("FlyTimeArea/" + side + "/Speed"));
+			Assert.Equal("0.0", TestScene.Text("FlyTimeArea/" + side + "/FlyPercentage"));
+		}
+		Assert.NotEqual(TestScene.Text("FlyTimeArea/Left/Speed"), TestScene.Text("FlyTimeArea/Right/Speed"));
+	}
+
+	[Fact]
+	public void Job18TheScoresFileIsReadSortedByScoreAndShown()
+	{
+		TestScene.Start();
+		OnGUIDisplaySolvetro scores = GameObject.Find("Scores").GetComponent<OnGUIDisplaySolvetro>();
+		TestScene.Until(() => scores.boatRecords.Count > 0);
+		// The header line has no ';' and is skipped; "none" does not parse, counts as 0 and sorts first.
+		Assert.Equal(new[] { "TEL;none", "CPR;3", "AUH;7.25", "PUM;12.5" }, scores.boatRecords);
+		EngineHost.Frames(1);
+		Assert.Contains("1: TEL", EngineHost.ScreenText());
+		Assert.Contains("4: PUM", EngineHost.ScreenText());
+	}
+
+	[Fact]
+	public void Job19TickingPatchExportWritesItsBoatsPatchesAndAppendsOnTheNextTick()
+	{
+		TestScene.Start();
+		PatchExport export = GameObject.Find("PatchExport").GetComponent<PatchExport>();
+		TextMesh number = new GameObject("Number").AddComponent<TextMesh>();
+		number.text = "7";
+		number.transform.SetParent(export.transform);
+		number.transform.localPosition = new Vector3(-1, 0, 1);
+		GameObject flag = new GameObject("Flag", typeof(MeshRenderer));
+		flag.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "flag_PUM" };
+		flag.transform.SetParent(export.transform);
+		flag.transform.localPosition = new Vector3(1, 0, -1);
+		flag.transform.localRotation = Quaternion.Euler(0, 90, 0);
+		flag.transform.localScale = new Vector3(2, 1, 0.5f);
+		export.bProcessAssets = true;
+		EngineHost.Frames(1);
+
+		string file = Path.Combine(TestScene.Folder, "StreamingAssets", "PatchExport.txt");
+		XElement boat = XDocument.Load(file).Root.Element("boat");
+		Assert.Equal("hull", (string)boat.Attribute("basetexture"));
+		Assert.Equal(new[] { "|7|0.70 0.70 0.00 1.00 1.00", "flag_PUM||0.30 0.30 90.00 2.00 0.50" }, boat.Elements("patch").Select(p =>
+			(string)p.Element("texture").Attribute("tex") + "|" + (string)p.Element("textmesh").Attribute("text") + "|" + string.Join(" ", p.Element("placement").Attributes().Select(a => a.Value))));
+
+		// Without an export file it only logs; the block is appended all the same.
+		export.exportFile = null;
+		export.bProcessAssets = true;
+		EngineHost.Frames(1);
+		Assert.False(export.bProcessAssets);
+		Assert.Equal(2, File.ReadAllLines(file).Count(l => l == "</boats>"));
+	}
+
+	[Fact]
+	public void Job20ScreenHelpersShowTheFrameRateSizeTheGuiCameraAndSwitchFullScreen()
+	{
+		TestScene.Start();
+		TestScene.Load("Demo Venue");
+		try
+		{
+			TestScene.Until(() => TestScene.Text("FPS").Length > 0);
+			Assert.Matches(@"^FPS: \d+\.\d\d$", TestScene.Text("FPS"));
+			// 720 px at 96 dpi is 7.5 inches: a tablet.
+			Assert.Equal(800f, GameObject.Find("GUICAM").GetComponent<Camera>().orthographicSize);
+
+			EngineHost.Command("send NGUIMaximize goFullScreen");
+			Assert.True(Screen.fullScreen);
+			Assert.Equal(2f / 576, GameObject.Find("NGUI").transform.localScale.y, 6);
+			Assert.Null(GameObject.Find("NGUIMaximizeButton"));
+			EngineHost.Command("send NGUIMaximize goSmallScreen");
+			Assert.Equal("980x735 False", Screen.width + "x" + Screen.height + " " + Screen.fullScreen);
+			Assert.Null(GameObject.Find("NGUIMinimizeButton"));
+			Assert.NotNull(GameObject.Find("NGUIMaximizeButton"));
+		}
+		finally
+		{
+			Screen.SetResolution(1280, 720, false);
+		}
+	}
+}

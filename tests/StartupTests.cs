@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StartupTests
+{
+	const string LiveDemo = "live_event_cartridge;DemoBank\nlive_event_folder;events/Demo\n";
+	const string DemoEvent = "start_event\nvenue;Demo Venue\nserver;local\nfolder;events/Demo\ncartridge;DemoBank\nend_event\n";
+
+	[Fact]
+	public void Job1StartsReadsTheConfigAndListsTheEvents()
+	{
+		TestScene.Start();
+		Assert.Equal(TestScene.Folder, FileLoadManager.Instance.folder);
+		Assert.Contains("Race 2;Demo Bay", StartupConfig.Instance.GetMatchInfoTitles());
+		Assert.Equal(7, StartupConfig.Instance.menuItems.Length);
+		string screen = EngineHost.ScreenText();
+		Assert.Contains("\"Demo Venue\"", screen);
+		Assert.Contains("\"STAR1 Venue\"", screen);
+		object processor = typeof(StateController).GetField("packetProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateController.Instance);
+		Assert.IsType<MiroViaPacketProcessorV2>(processor);
+	}
+
+	[Fact]
+	public void ConfigKeysWithoutValueAndAnUnfinishedEventBlock()
+	{
+		TestScene.Start("serverip;10.1.2.3\nserverip\nbig_screen\n" + LiveDemo + "start_event\nvenue;Dropped Venue\ncomment;dropped\n" + DemoEvent);
+		Assert.Equal("10.1.2.3", StartupConfig.Instance.server);
+		Assert.True(StartupConfig.Instance.big_screen);
+		Assert.Equal("Demo Venue", StartupConfig.Instance.menuItems.Single().eventVenue);
+		Assert.Null(StartupConfig.Instance.menuItems[0].eventComment);
+		Assert.DoesNotContain("Dropped Venue", EngineHost.ScreenText());
+	}
+
+	[Fact]
+	public void RaceListDropsEntriesWithoutY1AndLoadsTheLastCompleteOne()
+	{
+		TestScene.Start();
+		File.WriteAllText(Path.Combine(TestScene.Folder, "events/Demo/RacesList.dat"),
+			"DataFile=Demo_R2.bin\nRace=2\nY0=0\nY1=1\nnot a field\nDataFile= Demo_R1.bin\r\nRace=1\nY0=2\nY1=3\nDataFile=Missing.bin\nRace=3\nY0=0\nY1\n");
+		YachtRace race = TestScene.Load("Demo Venue");
+		MatchEntriesArray list = StateController.Instance.postRaces;
+		Assert.Equal(2, list.Count);
+		Assert.Equal("Demo_R1.bin", ((MatchEntry)list[1]).dataFile);
+		Assert.Equal(1011, race.ID);
+	}
+
+	[Fact]
+	public void BankXmlGivesYachtEntriesProcessorAndBoatNamesAndColours()
+	{
+		TestScene.Start();
+		YachtRace race = TestScene.Load("Demo Venue");
+		TextureController bank = StateController.Instance.textureBank;
+		Assert.Equal(new[] { "PUM", "CPR", "AUH", "TEL", "GMA", "SAN" }, bank.yachtEntries.Select(y => y.teamName));
+		Assert.Equal(PacketProcessorType.ACUPV2, bank.packetProcessorType);
+		YachtController pum = race.Yachts.Single(y => y.contr.teamName == "PUM").contr;
+		YachtController cpr = race.Yachts.Single(y => y.contr.teamName == "CPR").contr;
+		AssertColour(230, 40, 40, pum.colour);
+		AssertColour(40, 90, 220, cpr.colour);
+	}
+
+	static void AssertColour(int r, int g, int b, Color c)
+	{
+		Assert.Equal(new[] { r, g, b }, new[] { c.r, c.g, c.b }.Select(v => (int)Math.Round(v * 255)));
+	}
+
+	[Fact]
+	public void LiveStatusFollowsTheConnectionAndItsData()
+	{
+		TestScene.Start("live_event_cartridge;MIROVIABank\nlive_event_folder;events/MIROVIA\n");
+		EngineHost.Command("click Live");
+		TestScene.Until(() => TestScene.Text("LoadingComments") == "NO CONNECTION");
+		TcpListener feed = new TcpListener(IPAddress.Loopback, 8000);
+		feed.Start();
+		try
+		{
+			EngineHost.Command("click Live");
+			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - WAITING FOR DATA");
+			Send(feed, new byte[] { 16, 96, 0, 0, 16, 3 });
+			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - OPEN CHANNEL");
+			Send(feed, BoatFrame(File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/MIROVIA/MIROVIA_R1.bin")), 163));
+			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - RECEIVING RACE DATA");
+		}
+		finally
+		{
+			feed.Stop();
+			viewer?.Close();
+		}
+	}
+
+	static TcpClient viewer;
+
+	// Sends to the latest connection the viewer made (its watchdog may have reconnected).
+	static void Send(TcpListener feed, byte[] frame)
+	{
+		while (feed.Pending())
+			viewer = feed.AcceptTcpClient();
+		viewer.GetStream().Write(frame, 0, frame.Length);
+	}
+
+	static byte[] BoatFrame(byte[] data, byte type)
+	{
+		for (int i = 0; i + 1 < data.Length; i++)
+			if (data[i] == 16 && data[i + 1] == type && (i == 0 || data[i - 1] == 3))
+				for (int j = i + 2; j + 1 < data.Length; j += data[j] == 16 ? 2 : 1)
+					if (data[j] == 16 && data[j + 1] == 3)
+						return data.Skip(i).Take(j + 2 - i).ToArray();
+		throw new InvalidDataException("no frame of type " + type);
+	}
+
+	[Fact]
+	public void FailingLoadsEndInLoadCancelledWithTheMenuBack()
+	{
+		TestScene.Start(LiveDemo + "start_event\nvenue;Nowhere Venue\nserver;local\nfolder;events/Nowhere\ncartridge;NowhereBank\nend_event\n" + DemoEvent);
+		UI_MainMenuHandler menu = UI_MainMenuHandler.Instance;
+		File.WriteAllText(Path.Combine(TestScene.Folder, "events/Demo/RacesList.dat"), "DataFile=Gone.bin\nY0=0\nY1=1\n");
+		foreach (string venue in new[] { "Nowhere Venue", "Demo Venue" })
+		{
+			EngineHost.Command("click " + venue);
+			TestScene.Until(() => StateController.Instance.postRaceState == "BREAK");
+			EngineHost.Frames(30);
+			Assert.True(menu.menuButtons.activeSelf);
+			Assert.Equal("Load Cancelled", TestScene.Text("LoadingText"));
+			Assert.False(StateController.Instance.hasBoats());
+		}
+	}
+}

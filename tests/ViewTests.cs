@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ViewTests
+{
+	// The scene's MouseOrbitZoom also places the main camera in LateUpdate and overrides CameraManager (scene gap, reported).
+	static YachtRace Demo()
+	{
+		TestScene.Start();
+		Camera.main.GetComponent<MouseOrbitZoom>().enabled = false;
+		return TestScene.Load("Demo Venue");
+	}
+
+	static Vector3 Focus()
+	{
+		Vector3 f;
+		CameraManager.Instance.getCameraFocus(out f);
+		return f;
+	}
+
+	static void Near(Vector3 want, Vector3 got, float tolerance)
+	{
+		Assert.True((want - got).magnitude < tolerance, "want " + want + ", got " + got);
+	}
+
+	static void View(string command, float pitch, float yaw)
+	{
+		EngineHost.Command(command);
+		EngineHost.Frames(90);
+		Near(Quaternion.Euler(pitch, yaw, 0) * Vector3.forward, Camera.main.transform.forward, 0.01f);
+	}
+
+	static YachtController Boat(YachtRace race, string team)
+	{
+		return race.Yachts.First(y => y.contr.teamName == team).contr;
+	}
+
+	[Fact]
+	public void CameraButtonsAndKeysPutTheCameraOnTheCourseOrTheFleetAsTheModeSays()
+	{
+		YachtRace race = Demo();
+		float sin85 = Mathf.Sin(85 * Mathf.Deg2Rad);
+
+		View("click Camera1", 85, 0);
+		Near(Vector3.zero, Focus(), 1);
+		Assert.InRange(Camera.main.transform.position.y, 15000 * sin85 - 5, 15000 * sin85 + 5);
+		View("click Camera2", 85, 0);
+		Near(new Vector3(-50, 0, 200), Focus(), 1);
+		Assert.InRange(Camera.main.transform.position.y, 1.5f * 412.31f * sin85 - 2, 1.5f * 412.31f * sin85 + 2);
+		View("click Camera3", 85, 0);
+		Vector3 fleet = (race.Yachts[0].contr.transform.position + race.Yachts[1].contr.transform.position) / 2;
+		Near(fleet, Focus(), 1);
+		View("key 4", 15, 90);
+		View("key 5", 15, 0);
+		View("key 6", 15, 180);
+		Assert.True(Camera.main.transform.position.z > fleet.z + 50);
+
+		EngineHost.Command("click Camera0");
+		int first = CameraManager.Instance.lastRandom;
+		EngineHost.Command("click Camera0");
+		Assert.Contains(first, new[] { 2, 3, 4, 5, 6, 11 });
+		Assert.NotEqual(first, CameraManager.Instance.lastRandom);
+	}
+
+	[Fact]
+	public void AFollowedBoatStaysInFocusAsItSails()
+	{
+		YachtRace race = Demo();
+		YachtController pum = Boat(race, "PUM"), cpr = Boat(race, "CPR");
+		EngineHost.Command("click Play");
+		EngineHost.Command("key Z");
+		EngineHost.Frames(90);
+		Near(pum.transform.position, Focus(), 2);
+		Vector3 start = pum.transform.position, onScreen = Camera.main.WorldToScreenPoint(start);
+
+		EngineHost.Frames(300);
+		Assert.True((pum.transform.position - start).magnitude > 10);
+		Near(pum.transform.position, Focus(), 2);
+		Near(onScreen, Camera.main.WorldToScreenPoint(pum.transform.position), 2);
+		EngineHost.Command("key D");
+		EngineHost.Frames(30);
+		Near(pum.transform.position, Focus(), 2);
+
+		Vector3 p = Camera.main.WorldToScreenPoint(cpr.transform.position);
+		foreach (string c in new[] { "down", "up", "down", "up" })
+			EngineHost.Command("mouse 0 " + c + " " + p.x + " " + p.y);
+		EngineHost.Frames(90);
+		Near(cpr.transform.position, Focus(), 2);
+	}
+
+	[Fact]
+	public void RightDragPansScrollAndZoomButtonsChangeTheDistanceLeftDragOrbitsOnlyByTouch()
+	{
+		Demo();
+		EngineHost.Command("click Camera3");
+		EngineHost.Frames(90);
+		Transform cam = Camera.main.transform;
+		Quaternion angle = cam.rotation;
+		float distance = (cam.position - Focus()).magnitude;
+
+		foreach (string c in new[] { "mouse 0 down 640 360", "mouse move 740 300", "mouse move 840 300", "mouse 0 up 840 300" })
+			EngineHost.Command(c);
+		Assert.Equal(angle, cam.rotation);
+		EngineHost.Command("scroll 0.5");
+		EngineHost.Frames(5);
+		Assert.Equal(0.5f, (cam.position - Focus()).magnitude / distance, 2);
+		EngineHost.Command("click ZoomOut");
+		EngineHost.Frames(5);
+		Assert.Equal(0.525f, (cam.position - Focus()).magnitude / distance, 2);
+
+		Vector3 focus = Focus();
+		EngineHost.Command("mouse 1 down 640 360");
+		EngineHost.Command("mouse move 740 360");
+		Assert.True(Focus().x < focus.x - 5, "focus " + focus + " -> " + Focus());
+		EngineHost.Command("mouse 1 up 740 360");
+	}
+
+	[Fact]
+	public void BoatLabelsShowTheTeamsAtTheirBoatsAndMarkLabelsNameTheMarks()
+	{
+		YachtRace race = Demo();
+		Transform labels = GameObject.Find("Labels").transform;
+		foreach (string team in new[] { "PUM", "CPR" })
+		{
+			Transform label = labels.Find("Team " + team);
+			Assert.Equal("Team " + team, label.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+			Vector3 mast = Camera.main.WorldToScreenPoint(Boat(race, team).mastTip.position);
+			Near(new Vector3(mast.x, mast.y, 0), label.position, 1);
+		}
+		List<Transform> marks = labels.Cast<Transform>().Where(t => t.name == "label_Mark" && t.gameObject.activeSelf).ToList();
+		Assert.Equal(new[] { "START ", "MARK 1", "FINISH " }, marks.Select(t => t.Find("Name").GetComponent<UnityEngine.UI.Text>().text + " " + t.Find("Number").GetComponent<UnityEngine.UI.Text>().text));
+		Vector3 startGate = Camera.main.WorldToScreenPoint(Vector3.zero);
+		Near(new Vector3(startGate.x, startGate.y, 0), marks[0].position, 1);
+		Assert.Equal(new[] { "PUM", "CPR" }, GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
+	}
+
+	[Fact]
+	public void OverlayTogglesSwitchWindArrowsAdvantageLinesAndLabels()
+	{
+		YachtRace race = Demo();
+		EngineHost.Command("click Play");
+		EngineHost.Frames(1200);
+		Transform wind = GameObject.Find("Engine/Wind").transform;
+		Renderer adv = race.transform.Find("Advantage Line").GetComponent<Renderer>(), trail = race.transform.Find("Trailing Line").GetComponent<Renderer>();
+		CanvasGroup label = GameObject.Find("Labels/Team PUM").GetComponent<CanvasGroup>();
+		Assert.Equal(0, wind.childCount);
+		Assert.True(adv.enabled && trail.enabled && label.alpha > 0.9f);
+
+		EngineHost.Command("click WindToggle");
+		EngineHost.Command("click AdvantageLineToggle");
+		EngineHost.Command("click LabelsToggle");
+		EngineHost.Frames(90);
+		Assert.True(wind.childCount > 0);
+		Assert.True(adv.enabled && trail.enabled);
+		Assert.True(label.alpha < 0.1f);
+
+		EngineHost.Command("click WindToggle");
+		EngineHost.Command("click AdvantageLineDistanceToggle");
+		EngineHost.Frames(150);
+		Assert.Equal(0, wind.childCount);
+		Assert.False(adv.enabled || trail.enabled);
+		EngineHost.Command("click AdvantageLineToggle");
+		EngineHost.Frames(30);
+		Assert.True(adv.enabled && !trail.enabled);
+	}
+
+	[Fact]
+	public void PatchTextIsRenderedIntoEachBoatsLiveryAndSailsSetToTheirTack()
+	{
+		TestScene.Start();
+		EngineHost.Command("click Demo Venue");
+		Transform patches = GameObject.Find("PatchImport").transform;
+		HashSet<string> seen = new HashSet<string>();
+		TestScene.Until(() =>
+		{
+			foreach (TextMesh t in patches.GetComponentsInChildren<TextMesh>())
+				seen.Add(t.text);
+			YachtRace r = StateController.Instance.getActiveYachtRace();
+			return r != null && r.Yachts.Count == 2 && r.Yachts.All(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture is RenderTexture);
+		});
+		Assert.Equal(new[] { "CPR", "PUM" }, seen.OrderBy(s => s));
+		YachtRace race = StateController.Instance.getActiveYachtRace();
+		EngineHost.Command("click Play");
+		EngineHost.Frames(1200);
+		Material[] liveries = race.Yachts.Select(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial).ToArray();
+		Assert.NotSame(liveries[0].mainTexture, liveries[1].mainTexture);
+		float[] clews = new float[2];
+		for (int i = 0; i < 2; i++)
+		{
+			Transform sail = Boat(race, i == 0 ? "PUM" : "CPR").transform.Find("Hull/Mainsail");
+			Assert.Same(sail.parent.GetComponent<Renderer>().sharedMaterial, sail.GetComponent<Renderer>().sharedMaterial);
+			clews[i] = sail.GetComponent<MeshFilter>().mesh.vertices[2].x;
+		}
+		Assert.True(clews[0] < -0.5f && clews[1] > 0.5f, clews[0] + " " + clews[1]);
+	}
+}
