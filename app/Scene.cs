@@ -33,6 +33,7 @@ public static class Scene
 		GameObject cam = Go("MainCamera", null, typeof(Camera), typeof(CameraManager), typeof(MouseOrbitZoom), typeof(CameraFramer), typeof(RenderGL));
 		cam.tag = "MainCamera";
 		cam.GetComponent<Camera>().farClipPlane = 100000f;
+		cam.GetComponent<MouseOrbitZoom>().enabled = false;
 		GameObject gui = Go("GUICAM", null, typeof(Camera), typeof(OrthoGUItweaks));
 		gui.tag = "GUICAM";
 		gui.GetComponent<Camera>().orthographic = true;

@@ -463,7 +463,6 @@ public class StateController : MonoBehaviour {
 
 		serverLink = GetComponent<ServerData>();
 		configLink = GameObject.FindWithTag("StartupConfig").GetComponent<StartupConfig>();
-		camControl = Camera.main.GetComponent<MouseOrbitZoom>();
 		
 		if (configLink.startLiveAuto && configLink.Loaded)
 		{

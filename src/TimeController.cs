@@ -139,7 +139,7 @@ public class TimeController : MonoBehaviour {
     public void toTime(float tm)
     {
         // tm is relative to the race start here, unlike toTimeAbs.
-        if( tm < maxTime)
+        if( tm + raceStartTime < maxTime)
             setRaceTime(tm + raceStartTime);
 
 	    keepUp = false;

@@ -1,16 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+// Live, spectator and native-host feeds, the packet formats, audio packets and the framing rules.
 public class FeedTests
 {
-	// The live feed stand-in as its own process in the event folder, stopped when disposed.
+	// The live feed stand-in (referenced project) as a process in the scene's data folder, killed when disposed.
 	sealed class Feed : IDisposable
 	{
 		readonly Process p;
@@ -32,64 +36,94 @@ public class FeedTests
 		}
 	}
 
+	static readonly Dictionary<string, Color> TeamColour = new Dictionary<string, Color> {
+		{ "PUM", new Color(230 / 255f, 40 / 255f, 40 / 255f) }, { "CPR", new Color(40 / 255f, 90 / 255f, 220 / 255f) },
+		{ "AUH", new Color(240 / 255f, 200 / 255f, 40 / 255f) }, { "TEL", new Color(40 / 255f, 180 / 255f, 80 / 255f) },
+		{ "GMA", new Color(140 / 255f, 60 / 255f, 200 / 255f) }, { "SAN", new Color(250 / 255f, 140 / 255f, 30 / 255f) } };
+
 	static string Config(string extra)
 	{
 		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StartupConfig.dat")) + extra;
 	}
 
-	static Text Comments() { return GameObject.Find("LoadingComments").GetComponent<Text>(); }
-
-	static void Diag(string tag)
+	// Frames until done, at least 2 ms of real time each, for data arriving from another process.
+	static void Wait(Func<bool> done)
 	{
-		var sc = StateController.Instance;
-		Console.WriteLine(tag + ": races " + string.Join(",", sc.yachtRaces.Select(r => r.GetComponent<YachtRace>().ID)) + " active " + (sc.HasActiveYachtRace() ? sc.getActiveYachtRace().ID : -1));
-		if (sc.HasActiveYachtRace())
-			foreach (YachtWrapper y in sc.getActiveYachtRace().Yachts)
-				Console.WriteLine("  " + y.contr.teamName + "/" + y.contr.teamAcr + "/" + y.contr.teamLabel + " num " + y.contr.boatNum + " " + y.trans.position + " " + y.trans.eulerAngles + " " + y.contr.colour);
+		TestScene.Until(() => { Thread.Sleep(2); return done(); });
+	}
+
+	static YachtRace Active() { return StateController.Instance.getActiveYachtRace(); }
+
+	static string[] Boats() { return Active().Yachts.Select(y => y.contr.teamName).ToArray(); }
+
+	static string[] HostCalls(string prefix) { return AndroidJavaObject.HostCalls.Where(c => c.StartsWith(prefix)).ToArray(); }
+
+	static byte[] Frame(params byte[] body)
+	{
+		var f = new List<byte> { 16 };
+		foreach (byte b in body)
+		{
+			f.Add(b);
+			if (b == 16) f.Add(16);
+		}
+		f.Add(16);
+		f.Add(3);
+		return f.ToArray();
+	}
+
+	static byte[] Splash(string text)
+	{
+		return Frame(new byte[] { 3, 0, 0, 0, 0, (byte)text.Length }.Concat(Encoding.ASCII.GetBytes(text)).ToArray());
 	}
 
 	[Fact]
-	public void Job3LiveFeedReportsStatusCreatesRacesAndSwitchesToTheOfferedRace()
+	public void Job3LiveChoiceReportsTheConnectionCreatesRacesAndSwitchesToTheOfferedRace()
 	{
 		TestScene.Start();
-		Text comments = Comments();
+		Text comments = GameObject.Find("LoadingComments").GetComponent<Text>();
 		EngineHost.Command("click Live");
 		TestScene.Until(() => comments.text == "NO CONNECTION");
-		var sw = Stopwatch.StartNew();
 		using (new Feed("events/Demo/Demo_R1.bin", "events/Demo/Demo_R2.bin", "--speed", "10"))
 		{
-			Console.WriteLine("feed up " + sw.ElapsedMilliseconds);
 			EngineHost.Command("click Live");
-			TestScene.Until(() => comments.text.StartsWith("CONNECTED"));
-			Console.WriteLine(comments.text + " " + sw.ElapsedMilliseconds);
-			TestScene.Until(() => StateController.Instance.yachtRaces.Count == 2 && StateController.Instance.hasBoats());
+			Wait(() => comments.text.StartsWith("CONNECTED"));
+			Assert.Equal("CONNECTED - WAITING FOR DATA", comments.text);
+			Wait(() => StateController.Instance.yachtRaces.Count == 2 && StateController.Instance.hasBoats());
 			EngineHost.Frames(3);
-			Console.WriteLine(comments.text + " " + sw.ElapsedMilliseconds);
-			Diag("live");
+			Assert.Equal("CONNECTED - OPEN CHANNEL", comments.text);
+			Assert.Equal(1011, Active().ID);
+			Assert.True(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
+
 			EngineHost.Command("click LiveRacePrompt");
-			EngineHost.Frames(30);
-			Diag("accepted");
+			EngineHost.Frames(10);
+			Assert.Equal(1021, Active().ID);
+			Assert.Equal(new[] { "PUM", "CPR" }, Boats());
+			Assert.False(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
+			Assert.Contains("RACE 2 Demo Bay", EngineHost.ScreenText());
 		}
 	}
 
 	[Fact]
-	public void Job4SpectatorFeed()
+	public void Job4SpectatorConfigReceivesTheLiveRaceOverUdp()
 	{
 		TestScene.Start(Config("live_event_cartridge;MIROVIABank\nlive_event_folder;events/MIROVIA\nstart_spectator\nspectator_port;8101\n"));
-		Text comments = Comments();
+		Text comments = GameObject.Find("LoadingComments").GetComponent<Text>();
 		EngineHost.Command("click Live");
 		TestScene.Until(() => comments.text == "CONNECTED - WAITING FOR DATA");
 		using (new Feed("events/MIROVIA/MIROVIA_R1.bin", "--udp", "8101", "--speed", "10"))
 		{
-			TestScene.Until(() => StateController.Instance.hasBoats());
+			Wait(() => StateController.Instance.hasBoats());
 			EngineHost.Frames(3);
-			Console.WriteLine(comments.text);
-			Diag("spectator");
+			Assert.Equal(3013, Active().ID);
+			Assert.Equal(new[] { "PUM", "TEL" }, Boats());
+			Assert.Equal("CONNECTED - RECEIVING RACE DATA", comments.text);
+			Assert.False(UI_MainMenuHandler.Instance.MainMenu_Base.activeSelf);
 		}
 	}
 
+	// Nothing in the code sets bRunningSlave (an inspector value of the host's scene); it is set here as that scene would.
 	[Fact]
-	public void Job5NativeHost()
+	public void Job5NativeHostPushesARaceAndClosesAndIsAnsweredWithItsCodes()
 	{
 		TestScene.Start();
 		AndroidJavaObject.HostCalls.Clear();
@@ -97,81 +131,101 @@ public class FeedTests
 		EngineHost.Command("send Engine Setup");
 		string race = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/Demo/Demo_R1.bin")));
 		EngineHost.Command("send Engine ReceiveNativeData events/Demo;DemoBank;" + race);
-		TestScene.Until(() => StateController.Instance.hasBoats() && AndroidJavaObject.HostCalls.Count(c => c == "sendReady(99)") == 2);
-		Diag("pushed");
+		TestScene.Until(() => HostCalls("sendReady(99)").Length == 2);
+		Assert.Equal(1011, Active().ID);
+		Assert.Equal(new[] { "AUH", "TEL" }, Boats());
+		Assert.Equal(new[] { "sendReady(101)", "sendRaceName(Race 1;Demo Bay)", "sendReady(99)", "sendReady(99)" }, HostCalls("send"));
+
 		EngineHost.Command("send Engine callCloseUnity now");
-		TestScene.Until(() => AndroidJavaObject.HostCalls.Contains("sendReady(102)"));
-		Console.WriteLine(string.Join("\n", AndroidJavaObject.HostCalls));
-		Console.WriteLine(StateController.Instance.HasActiveYachtRace());
+		TestScene.Until(() => HostCalls("sendReady(102)").Length == 1);
+		Assert.False(StateController.Instance.HasActiveYachtRace());
+		Assert.Single(HostCalls("callCloseUnity"));
 	}
 
+	// The host sends the live bytes after its OK; the audio packet comes once the boats are on screen.
 	[Fact]
-	public void Job13Audio()
+	public void Job13AudioPacketOfALiveRaceGivesAChannelButtonPerBoat()
 	{
 		TestScene.Start();
 		AndroidJavaObject.HostCalls.Clear();
 		EngineHost.Command("send Engine Setup");
 		EngineHost.Command("send Engine setLiveRace events/PROCESSORU5;PROCESSORU5Bank;");
-		TestScene.Until(() => AndroidJavaObject.HostCalls.Contains("sendReady(99)"));
+		TestScene.Until(() => HostCalls("sendReady(99)").Length == 1);
 		byte[] live = File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/PROCESSORU5/PROCESSORU5_R1.bin"));
 		int audio = Enumerable.Range(2, live.Length - 3).First(i => live[i - 2] == 16 && live[i - 1] == 3 && live[i] == 16 && live[i + 1] == 186);
 		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live, 0, audio));
-		TestScene.Until(() => UI_MainMenuHandler.Instance.ViewerUI_Base.activeSelf);
+		TestScene.Until(() => StateController.Instance.hasBoats() && UI_MainMenuHandler.Instance.ViewerUI_Base.activeSelf);
 		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live, audio, live.Length - audio));
-		TestScene.Until(() => StateController.Instance.hasBoats());
-		EngineHost.Frames(10);
-		Diag("audio");
-		Console.WriteLine("media " + StateController.Instance.getActiveYachtRace().mediaItems.Count + " viewer " + UI_MainMenuHandler.Instance.ViewerUI_Base.activeInHierarchy);
-		foreach (Transform b in GameObject.Find("AudioButtons").transform)
-			Console.WriteLine(b.name + " " + b.GetComponent<UI_audioControlButton>().labelText.text + " " + b.GetComponent<UI_audioControlButton>().colorTab.color + " ch " + b.GetComponent<UI_audioControlButton>().channel);
+
+		UI_audioControlButton[] buttons = GameObject.Find("AudioButtons").GetComponentsInChildren<UI_audioControlButton>();
+		Assert.Equal(new[] { "TEL", "CPR" }, buttons.Select(b => b.labelText.text));
+		Assert.Equal(new[] { 0, 1 }, buttons.Select(b => b.channel));
+		Assert.Equal(TeamColour["CPR"], buttons[1].colorTab.color);
 	}
 
 	[Theory]
-	[InlineData("Demo Venue")]
-	[InlineData("PROCESSORU5 Venue")]
-	[InlineData("MIROVIA Venue")]
-	public void Job6Formats(string venue)
+	[InlineData("Demo Venue", 1021, "PUM", "CPR", -187.87f, 196.35f)]
+	[InlineData("Demo2 Venue", 2011, "GMA", "SAN", -187.87f, 196.35f)]
+	[InlineData("MIROVIA Venue", 3013, "PUM", "TEL", -67.87f, 76.35f)]
+	[InlineData("STAR Venue", 4013, "CPR", "GMA", -67.87f, 76.35f)]
+	[InlineData("STAR1 Venue", 5013, "AUH", "SAN", -67.87f, 76.35f)]
+	[InlineData("PROCESSORU4 Venue", 6013, "PUM", "SAN", -67.87f, 76.35f)]
+	[InlineData("PROCESSORU5 Venue", 7013, "TEL", "CPR", -67.87f, 76.35f)]
+	public void Job6EachPacketFormatReplaysItsBoatsAtTheirPlacesInTheirColours(string venue, int id, string first, string second, float x1, float x2)
 	{
 		TestScene.Start();
 		YachtRace race = TestScene.Load(venue);
 		EngineHost.Command("click Stop");
 		StateController.Instance.toTime(60f);
 		EngineHost.Frames(3);
-		Diag(venue);
-		Console.WriteLine("BASE " + UI_BaselineKey.Instance.show + " " + UI_BaselineKey.Instance.header.text + "/" + UI_BaselineKey.Instance.message.text + "/" + StateController.Instance.splashScreenMessage);
+		Assert.Equal(id, race.ID);
+		Assert.Equal(new[] { first, second }, Boats());
+		var expected = new[] { new Vector3(x1, 0f, 212.13f), new Vector3(x2, 0f, 203.65f) };
+		for (int i = 0; i < 2; i++)
+		{
+			YachtController boat = race.Yachts[i].contr;
+			Assert.InRange(Vector3.Distance(boat.transform.position, expected[i]), 0f, 1f);
+			Assert.InRange(Mathf.Abs(boat.colour.r - TeamColour[boat.teamName].r) + Mathf.Abs(boat.colour.g - TeamColour[boat.teamName].g) + Mathf.Abs(boat.colour.b - TeamColour[boat.teamName].b), 0f, 0.02f);
+		}
+		if (venue == "PROCESSORU5 Venue")
+		{
+			// Control packets 2, 3 and 4; the audio packet is for live races only.
+			Assert.Equal("Sample key: blue boat", UI_BaselineKey.Instance.header.text);
+			Assert.Equal("Bold line = leader", UI_BaselineKey.Instance.message.text);
+			Assert.True(UI_BaselineKey.Instance.show);
+			Assert.Equal("Welcome to the sample race", StateController.Instance.splashScreenMessage);
+			Assert.Empty(race.mediaItems);
+		}
 	}
 
-	static byte[] Frame(params byte[] body)
-	{
-		var f = new System.Collections.Generic.List<byte> { 16 };
-		foreach (byte b in body) { f.Add(b); if (b == 16) f.Add(16); }
-		f.Add(16); f.Add(3);
-		return f.ToArray();
-	}
-
-	static byte[] Splash(string text)
-	{
-		return Frame(new byte[] { 3, 0, 0, 0, 0, (byte)text.Length }.Concat(System.Text.Encoding.ASCII.GetBytes(text)).ToArray());
-	}
-
+	// Through the spectator socket: an escaped 16 (a 16-character text's length byte), a frame split
+	// over two reads, and short scrambled packets (207, 224) dropped without losing the frame after them.
 	[Fact]
-	public void Framing()
+	public void FramingUnescapesJoinsSplitFramesAndDropsShortScrambledPackets()
 	{
 		TestScene.Start(Config("start_spectator\nspectator_port;8102\n"));
 		EngineHost.Command("click Live");
 		TestScene.Until(() => StateController.Instance.isLive());
 		using (var udp = new UdpClient())
 		{
-			Action<byte[]> send = b => { udp.Send(b, b.Length, new IPEndPoint(IPAddress.Loopback, 8102)); EngineHost.Frames(20); };
+			Action<byte[]> send = b =>
+			{
+				udp.Send(b, b.Length, new IPEndPoint(IPAddress.Loopback, 8102));
+				Thread.Sleep(20);
+				EngineHost.Frames(20);
+			};
 			send(Splash("Sixteen chars!!!"));
-			Console.WriteLine("1 " + StateController.Instance.splashScreenMessage);
+			Assert.Equal("Sixteen chars!!!", StateController.Instance.splashScreenMessage);
+
 			byte[] split = Splash("Split over reads");
 			send(split.Take(10).ToArray());
-			Console.WriteLine("2 " + StateController.Instance.splashScreenMessage);
+			Assert.Equal("Sixteen chars!!!", StateController.Instance.splashScreenMessage);
 			send(split.Skip(10).ToArray());
-			Console.WriteLine("3 " + StateController.Instance.splashScreenMessage);
+			Assert.Equal("Split over reads", StateController.Instance.splashScreenMessage);
+
 			send(Frame(207, 1, 2, 3, 4, 5, 6).Concat(Frame(224, 1, 2, 3)).Concat(Splash("After short ones")).ToArray());
-			Console.WriteLine("4 " + StateController.Instance.splashScreenMessage);
+			Assert.Equal("After short ones", StateController.Instance.splashScreenMessage);
+			Assert.False(ServerData.Instance.firstBoat);
 		}
 	}
 }

@@ -62,6 +62,8 @@ public class ReplayTests
 		Assert.Equal(-1f, Now(), 1);
 		Click("ToFinish");
 		Assert.Equal(163.18f, Now(), 1);
+		At(500);
+		Assert.Equal(163.18f, Now(), 1);
 		Click("ToStart");
 		Near(-40, 0, Boat("PUM"));
 		Near(40, 0, Boat("CPR"));
@@ -149,6 +151,8 @@ public class ReplayTests
 	public void Job14F1WritesTheActiveRaceAndF2EveryRaceAndTheFileLoadsBackAsTheSameRace()
 	{
 		TestScene.Start();
+		EngineHost.Command("key F1");
+		Assert.False(File.Exists(Path.Combine(TestScene.Folder, "events", "Demo", "RacesListTemp.dat")));
 		string before = Summary(TestScene.Load("Demo Venue"));
 		string dir = Path.Combine(TestScene.Folder, "events", "Demo"), file = "RID_1021_Race2_15-06-24_14-00.bin";
 		EngineHost.Command("key F1");

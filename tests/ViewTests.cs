@@ -5,11 +5,9 @@ using Xunit;
 
 public class ViewTests
 {
-	// The scene's MouseOrbitZoom also places the main camera in LateUpdate and overrides CameraManager (scene gap, reported).
 	static YachtRace Demo()
 	{
 		TestScene.Start();
-		Camera.main.GetComponent<MouseOrbitZoom>().enabled = false;
 		return TestScene.Load("Demo Venue");
 	}
 
@@ -57,11 +55,10 @@ public class ViewTests
 		View("key 6", 15, 180);
 		Assert.True(Camera.main.transform.position.z > fleet.z + 50);
 
-		EngineHost.Command("click Camera0");
-		int first = CameraManager.Instance.lastRandom;
-		EngineHost.Command("click Camera0");
-		Assert.Contains(first, new[] { 2, 3, 4, 5, 6, 11 });
-		Assert.NotEqual(first, CameraManager.Instance.lastRandom);
+		// Random mode within 10 s of the start holds the wind view (4), side-on to the wind
+		TestScene.Until(() => race.RaceTimeLink.getRaceElapsedTime() > -8f);
+		View("click Camera0", 15, 90);
+		Assert.Equal(new[] { 0, 4 }, new[] { CameraManager.Instance.setMode, CameraManager.Instance.lastRandom });
 	}
 
 	[Fact]
