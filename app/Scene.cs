@@ -111,7 +111,7 @@ public static class Scene
 		UI_LabelHandler lh = Ui("Labels", ui.transform, typeof(UI_LabelHandler)).GetComponent<UI_LabelHandler>();
 		lh.labelPrefab = Label(typeof(UI_LabelBoat));
 		lh.buoyLabelPrefab = Label(typeof(UI_LabelBuoy));
-		Audio(view.transform);
+		Audio(ui.transform);
 		UI_CameraHandler ch = Ui("CameraButtons", view.transform, typeof(UI_CameraHandler)).GetComponent<UI_CameraHandler>();
 		Button("ZoomIn", ch.transform, ch.onZoomIn);
 		Button("ZoomOut", ch.transform, ch.onZoomOut);
@@ -194,6 +194,15 @@ public static class Scene
 		yc.mastTip = Go("MastTip", hull.transform).transform;
 		yc.mastTip.localPosition = new Vector3(0, 20, 0);
 		Go("NameLabel", yc.transform, typeof(TextMesh), typeof(MeshRenderer), typeof(Fader), typeof(BoatLabelText));
+		// Trails, speed arrow with its billboard, penalty arrow with its text
+		(yc.boatTrail = Model("Trail", yc.transform).AddComponent<TrailMesh>()).ourYachtController = yc;
+		(yc.boatTrailLine = Model("TrailLine", yc.transform).AddComponent<TrailMeshLine>()).ourYachtController = yc;
+		SpeedStretchArrow speed = yc.gameObject.AddComponent<SpeedStretchArrow>();
+		speed.mat = mat;
+		speed.labelPrefab = speed.phoneLabelPrefab = Label(typeof(SpeedBillboard));
+		PenaltyView pv = Go("Penalty", yc.transform, typeof(PenaltyView)).GetComponent<PenaltyView>();
+		pv.mat = pv.advLMat = pv.arrowMat = pv.textMat = mat;
+		pv.labelPrefab = Go("PenaltyText", prefabs, typeof(TextMesh), typeof(MeshRenderer), typeof(BillBoard), typeof(Fader));
 		return yc.gameObject;
 	}
 
@@ -219,11 +228,14 @@ public static class Scene
 	// A race: its clock starts above any data time so the first sample sets the start of play
 	static GameObject Race()
 	{
-		GameObject r = Go("Race", prefabs, typeof(YachtRace), typeof(TimeController), typeof(Active), typeof(AdvantageLine), typeof(LadderLines));
+		GameObject r = Go("Race", prefabs, typeof(YachtRace), typeof(TimeController), typeof(Active), typeof(AdvantageLine), typeof(LadderLines), typeof(StretchArrow));
 		r.GetComponent<TimeController>().minTime = 100000f;
 		AdvantageLine al = r.GetComponent<AdvantageLine>();
 		al.mat = al.advLMat = al.arrowMat = r.GetComponent<LadderLines>().mat = mat;
 		al.labelPrefab = al.phoneLabelPrefab = Label(typeof(AdvantageBillboard));
+		StretchArrow dist = r.GetComponent<StretchArrow>();
+		dist.mat = mat;
+		dist.labelPrefab = dist.phoneLabelPrefab = al.labelPrefab;
 		return r;
 	}
 
@@ -404,6 +416,13 @@ public static class Scene
 		mf.maximizeButton = Go("NGUIMaximizeButton", mf.transform);
 		mf.minimizeButton = Go("NGUIMinimizeButton", mf.transform);
 		mf.ourUIRoot = root.GetComponent<UIRoot>();
+		boatBillBoard bb = Go("NGUIBillboard", prefabs, typeof(boatBillBoard), typeof(Collider)).GetComponent<boatBillBoard>();
+		bb.boatName = Ng<UILabel>("Name", bb.transform);
+		bb.boatSpeed = Ng<UILabel>("Speed", bb.transform);
+		bb.systemStem = Go("Stem", bb.transform);
+		bb.additionalLabels = new UILabel[0];
+		bb.additionalSprites = new UISprite[0];
+		Ng<PhysicalBoatLabel>("NGUIPhysicalLabels", r).labelPrefab = bb.gameObject;
 
 		// The overlay toggles: a click flips the box and sends the state to NGUI_Main
 		NGUI_ToggleMenu settings = Go("NGUISettings", r, typeof(UIPanel), typeof(NGUI_ToggleMenu)).GetComponent<NGUI_ToggleMenu>();

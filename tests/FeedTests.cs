@@ -152,10 +152,8 @@ public class FeedTests
 		EngineHost.Command("send Engine setLiveRace events/PROCESSORU5;PROCESSORU5Bank;");
 		TestScene.Until(() => HostCalls("sendReady(99)").Length == 1);
 		byte[] live = File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/PROCESSORU5/PROCESSORU5_R1.bin"));
-		int audio = Enumerable.Range(2, live.Length - 3).First(i => live[i - 2] == 16 && live[i - 1] == 3 && live[i] == 16 && live[i + 1] == 186);
-		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live, 0, audio));
-		TestScene.Until(() => StateController.Instance.hasBoats() && UI_MainMenuHandler.Instance.ViewerUI_Base.activeSelf);
-		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live, audio, live.Length - audio));
+		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live));
+		TestScene.Until(() => GameObject.Find("AudioButtons") != null && GameObject.Find("AudioButtons").transform.childCount == 2);
 
 		UI_audioControlButton[] buttons = GameObject.Find("AudioButtons").GetComponentsInChildren<UI_audioControlButton>();
 		Assert.Equal(new[] { "TEL", "CPR" }, buttons.Select(b => b.labelText.text));
