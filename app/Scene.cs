@@ -200,6 +200,10 @@ public static class Scene
 		SpeedStretchArrow speed = yc.gameObject.AddComponent<SpeedStretchArrow>();
 		speed.mat = mat;
 		speed.labelPrefab = speed.phoneLabelPrefab = Label(typeof(SpeedBillboard));
+		wakeCurved wake = Model("Wake", yc.transform).AddComponent<wakeCurved>();
+		wake.yachtLink = yc;
+		wake.bWillFade = true;
+		wake.widthCurve = wake.wakeShape = wake.wakeHeight = wake.wakeAlpha = wake.wakeTextureBlend = wake.speedAlpha = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		PenaltyView pv = Go("Penalty", yc.transform, typeof(PenaltyView)).GetComponent<PenaltyView>();
 		pv.mat = pv.advLMat = pv.arrowMat = pv.textMat = mat;
 		pv.labelPrefab = Go("PenaltyText", prefabs, typeof(TextMesh), typeof(MeshRenderer), typeof(BillBoard), typeof(Fader));
@@ -234,7 +238,7 @@ public static class Scene
 		al.mat = al.advLMat = al.arrowMat = r.GetComponent<LadderLines>().mat = mat;
 		al.labelPrefab = al.phoneLabelPrefab = Label(typeof(AdvantageBillboard));
 		StretchArrow dist = r.GetComponent<StretchArrow>();
-		dist.mat = mat;
+		dist.mat = new Material(mat);
 		dist.labelPrefab = dist.phoneLabelPrefab = al.labelPrefab;
 		return r;
 	}

@@ -142,22 +142,33 @@ public class ViewTests
 		Transform wind = GameObject.Find("Engine/Wind").transform;
 		Renderer adv = race.transform.Find("Advantage Line").GetComponent<Renderer>(), trail = race.transform.Find("Trailing Line").GetComponent<Renderer>();
 		CanvasGroup label = GameObject.Find("Labels/Team PUM").GetComponent<CanvasGroup>();
+		YachtController[] boats = race.Yachts.Select(y => y.contr).ToArray();
+		Renderer[] tracks = boats.Select(b => b.boatTrail.GetComponent<Renderer>()).ToArray(), speeds = boats.Select(b => b.transform.Find("SpeedArrow").GetComponent<Renderer>()).ToArray();
+		Renderer dist = race.GetComponent<StretchArrow>().GOTran.GetComponent<Renderer>();
 		Assert.Equal(0, wind.childCount);
 		Assert.True(adv.enabled && trail.enabled && label.alpha > 0.9f);
+		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
 
 		EngineHost.Command("click WindToggle");
 		EngineHost.Command("click AdvantageLineToggle");
 		EngineHost.Command("click LabelsToggle");
+		foreach (string toggle in new[] { "Trail", "SpeedArrow", "DistanceArrow" })
+			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(90);
 		Assert.True(wind.childCount > 0);
 		Assert.True(adv.enabled && trail.enabled);
 		Assert.True(label.alpha < 0.1f);
+		Assert.True(!tracks.Any(r => r.enabled) && speeds.All(r => r.enabled) && dist.enabled);
+		Near((boats[0].transform.position + boats[1].transform.position) / 2, dist.transform.position, 1);
 
 		EngineHost.Command("click WindToggle");
 		EngineHost.Command("click AdvantageLineDistanceToggle");
+		foreach (string toggle in new[] { "Trail", "SpeedArrow", "DistanceArrow" })
+			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(150);
 		Assert.Equal(0, wind.childCount);
 		Assert.False(adv.enabled || trail.enabled);
+		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
 		EngineHost.Command("click AdvantageLineToggle");
 		EngineHost.Frames(30);
 		Assert.True(adv.enabled && !trail.enabled);
@@ -186,9 +197,14 @@ public class ViewTests
 		float[] clews = new float[2];
 		for (int i = 0; i < 2; i++)
 		{
-			Transform sail = Boat(race, i == 0 ? "PUM" : "CPR").transform.Find("Hull/Mainsail");
+			YachtController boat = Boat(race, i == 0 ? "PUM" : "CPR");
+			Transform sail = boat.transform.Find("Hull/Mainsail");
 			Assert.Same(sail.parent.GetComponent<Renderer>().sharedMaterial, sail.GetComponent<Renderer>().sharedMaterial);
 			clews[i] = sail.GetComponent<MeshFilter>().mesh.vertices[2].x;
+			// The trail's rings (20 vertices each, slots cycling over 149) run back along the track: the newest at the boat, five back 10 s astern
+			TrailMesh t = boat.boatTrail;
+			System.Func<int, float> astern = back => (t.verts.Skip((t.trailPoint0Idx + 149 - back) % 149 * 20).Take(20).Aggregate((a, b) => a + b) / 20 - boat.transform.position).magnitude;
+			Assert.True(astern(0) < 12 && astern(5) > 30, astern(0) + " " + astern(5));
 		}
 		Assert.True(clews[0] < -0.5f && clews[1] > 0.5f, clews[0] + " " + clews[1]);
 	}

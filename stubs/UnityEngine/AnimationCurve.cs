@@ -10,9 +10,10 @@ namespace UnityEngine
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
+	[System.Serializable]
 	public class AnimationCurve
 	{
-		List<Keyframe> k = new List<Keyframe>();
+		List<Keyframe> k { get; set; } = new List<Keyframe>(); // copied with its owner, as the engine serializes curves
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys
 		{
