@@ -57,7 +57,10 @@ public class ViewTests
 
 		// Random mode within 10 s of the start holds the wind view (4), side-on to the wind
 		TestScene.Until(() => race.RaceTimeLink.getRaceElapsedTime() > -8f);
-		View("click Camera0", 15, 90);
+		// A random pick of 11 follows a boat and leaves the random mode: pick again
+		for (int i = 0; i < 5 && (i == 0 || CameraManager.Instance.setMode != 0); i++)
+			EngineHost.Command("click Camera0");
+		View("frames 1", 15, 90);
 		Assert.Equal(new[] { 0, 4 }, new[] { CameraManager.Instance.setMode, CameraManager.Instance.lastRandom });
 	}
 
