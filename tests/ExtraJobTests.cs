@@ -38,10 +38,11 @@ public class ExtraJobTests
 		EngineHost.Command("key \\");
 		Assert.Equal("land,tower", Children(terrain));
 
-		// The host's clear empties the races and brings the menu back; another event dismantles the bank and clears memory.
+		// The host's clear empties the races and brings the menu back; from the menu another event dismantles the bank and clears memory.
 		EngineHost.Command("send Engine clearAll");
 		Assert.False(StateController.Instance.HasActiveYachtRace());
 		Assert.True(UI_MainMenuHandler.Instance.mainMenuState);
+		EngineHost.Command("send NGUITopBar menuReturn");
 		StringWriter log = new StringWriter();
 		TextWriter was = EngineHost.Log;
 		EngineHost.Log = log;

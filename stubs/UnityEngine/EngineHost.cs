@@ -259,7 +259,7 @@ namespace UnityEngine
 					case "click":
 					case "send":
 						string name = a[0] == "click" ? string.Join(" ", a.Skip(1)) : a[1];
-						GameObject g = Find(name, false) ?? Find(name, true);
+						GameObject g = Find(name, false) ?? (a[0] == "send" ? Find(name, true) : null); // only what is shown can be clicked
 						if (g == null) r = "no object " + name;
 						else if (a[0] == "send") g.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null);
 						else if (g.GetComponent<UI.Button>() != null) g.GetComponent<UI.Button>().onClick.Invoke();
