@@ -46,13 +46,4 @@ public class UI_LegendValues : MonoBehaviour
 	{
 		transform.localPosition = new Vector3(0, -index * rowHeight, 0);
 	}
-
-	/// <summary>
-	/// The row's label button calls this to show or hide the boat's label.
-	/// </summary>
-	public void ToggleLabel()
-	{
-		if(ourYacht != null)
-			ourYacht.contr.labelSelected = !ourYacht.contr.labelSelected;
-	}
 }
