@@ -29,8 +29,8 @@ public class StartupTests
 	[Fact]
 	public void ConfigKeysWithoutValueAndAnUnfinishedEventBlock()
 	{
-		TestScene.Start("serverip;10.1.2.3\nserverip\nbig_screen\n" + LiveDemo + "start_event\nvenue;Dropped Venue\ncomment;dropped\n" + DemoEvent);
-		Assert.Equal("10.1.2.3", StartupConfig.Instance.server);
+		TestScene.Start("serverip;127.0.0.5\nserverip\nbig_screen\n" + LiveDemo + "start_event\nvenue;Dropped Venue\ncomment;dropped\n" + DemoEvent);
+		Assert.Equal("127.0.0.5", StartupConfig.Instance.server);
 		Assert.True(StartupConfig.Instance.big_screen);
 		Assert.Equal("Demo Venue", StartupConfig.Instance.menuItems.Single().eventVenue);
 		Assert.Null(StartupConfig.Instance.menuItems[0].eventComment);
