@@ -67,9 +67,7 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		static readonly Dictionary<string, string> strings = new Dictionary<string, string>();
-		public static string GetString(string key) { string v; return strings.TryGetValue(key, out v) ? v : ""; }
-		public static void SetString(string key, string value) { strings[key] = value; }
+		public static string GetString(string key) { return ""; } // no stored preferences on this host
 	}
 
 	public static class JsonUtility
