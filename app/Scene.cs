@@ -45,7 +45,7 @@ public static class Scene
 		Go("GlobalSettings", null, typeof(GlobalSettings)).GetComponent<GlobalSettings>().quadMaterial = mat;
 		Go("UTRterrainLoader", null, typeof(UTRterrainLoader)).GetComponent<UTRterrainLoader>().terrainObjectPrefab = Go("TerrainPiece", prefabs, typeof(fileWriter));
 		Go("FlagManager", null, typeof(FlagManager)).GetComponent<FlagManager>().blank = new Texture2D(1, 1);
-		Go("TextureManager", null, typeof(TextureManager)).GetComponent<TextureManager>().textures = new Texture2D[0];
+		Go("TextureManager", null, typeof(TextureManager)).GetComponent<TextureManager>().textures = new Texture2D[] { new Texture2D(1, 1) { name = "carbon" } };
 		Go("Water", null, typeof(cubeWaterDriver)).GetComponent<cubeWaterDriver>().waterMaterial = new Material(mat);
 		PatchImport pi = Go("PatchImport", null, typeof(PatchImport)).GetComponent<PatchImport>();
 		pi.captureCam = patchCam.GetComponent<Camera>();
@@ -63,11 +63,15 @@ public static class Scene
 		dyk.thisHint = new HintWrapper[] { new HintWrapper { hintString = "Double-click a boat to follow it", hintGraphic = new Texture2D(1, 1) } };
 		dyk.arrowTexture = new Texture2D(1, 1);
 		dyk.hintGUISkin = new GUISkin();
+		SolvetroClock clock = Go("SolvetroClock", null, typeof(SolvetroClock)).GetComponent<SolvetroClock>();
+		clock.markGraphic = clock.clockBacking = clock.clockTop = new Texture2D(1, 1);
+		Go("InvitationalTextureReplacer", null, typeof(InvitationalTextureReplacer)).GetComponent<InvitationalTextureReplacer>().replacementTexture = new Texture2D(1, 1) { name = "invitational" };
 
 		// The engine: state, data feed, native bridge and the course overlays it broadcasts to
 		GameObject engine = Go("Engine", null, typeof(StateController), typeof(ServerData), typeof(nativeProxy));
 		engine.tag = "Engine";
 		StateController state = engine.GetComponent<StateController>();
+		engine.GetComponent<ServerData>().local = false;
 		state.racePrefab = Race();
 		StartArea sa = Go("StartArea", engine.transform, typeof(StartArea)).GetComponent<StartArea>();
 		sa.startLineMat = new Material(mat);
@@ -121,7 +125,9 @@ public static class Scene
 			cb.camState = i;
 			cb.GetComponent<Button>().onClick.AddListener(() => cb.trigger(true));
 		}
-		Ui("Races", view.transform, typeof(UI_DropDown_Races)).GetComponent<UI_DropDown_Races>().buttonPrefab = mm.eventButtonPrefab;
+		UI_DropDown_Races races = Ui("Races", view.transform, typeof(UI_DropDown_Races)).GetComponent<UI_DropDown_Races>();
+		races.buttonPrefab = mm.eventButtonPrefab;
+		Button("RaceList", view.transform, () => { races.gameObject.SetActive(true); races.animateList(); });
 
 		NGUI();
 		EngineHost.EndScene();
@@ -187,12 +193,20 @@ public static class Scene
 		YachtController yc = Go("Yacht", prefabs, typeof(YachtController)).GetComponent<YachtController>();
 		yc.frontMarkers = new GameObject[0];
 		yc.trajMat = yc.lineMat = mat;
-		GameObject hull = Go("Hull", yc.transform, typeof(YachtAttitude), typeof(MeshFilter), typeof(MeshRenderer), typeof(HullTexture));
+		GameObject hull = Go("Hull", yc.transform, typeof(YachtAttitude), typeof(MeshFilter), typeof(MeshRenderer), typeof(HullTexture), typeof(InvitationalTextureAdd));
 		hull.GetComponent<HullTexture>().ignores = new List<string>();
 		MainSailMorph sail = Model("Mainsail", hull.transform).AddComponent<MainSailMorph>();
 		sail.m_Meshes = new Mesh[] { Sail(-1f), Sail(1f) };
 		yc.mastTip = Go("MastTip", hull.transform).transform;
 		yc.mastTip.localPosition = new Vector3(0, 20, 0);
+		// Foils: the board on the low side goes down
+		foreach (bool left in new[] { true, false })
+		{
+			daggerBoardAttitude board = Model(left ? "LeftFoil" : "RightFoil", hull.transform).AddComponent<daggerBoardAttitude>();
+			board.transform.localPosition = new Vector3(left ? -3 : 3, 0, 0);
+			board.bIsLeft = left;
+			board.downOffset = -2f;
+		}
 		Go("NameLabel", yc.transform, typeof(TextMesh), typeof(MeshRenderer), typeof(Fader), typeof(BoatLabelText));
 		// Trails, speed arrow with its billboard, penalty arrow with its text
 		(yc.boatTrail = Model("Trail", yc.transform).AddComponent<TrailMesh>()).ourYachtController = yc;
@@ -262,6 +276,8 @@ public static class Scene
 		{
 			b.speed = Txt("Speed", l.transform);
 			b.colorTabs = new Image[0];
+			b.penaltyDot = Txt("Penalty", l.transform).gameObject;
+			b.penaltyDot.GetComponent<Text>().text = "PENALTY";
 		}
 		UI_LabelBuoy y = l as UI_LabelBuoy;
 		if (y != null)
@@ -424,6 +440,8 @@ public static class Scene
 		bb.boatName = Ng<UILabel>("Name", bb.transform);
 		bb.boatSpeed = Ng<UILabel>("Speed", bb.transform);
 		bb.systemStem = Go("Stem", bb.transform);
+		bb.penaltyTab = Ng<UILabel>("Penalty", bb.transform).gameObject;
+		bb.penaltyTab.GetComponent<UILabel>().text = "PENALTY";
 		bb.additionalLabels = new UILabel[0];
 		bb.additionalSprites = new UISprite[0];
 		Ng<PhysicalBoatLabel>("NGUIPhysicalLabels", r).labelPrefab = bb.gameObject;

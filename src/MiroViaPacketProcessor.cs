@@ -283,7 +283,7 @@ class MiroViaPacketProcessor : PacketProcessor
 		int tmpNumber = (int)packet[8];
 		int tmpType = (int)packet[9];
 
-		race.AddPenaltyData (tmpVID, tmpTime, tmpType, tmpNumber);
+		race.AddPenaltyData (tmpVID, tmpTime, tmpNumber, tmpType);
 
 		return true;
 	}

@@ -305,7 +305,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
         int penaltyType = packet[10];
         float distanceToGroundTraceOfLine = ( packet [ 11 ] << 16 | (packet[12] << 8) | packet[13] ) / 1000f;
         float angleOfGroundTraceofLine = ( ( packet [ 14 ] << 8 ) | packet [ 15 ] ) / 100f;
-        race.AddPenaltyData(boatID , time , penaltyType , penaltyNumber , distanceToGroundTraceOfLine , angleOfGroundTraceofLine);
+        race.AddPenaltyData(boatID , time , penaltyNumber , penaltyType , distanceToGroundTraceOfLine , angleOfGroundTraceofLine);
         return true;
     }
 
@@ -724,7 +724,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
                 time = (uint) (thisPenalty.timePen * 10);
                 penaltyNumber = (byte) thisPenalty.number;
                 penaltyType = (byte) thisPenalty.type;
-                distance = (uint) (thisPenalty.distance * 10);
+                distance = (uint) (thisPenalty.distance * 1000);
                 angle = (ushort) (thisPenalty.angle * 100);
 
                 byte[] timeB = System.BitConverter.GetBytes(time);

@@ -98,9 +98,9 @@ public class NGUI_BoatLabelSystem : NGUI_Base
 	{
 	    YachtRace race = stateLink.getActiveYachtRace();
 		
-		// Labels are rebuilt only when the yacht count changes; a new race with the same count
-		// keeps the old labels and their yacht links.
-		if(boatLabels == null || boatLabels.Length != stateLink.getActiveYachtRace().Yachts.Count)
+		// Labels are rebuilt when the yacht count changes, or when the first label's yacht is not
+		// the new race's, so a new race with the same count gets its own labels.
+		if(boatLabels == null || boatLabels.Length != stateLink.getActiveYachtRace().Yachts.Count || (race.Yachts.Count > 0 && boatLabels[0].thisYacht != race.Yachts[0].contr))
 		{
 			//	Destroy any old boat labels then build new ones
 

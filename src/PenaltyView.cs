@@ -58,6 +58,7 @@ public class PenaltyView : MonoBehaviour
   Renderer trlRend;
   Fader trlFade;
   YachtRace raceLink;
+  YachtController yacht;
 
   Transform camTrans;
 
@@ -70,6 +71,7 @@ public class PenaltyView : MonoBehaviour
   void Start()
   {
     camTrans = Camera.main.transform;
+    yacht = transform.parent.GetComponent<YachtController>();
     createPenaltyLines();
     createPenaltyArrow();
     if(StartupConfig.Instance)
@@ -266,6 +268,7 @@ public class PenaltyView : MonoBehaviour
   // Update is called once per frame
   void LateUpdate()
   {
+    penalty = yacht.PenaltyDistance;
     SetVisibility();
     drawPenaltyLine();
 

@@ -1107,6 +1107,9 @@ public class StateController : MonoBehaviour {
 		}
 		else
 		{
+			if(yachtRaces.Count > 0)
+				purgeAll();
+			
 			textureBankTag = mi.eventCartridge;
 			eventDirectory = mi.eventFolder;
 		}

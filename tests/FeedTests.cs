@@ -83,7 +83,7 @@ public class FeedTests
 		Text comments = GameObject.Find("LoadingComments").GetComponent<Text>();
 		EngineHost.Command("click Live");
 		TestScene.Until(() => comments.text == "NO CONNECTION");
-		using (new Feed("events/Demo/Demo_R1.bin", "events/Demo/Demo_R2.bin", "--speed", "10"))
+		using (new Feed("events/Demo/Demo_R1.bin", "events/Demo/Demo_R2.bin", "--speed", "10", "--port", "8010"))
 		{
 			EngineHost.Command("click Live");
 			Wait(() => comments.text.StartsWith("CONNECTED"));
@@ -94,10 +94,14 @@ public class FeedTests
 			Assert.Equal(1011, Active().ID);
 			Assert.True(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
 
-			EngineHost.Command("click LiveRacePrompt");
+			// The race list offers the new race, as the prompt does
+			EngineHost.Command("click RaceList");
+			Assert.Equal("New Live Race", TestScene.Text("Races/EventButton(Clone)/Text"));
+			EngineHost.Command("click EventButton(Clone)");
 			EngineHost.Frames(10);
 			Assert.Equal(1021, Active().ID);
 			Assert.Equal(new[] { "PUM", "CPR" }, Boats());
+			Assert.Equal(new[] { "PUM", "CPR" }, GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
 			Assert.False(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
 			Assert.Contains("RACE 2 Demo Bay", EngineHost.ScreenText());
 		}

@@ -1,8 +1,15 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class JobTests
 {
+	static string Labels()
+	{
+		return string.Join(" ", GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
+	}
+
+	// The race list picks another race of the event, and another event from the menu replaces it: one race at a time, its labels with it.
 	[Fact]
 	public void Job2ReplaysTheChosenEventsLastRace()
 	{
@@ -11,5 +18,19 @@ public class JobTests
 		Assert.Equal(1021, race.ID);
 		Assert.Equal(2, race.Yachts.Count);
 		Assert.Contains("RACE 2 Demo Bay", EngineHost.ScreenText());
+
+		EngineHost.Command("click RaceList");
+		EngineHost.Frames(10);
+		Assert.Equal(new[] { "AUH TEL", "PUM CPR" }, GameObject.Find("Races").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text.Substring(0, 7)));
+		race = TestScene.Load("EventButton(Clone)");
+		Assert.Equal(new[] { 1011 }, StateController.Instance.yachtRaces.Select(r => r.GetComponent<YachtRace>().ID));
+		Assert.Equal("AUH TEL", Labels());
+
+		EngineHost.Command("send NGUITopBar menuReturn");
+		race = TestScene.Load("Demo2 Venue");
+		Assert.Equal(new[] { 2011 }, StateController.Instance.yachtRaces.Select(r => r.GetComponent<YachtRace>().ID));
+		Assert.Equal("GMA SAN", Labels());
+		Assert.Contains("RACE 1 Demo Harbour", EngineHost.ScreenText());
+		Assert.False(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
 	}
 }
