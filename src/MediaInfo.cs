@@ -22,10 +22,7 @@ public class MediaInfo
 	// Channels no longer listed lose their button, listed ones get a new or updated button.
 	public void updateChannels(int[] theseChannels, bool bIsAudio)
 	{
-		GameObject ui = GameObject.FindWithTag("UIObject");
-		UI_audioControlMaster master = ui ? ui.GetComponentInChildren<UI_audioControlMaster>() : null;
-		if (!master)
-			return;
+		UI_audioControlMaster master = GameObject.FindWithTag("UIObject").GetComponentInChildren<UI_audioControlMaster>();
 		bool bCommentary = boatKey == 255;
 		List<int> wanted = new List<int>(theseChannels);
 		foreach (mediaChannel mc in channels.ToArray())

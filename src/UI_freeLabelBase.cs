@@ -17,7 +17,7 @@ public class UI_freeLabelBase : MonoBehaviour
 	// to be called by _SPMs_
 	public virtual void setupLabel()
 	{
-		// Non-STANDARD devices get labelPrefab; STANDARD gets phoneLabelPrefab.
+		// Devices other than PHONE get labelPrefab; PHONE gets phoneLabelPrefab.
 		if(StateController.Instance.deviceType != StateController.enDeviceType.PHONE)
 		{
 			StateController.Instance.getActiveYachtRace().registerFreeLabel(gameObject,labelPrefab,this);

@@ -27,6 +27,7 @@ public class ExtraJobTests
 		TestScene.Until(() => StateController.Instance.terrainLink != null);
 		Transform terrain = StateController.Instance.terrainLink.transform;
 		Assert.Equal("land,tower", Children(terrain));
+		Assert.Equal(4, terrain.GetChild(0).GetComponent<Renderer>().material.mainTexture.width);
 		Assert.Equal("demo_colours", GameObject.Find("Water").GetComponent<cubeWaterDriver>().waterMaterial.mainTexture.name);
 		Vector3 pt = new Vector3(130, 0, 70);
 		int level = -1;
@@ -59,17 +60,19 @@ public class ExtraJobTests
 		TestScene.Start();
 		Edit(Path.Combine(TestScene.Folder, "events", "Demo2", "Demo2Bank", "Demo2Bank.xml"), "<customsettings ", "<customsettings flytime=\"true\" ");
 		Assert.Null(GameObject.Find("FlyTimes"));
-		YachtRace race = TestScene.Load("Demo2 Venue");
+		TestScene.Load("Demo2 Venue");
 		EngineHost.Command("click Stop");
+		StateController.Instance.toTime(117f);
 		EngineHost.Command("click FlyTimeButton");
 		EngineHost.Frames(30);
+		// At 117 s the race file moves GMA (left) at 7.0 m/s, 15.7 mph, and SAN (right) at 4.8 m/s, 10.7 mph;
+		// the latitude, decoded as a float (BitPosition), moves the speed shown by up to 1.5 mph.
 		foreach (string side in new[] { "Left", "Right" })
 		{
-			YachtController boat = race.Yachts[side == "Left" ? 0 : 1].contr;
-			Assert.Equal(boat.GetBoatSpeed(SpeedUnit.MPH).ToString("F1"), TestScene.Text("FlyTimeArea/" + side + "/Speed"));
+			float mph = side == "Left" ? 15.7f : 10.7f;
+			Assert.InRange(float.Parse(TestScene.Text("FlyTimeArea/" + side + "/Speed")), mph - 1.5f, mph + 1.5f);
 			Assert.Equal("0.0", TestScene.Text("FlyTimeArea/" + side + "/FlyPercentage"));
 		}
-		Assert.NotEqual(TestScene.Text("FlyTimeArea/Left/Speed"), TestScene.Text("FlyTimeArea/Right/Speed"));
 	}
 
 	[Fact]

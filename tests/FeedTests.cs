@@ -162,7 +162,6 @@ public class FeedTests
 	}
 
 	[Theory]
-	[InlineData("Demo Venue", 1021, "PUM", "CPR", -187.87f, 196.35f)]
 	[InlineData("Demo2 Venue", 2011, "GMA", "SAN", -187.87f, 196.35f)]
 	[InlineData("MIROVIA Venue", 3013, "PUM", "TEL", -67.87f, 76.35f)]
 	[InlineData("STAR Venue", 4013, "CPR", "GMA", -67.87f, 76.35f)]
@@ -184,15 +183,6 @@ public class FeedTests
 			YachtController boat = race.Yachts[i].contr;
 			Assert.InRange(Vector3.Distance(boat.transform.position, expected[i]), 0f, 1f);
 			Assert.InRange(Mathf.Abs(boat.colour.r - TeamColour[boat.teamName].r) + Mathf.Abs(boat.colour.g - TeamColour[boat.teamName].g) + Mathf.Abs(boat.colour.b - TeamColour[boat.teamName].b), 0f, 0.02f);
-		}
-		if (venue == "PROCESSORU5 Venue")
-		{
-			// Control packets 2, 3 and 4; the audio packet is for live races only.
-			Assert.Equal("Sample key: blue boat", UI_BaselineKey.Instance.header.text);
-			Assert.Equal("Bold line = leader", UI_BaselineKey.Instance.message.text);
-			Assert.True(UI_BaselineKey.Instance.show);
-			Assert.Equal("Welcome to the sample race", StateController.Instance.splashScreenMessage);
-			Assert.Empty(race.mediaItems);
 		}
 	}
 

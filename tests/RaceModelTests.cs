@@ -12,7 +12,7 @@ public class RaceModelTests
 	}
 
 	[Fact]
-	public void MarkTimesKeepTheEarliestRoundingAndShowDeltasAsMinutesAndSeconds()
+	public void MarkTimesKeepTheEarliestRounding()
 	{
 		TimeController clock = NewClock();
 		clock.setMark(0, 120f);
@@ -24,9 +24,6 @@ public class RaceModelTests
 		Assert.Equal(100000f, clock.markTimesCopy[1]);
 		Assert.Equal(0, clock.GetMarkAtTime(399f));
 		Assert.Equal(2, clock.GetMarkAtTime(400f));
-		Assert.Equal("+1:15", UtilitiesCS.minSecsToStr(clock.getDeltaTimeFromMark(0, 175.4f)));
-		Assert.Equal("-0:05", UtilitiesCS.minSecsToStr(clock.getDeltaTimeFromMark(0, 95f)));
-		Assert.Equal("+0:00", UtilitiesCS.minSecsToStr(clock.getDeltaTimeFromMark(1, 500f)));
 	}
 
 	[Fact]

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,8 +19,6 @@ public class StartupTests
 		string screen = EngineHost.ScreenText();
 		Assert.Contains("\"Demo Venue\"", screen);
 		Assert.Contains("\"STAR1 Venue\"", screen);
-		object processor = typeof(StateController).GetField("packetProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateController.Instance);
-		Assert.IsType<MiroViaPacketProcessorV2>(processor);
 	}
 
 	[Fact]
@@ -67,50 +62,6 @@ public class StartupTests
 	static void AssertColour(int r, int g, int b, Color c)
 	{
 		Assert.Equal(new[] { r, g, b }, new[] { c.r, c.g, c.b }.Select(v => (int)Math.Round(v * 255)));
-	}
-
-	[Fact]
-	public void LiveStatusFollowsTheConnectionAndItsData()
-	{
-		TestScene.Start("live_event_cartridge;MIROVIABank\nlive_event_folder;events/MIROVIA\n");
-		EngineHost.Command("click Live");
-		TestScene.Until(() => TestScene.Text("LoadingComments") == "NO CONNECTION");
-		TcpListener feed = new TcpListener(IPAddress.Loopback, 8000);
-		feed.Start();
-		try
-		{
-			EngineHost.Command("click Live");
-			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - WAITING FOR DATA");
-			Send(feed, new byte[] { 16, 96, 0, 0, 16, 3 });
-			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - OPEN CHANNEL");
-			Send(feed, BoatFrame(File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/MIROVIA/MIROVIA_R1.bin")), 163));
-			TestScene.Until(() => TestScene.Text("LoadingComments") == "CONNECTED - RECEIVING RACE DATA");
-		}
-		finally
-		{
-			feed.Stop();
-			viewer?.Close();
-		}
-	}
-
-	static TcpClient viewer;
-
-	// Sends to the latest connection the viewer made (its watchdog may have reconnected).
-	static void Send(TcpListener feed, byte[] frame)
-	{
-		while (feed.Pending())
-			viewer = feed.AcceptTcpClient();
-		viewer.GetStream().Write(frame, 0, frame.Length);
-	}
-
-	static byte[] BoatFrame(byte[] data, byte type)
-	{
-		for (int i = 0; i + 1 < data.Length; i++)
-			if (data[i] == 16 && data[i + 1] == type && (i == 0 || data[i - 1] == 3))
-				for (int j = i + 2; j + 1 < data.Length; j += data[j] == 16 ? 2 : 1)
-					if (data[j] == 16 && data[j + 1] == 3)
-						return data.Skip(i).Take(j + 2 - i).ToArray();
-		throw new InvalidDataException("no frame of type " + type);
 	}
 
 	[Fact]

@@ -1,15 +1,11 @@
-// Stand-in for the game engine: WWW downloads (file paths and file:// URLs read at once, http(s) through HttpClient) and WWWForm.
+// Stand-in for the game engine: WWW downloads (file paths and file:// URLs read at once, http(s) through HttpClient).
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
 
 namespace UnityEngine
 {
-	public class WWWForm { }
-
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -19,18 +15,13 @@ namespace UnityEngine
 		string err;
 		AssetBundle bundle;
 
-		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
-		public WWW(string url, WWWForm form) : this(url, new byte[0], (Dictionary<string, string>)null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			address = url;
 			string u = url.Replace('\\', '/');
 			if (u.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || u.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
-				Request(u, postData, headers);
+				Request(u);
 				return;
 			}
 			if (u.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) u = u.Substring(7);
@@ -40,24 +31,11 @@ namespace UnityEngine
 			done = true;
 		}
 
-		static Dictionary<string, string> ToDictionary(Hashtable headers)
-		{
-			if (headers == null) return null;
-			Dictionary<string, string> d = new Dictionary<string, string>();
-			foreach (DictionaryEntry e in headers) d[e.Key.ToString()] = e.Value.ToString();
-			return d;
-		}
-
-		async void Request(string u, byte[] postData, Dictionary<string, string> headers)
+		async void Request(string u)
 		{
 			try
 			{
-				HttpRequestMessage req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, u);
-				if (postData != null) req.Content = new ByteArrayContent(postData);
-				if (headers != null)
-					foreach (KeyValuePair<string, string> h in headers)
-						if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null) req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-				HttpResponseMessage res = await client.SendAsync(req).ConfigureAwait(false);
+				HttpResponseMessage res = await client.GetAsync(u).ConfigureAwait(false);
 				byte[] body = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 				if (res.IsSuccessStatusCode) data = body;
 				else err = (int)res.StatusCode + " " + res.ReasonPhrase;
