@@ -56,6 +56,15 @@ public static class Scene
 		GameObject pe = Model("PatchExport", null);
 		pe.AddComponent<PatchExport>().exportFile = new TextAsset("");
 		pe.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "hull" };
+		// The designer's patch layout on the hull: a sail number and a flag (a blank placeholder texture)
+		Transform number = Go("Number", pe.transform, typeof(TextMesh), typeof(MeshRenderer)).transform;
+		number.GetComponent<TextMesh>().text = "7";
+		number.localPosition = new Vector3(-1, 0, 1);
+		Transform flag = Model("Flag", pe.transform).transform;
+		flag.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "flag_blank" };
+		flag.localPosition = new Vector3(1, 0, -1);
+		flag.localRotation = Quaternion.Euler(0, 90, 0);
+		flag.localScale = new Vector3(2, 1, 0.5f);
 		OnGUIDisplaySolvetro scores = Go("Scores", null, typeof(OnGUIDisplaySolvetro)).GetComponent<OnGUIDisplaySolvetro>();
 		scores.boatRecords = new List<string>();
 		scores.scoresFile = "events/SolvetroScores.txt";
@@ -285,6 +294,9 @@ public static class Scene
 		b.colorTab = Img("Colour", b.transform);
 		b.toggleTab = Img("Toggle", b.transform);
 		b.commentaryIcon = Img("Commentary", b.transform);
+		Toggle t = b.GetComponent<Toggle>();
+		t.isOn = false;
+		UnityEditor.Events.UnityEventTools.AddPersistentListener(t.onValueChanged, b.setToggleState);
 		au.audioButtonPrefab = b.gameObject;
 	}
 
@@ -336,7 +348,18 @@ public static class Scene
 		ts.timeMarker_Prefab = Button("TimeMarker", prefabs, null);
 		ts.legMarker_Prefab = Button("LegMarker", prefabs, null);
 		ts.timeMarkerArray = new GameObject[0];
-		ts.timeSlider = Ui("Slider", ts.transform, typeof(Slider), typeof(UI_SelectHandler)).GetComponent<Slider>();
+		ts.timeSlider = Ui("Slider", ts.transform, typeof(Slider), typeof(UI_SelectHandler), typeof(UnityEngine.EventSystems.EventTrigger)).GetComponent<Slider>();
+		ts.timeSlider.onValueChanged.AddListener(ts.pushSliderTime);
+		UI_SelectHandler held = ts.timeSlider.GetComponent<UI_SelectHandler>();
+		Trigger(held, UnityEngine.EventSystems.EventTriggerType.PointerDown, held.pressed);
+		Trigger(held, UnityEngine.EventSystems.EventTriggerType.PointerUp, held.notpressed);
+	}
+
+	static void Trigger(Component on, UnityEngine.EventSystems.EventTriggerType id, UnityAction<UnityEngine.EventSystems.BaseEventData> call)
+	{
+		var e = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = id };
+		e.callback.AddListener(call);
+		on.GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers.Add(e);
 	}
 
 	static UI_StateButton StateButton(string name, Transform parent, UnityAction call)

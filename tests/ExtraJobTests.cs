@@ -89,30 +89,18 @@ public class ExtraJobTests
 	public void Job19TickingPatchExportWritesItsBoatsPatchesAndAppendsOnTheNextTick()
 	{
 		TestScene.Start();
-		PatchExport export = GameObject.Find("PatchExport").GetComponent<PatchExport>();
-		TextMesh number = new GameObject("Number").AddComponent<TextMesh>();
-		number.text = "7";
-		number.transform.SetParent(export.transform);
-		number.transform.localPosition = new Vector3(-1, 0, 1);
-		GameObject flag = new GameObject("Flag", typeof(MeshRenderer));
-		flag.GetComponent<Renderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "flag_PUM" };
-		flag.transform.SetParent(export.transform);
-		flag.transform.localPosition = new Vector3(1, 0, -1);
-		flag.transform.localRotation = Quaternion.Euler(0, 90, 0);
-		flag.transform.localScale = new Vector3(2, 1, 0.5f);
-		export.bProcessAssets = true;
-		EngineHost.Frames(1);
+		EngineHost.Command("set PatchExport PatchExport bProcessAssets true");
 
 		string file = Path.Combine(TestScene.Folder, "StreamingAssets", "PatchExport.txt");
 		XElement boat = XDocument.Load(file).Root.Element("boat");
 		Assert.Equal("hull", (string)boat.Attribute("basetexture"));
-		Assert.Equal(new[] { "|7|0.70 0.70 0.00 1.00 1.00", "flag_PUM||0.30 0.30 90.00 2.00 0.50" }, boat.Elements("patch").Select(p =>
+		Assert.Equal(new[] { "|7|0.70 0.70 0.00 1.00 1.00", "flag_blank||0.30 0.30 90.00 2.00 0.50" }, boat.Elements("patch").Select(p =>
 			(string)p.Element("texture").Attribute("tex") + "|" + (string)p.Element("textmesh").Attribute("text") + "|" + string.Join(" ", p.Element("placement").Attributes().Select(a => a.Value))));
 
 		// Without an export file it only logs; the block is appended all the same.
+		PatchExport export = GameObject.Find("PatchExport").GetComponent<PatchExport>();
 		export.exportFile = null;
-		export.bProcessAssets = true;
-		EngineHost.Frames(1);
+		EngineHost.Command("set PatchExport PatchExport bProcessAssets true");
 		Assert.False(export.bProcessAssets);
 		Assert.Equal(2, File.ReadAllLines(file).Count(l => l == "</boats>"));
 	}

@@ -121,14 +121,12 @@ public class FeedTests
 		}
 	}
 
-	// Nothing in the code sets bRunningSlave (an inspector value of the host's scene); it is set here as that scene would.
+	// bRunningSlave is an inspector value of the host's scene; the first command sets it before start-up, as that scene would.
 	[Fact]
 	public void Job5NativeHostPushesARaceAndClosesAndIsAnsweredWithItsCodes()
 	{
-		TestScene.Start();
 		AndroidJavaObject.HostCalls.Clear();
-		StateController.Instance.bRunningSlave = true;
-		EngineHost.Command("send Engine Setup");
+		TestScene.Start(null, "set Engine StateController bRunningSlave true");
 		string race = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(TestScene.Folder, "events/Demo/Demo_R1.bin")));
 		EngineHost.Command("send Engine ReceiveNativeData events/Demo;DemoBank;" + race);
 		TestScene.Until(() => HostCalls("sendReady(99)").Length == 2);
@@ -142,9 +140,9 @@ public class FeedTests
 		Assert.Single(HostCalls("callCloseUnity"));
 	}
 
-	// The host sends the live bytes after its OK; the audio packet comes once the boats are on screen.
+	// The host sends the live bytes after its OK; the audio packet comes once the boats are on screen. A click on a button switches its channel on, the next off.
 	[Fact]
-	public void Job13AudioPacketOfALiveRaceGivesAChannelButtonPerBoat()
+	public void Job13AudioPacketOfALiveRaceGivesAChannelButtonPerBoatThatSwitchesItsChannel()
 	{
 		TestScene.Start();
 		AndroidJavaObject.HostCalls.Clear();
@@ -159,6 +157,9 @@ public class FeedTests
 		Assert.Equal(new[] { "TEL", "CPR" }, buttons.Select(b => b.labelText.text));
 		Assert.Equal(new[] { 0, 1 }, buttons.Select(b => b.channel));
 		Assert.Equal(TeamColour["CPR"], buttons[1].colorTab.color);
+		EngineHost.Command("click AudioButtons/AudioButton(Clone)");
+		EngineHost.Command("click AudioButtons/AudioButton(Clone)");
+		Assert.Equal(new[] { "sendAudioChannel(audio;0;true)", "sendAudioChannel(audio;0;false)" }, HostCalls("sendAudioChannel"));
 	}
 
 	[Theory]

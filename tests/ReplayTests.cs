@@ -35,7 +35,7 @@ public class ReplayTests
 	static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
 	[Fact]
-	public void Job7PlayStopStepAndTheJumpButtonsMoveTheBoatsAlongTheirTracks()
+	public void Job7PlayStopStepTheJumpButtonsAndTheSliderMoveTheBoatsAlongTheirTracks()
 	{
 		TestScene.Start();
 		TestScene.Load("Demo Venue");
@@ -72,6 +72,9 @@ public class ReplayTests
 		Near(0, 400, Boat("PUM"));
 		Click("ToEnd");
 		Assert.Equal(177f, Now(), 1);
+		// Three quarters of two legs: half way between the mark times of leg 2.
+		EngineHost.Command("drag TimeSlider/Slider 0.75");
+		Assert.Equal(138.16f, Now(), 1);
 	}
 
 	[Fact]
@@ -89,6 +92,8 @@ public class ReplayTests
 		Assert.Equal(113.14f, Now(), 1);
 		EngineHost.Command("send NGUI rewindStart");
 		Assert.Equal(0f, Now(), 1);
+		EngineHost.Command("drag NGUITimeSlider 0.75");
+		Assert.Equal(138.16f, Now(), 1);
 	}
 
 	// Rows top-down on the uGUI board, then by entry name on the NGUI board: place, name, gap, and "~" when dimmed.

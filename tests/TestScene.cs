@@ -7,8 +7,8 @@ static class TestScene
 {
 	public static string Folder;
 
-	// Builds the scene and waits until the menu lists the configured events.
-	public static void Start(string startupConfig = null)
+	// Builds the scene, takes a first command (as the start's first input line, before the first frame) and waits until the menu lists the configured events.
+	public static void Start(string startupConfig = null, string first = null)
 	{
 		Folder = Path.Combine(Path.GetTempPath(), "rv-" + Guid.NewGuid().ToString("N"));
 		Copy(Path.Combine(AppContext.BaseDirectory, "events"), Path.Combine(Folder, "events"));
@@ -19,6 +19,7 @@ static class TestScene
 		else
 			File.WriteAllText(config, startupConfig);
 		Scene.Build(Folder);
+		if (first != null) EngineHost.Command(first);
 		Until(() => StartupConfig.Instance != null && StartupConfig.Instance.Loaded && UI_MainMenuHandler.Instance != null);
 		EngineHost.Frames(5);
 	}

@@ -91,7 +91,7 @@ namespace UnityEngine
 			if (c.awoken) Send(c, "OnDestroy", null);
 		}
 
-		// A message by name to a script: a method of any access with 0 or 1 parameter, looked up once per type.
+		// A message by name to a script: a method of any access with 0 or 1 parameter, looked up once per type; a typed (string) argument is converted to a number or bool parameter.
 		internal static bool Send(Component c, string name, object arg)
 		{
 			MethodInfo m = Method(c.GetType(), name);
@@ -109,10 +109,10 @@ namespace UnityEngine
 		}
 		static object Call(Component c, MethodInfo m, object arg)
 		{
-			ParameterInfo[] ps = m.GetParameters();
+			Type p = m.GetParameters().Select(x => x.ParameterType).FirstOrDefault();
 			try
 			{
-				return m.Invoke(c, ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) });
+				return m.Invoke(c, p == null ? null : new[] { arg is string && p.IsPrimitive ? To((string)arg, p) : arg ?? (p.IsValueType ? Activator.CreateInstance(p) : null) });
 			}
 			catch (Exception e)
 			{
@@ -257,19 +257,24 @@ namespace UnityEngine
 						}
 						break;
 					case "click":
+					case "drag":
 					case "send":
+					case "set":
 						string name = a[0] == "click" ? string.Join(" ", a.Skip(1)) : a[1];
-						GameObject g = Find(name, false) ?? (a[0] == "send" ? Find(name, true) : null); // only what is shown can be clicked
+						GameObject g = Find(name, false) ?? (a[0] == "send" || a[0] == "set" ? Find(name, true) : null); // only what is shown can be clicked or dragged
 						if (g == null) r = "no object " + name;
 						else if (a[0] == "send") g.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null);
+						else if (a[0] == "set") r = Set(g, a[2], a[3], string.Join(" ", a.Skip(4)));
+						else if (a[0] == "drag") Drag(g, a[2]);
 						else if (g.GetComponent<UI.Button>() != null) g.GetComponent<UI.Button>().onClick.Invoke();
+						else if (g.GetComponent<UI.Toggle>() is UI.Toggle t) t.onValueChanged.Invoke(t.isOn = !t.isOn);
 						else g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 						break;
 					case "": break;
 					default: r = "unknown command: " + line.Trim(); break;
 				}
 			}
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
 			{
 				return "bad command: " + line.Trim();
 			}
@@ -277,6 +282,35 @@ namespace UnityEngine
 			return r;
 		}
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+		static object To(string s, Type t) { return Convert.ChangeType(s, t, CultureInfo.InvariantCulture); }
+
+		// The inspector: a public field of a component (by its class name) on the object.
+		static string Set(GameObject g, string component, string field, string value)
+		{
+			Component c = g.comps.FirstOrDefault(x => x.GetType().Name == component);
+			FieldInfo f = c == null ? null : c.GetType().GetField(field);
+			if (f == null) return "no field " + component + "." + field + " on " + g.name;
+			f.SetValue(c, To(value, f.FieldType));
+			return "";
+		}
+
+		// A mouse drag on a slider: pointer down (uGUI's EventTrigger, NGUI's OnPress), the value, a frame, pointer up.
+		static void Drag(GameObject g, string value)
+		{
+			float v = F(value);
+			Press(g, true);
+			UI.Slider s = g.GetComponent<UI.Slider>();
+			if (s != null) s.onValueChanged.Invoke(s.value = v);
+			else Set(g, "UISlider", "sliderValue", value);
+			Frame();
+			Press(g, false);
+		}
+		static void Press(GameObject g, bool down)
+		{
+			EventSystems.EventTrigger t = g.GetComponent<EventSystems.EventTrigger>();
+			if (t != null) t.Execute(down ? EventSystems.EventTriggerType.PointerDown : EventSystems.EventTriggerType.PointerUp);
+			g.SendMessage("OnPress", down, SendMessageOptions.DontRequireReceiver);
+		}
 
 		public static string ScreenText()
 		{
@@ -326,7 +360,8 @@ namespace UnityEngine
 			string line, r;
 			while (true)
 			{
-				if (q.TryTake(out line, Math.Max(0, (int)(FrameStep * 1000 - clock.ElapsedMilliseconds))))
+				// The first frame waits for the first line, so a `set` given first is in place before start-up, as the inspector's values before Play.
+				if (q.TryTake(out line, Time.time == 0f ? Timeout.Infinite : Math.Max(0, (int)(FrameStep * 1000 - clock.ElapsedMilliseconds))))
 				{
 					if ((r = Command(line)) == null) return;
 					if (r.Length > 0) output.WriteLine(r);

@@ -1,4 +1,5 @@
 // Stand-in for the game engine: the uGUI components (UnityEngine.UI) plus CanvasGroup, RectTransform, ICanvasRaycastFilter.
+using System;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -45,15 +46,19 @@ namespace UnityEngine.UI
 
 	public class Slider : MonoBehaviour
 	{
+		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		public float value;
+		public SliderEvent onValueChanged = new SliderEvent();
 	}
 
 	public class ToggleGroup : MonoBehaviour { }
 
 	public class Toggle : MonoBehaviour
 	{
+		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public bool isOn = true;
 		public ToggleGroup group;
+		public ToggleEvent onValueChanged = new ToggleEvent();
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : MonoBehaviour
