@@ -130,9 +130,11 @@ public class ReplayTests
 		At(-10);
 		Assert.Equal(" 0:10", TestScene.Text("FleetClock/Clock"));
 		Assert.Equal(" 0:10", Label("NGUIFleetClock/Clock"));
+		Assert.Contains("GUI: START\nGUI: START\nGUI: <>\nGUI: <>\nGUI:  0:10", EngineHost.ScreenText());
 		At(115);
 		Assert.Equal(" 0:01", TestScene.Text("FleetClock/Clock"));
 		Assert.Equal(" 0:01", Label("NGUIFleetClock/Clock"));
+		Assert.Contains("GUI: MARK 1\nGUI: MARK 1\nGUI: <>\nGUI: <>\nGUI:  0:01", EngineHost.ScreenText());
 		Assert.Equal("01:55", TestScene.Text("TopBar/RaceTime"));
 		Assert.Equal("RACE 2 Demo Bay", TestScene.Text("TopBar/Title"));
 		Assert.Contains("GUI: [Double-click a boat to follow it]", EngineHost.ScreenText());
@@ -148,7 +150,8 @@ public class ReplayTests
 
 	static string Summary(YachtRace r)
 	{
-		return r.ID + " " + r.numLegs() + " " + string.Join(" ", r.Yachts.OrderBy(y => y.contr.teamName).Select(y => y.contr.teamName + y.contr.ID + ":" + string.Join(",", y.contr.markRoundTimesCopy.Take(3).Select(t => t.ToString("F1")))))
+		return r.ID + " " + r.numLegs() + " " + string.Join(" ", r.Yachts.OrderBy(y => y.contr.teamName).Select(y => y.contr.teamName + y.contr.ID + ":" + string.Join(",", y.contr.markRoundTimesCopy.Take(3).Select(t => t.ToString("F1")))
+			+ string.Concat(y.contr.penalties.PenList.Select(p => " penalty " + p.number + "/" + p.type + "/" + p.distance))))
 			+ " " + string.Join(" ", new[] { 0, 100, 1, 2, 102 }.Select(m => Mathf.RoundToInt(r.getMarkPos(m).x) + "," + Mathf.RoundToInt(r.getMarkPos(m).z)));
 	}
 
@@ -159,6 +162,7 @@ public class ReplayTests
 		EngineHost.Command("key F1");
 		Assert.False(File.Exists(Path.Combine(TestScene.Folder, "events", "Demo", "RacesListTemp.dat")));
 		string before = Summary(TestScene.Load("Demo Venue"));
+		Assert.Contains("CPR32897:50400.0,50517.9,50569.4 penalty 1/0/25 ", before);
 		string dir = Path.Combine(TestScene.Folder, "events", "Demo"), file = "RID_1021_Race2_15-06-24_14-00.bin";
 		EngineHost.Command("key F1");
 		byte[] written = File.ReadAllBytes(Path.Combine(dir, file));

@@ -134,6 +134,14 @@ public class ViewTests
 		Vector3 startGate = Camera.main.WorldToScreenPoint(Vector3.zero);
 		Near(new Vector3(startGate.x, startGate.y, 0), marks[0].position, 1);
 		Assert.Equal(new[] { "PUM", "CPR" }, GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
+
+		// CPR's penalty (from 30 s) puts the penalty marker on its labels
+		Assert.Null(GameObject.Find("NGUIPhysicalLabels/CPR/Penalty"));
+		EngineHost.Command("click Stop");
+		StateController.Instance.toTime(60f);
+		EngineHost.Frames(3);
+		Assert.Equal(new[] { "CPR" }, GameObject.Find("NGUIPhysicalLabels").GetComponentsInChildren<boatBillBoard>().Where(b => b.penaltyTab.activeSelf).Select(b => b.gameObject.name));
+		Assert.Equal(new[] { "Team CPR" }, labels.GetComponentsInChildren<UI_LabelBoat>().Where(b => b.penaltyDot.activeSelf).Select(b => b.gameObject.name));
 	}
 
 	[Fact]
@@ -151,6 +159,9 @@ public class ViewTests
 		Assert.Equal(0, wind.childCount);
 		Assert.True(adv.enabled && trail.enabled && label.alpha > 0.9f);
 		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
+		// The penalty overlay: CPR's arrow and its distance, none for PUM
+		Assert.Equal(new[] { false, true }, boats.Select(b => b.transform.Find("Penalty/DistanceArrow").GetComponent<Renderer>().enabled));
+		Assert.Equal("25m", Boat(race, "CPR").transform.Find("Penalty/PenaltyText(Clone)").GetComponent<TextMesh>().text);
 
 		EngineHost.Command("click WindToggle");
 		EngineHost.Command("click AdvantageLineToggle");
@@ -188,10 +199,12 @@ public class ViewTests
 		{
 			foreach (TextMesh t in patches.GetComponentsInChildren<TextMesh>())
 				seen.Add(t.text);
+			foreach (Renderer p in patches.GetComponentsInChildren<Renderer>().Where(p => p.sharedMaterial.mainTexture != null))
+				seen.Add(p.sharedMaterial.mainTexture.name);
 			YachtRace r = StateController.Instance.getActiveYachtRace();
 			return r != null && r.Yachts.Count == 2 && r.Yachts.All(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture is RenderTexture);
 		});
-		Assert.Equal(new[] { "CPR", "PUM" }, seen.OrderBy(s => s));
+		Assert.Equal(new[] { "carbon", "CPR", "PUM" }, seen.OrderBy(s => s));
 		YachtRace race = StateController.Instance.getActiveYachtRace();
 		EngineHost.Command("click Play");
 		EngineHost.Frames(1200);
@@ -210,5 +223,12 @@ public class ViewTests
 			Assert.True(astern(0) < 12 && astern(5) > 30, astern(0) + " " + astern(5));
 		}
 		Assert.True(clews[0] < -0.5f && clews[1] > 0.5f, clews[0] + " " + clews[1]);
+		// Foils: the board on the low side is down (PUM heels one way, CPR the other)
+		Assert.Equal(new[] { "-2 0", "0 -2" }, race.Yachts.Select(y => Mathf.RoundToInt(y.contr.transform.Find("Hull/LeftFoil").localPosition.y) + " " + Mathf.RoundToInt(y.contr.transform.Find("Hull/RightFoil").localPosition.y)));
+
+		// Demo2's LeadBoat.txt names GMA's team (5) for race 2011: its hull takes the invitational texture
+		TestScene.Start();
+		race = TestScene.Load("Demo2 Venue");
+		Assert.Equal(new[] { "invitational", null }, race.Yachts.Select(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture?.name));
 	}
 }
