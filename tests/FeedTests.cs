@@ -101,7 +101,7 @@ public class FeedTests
 			EngineHost.Frames(10);
 			Assert.Equal(1021, Active().ID);
 			Assert.Equal(new[] { "PUM", "CPR" }, Boats());
-			Assert.Equal(new[] { "PUM", "CPR" }, GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
+			Assert.Equal(new[] { "PUM", "CPR" }, TestScene.BoatLabels());
 			Assert.False(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
 			Assert.Contains("RACE 2 Demo Bay", EngineHost.ScreenText());
 		}

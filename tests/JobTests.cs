@@ -4,11 +4,6 @@ using Xunit;
 
 public class JobTests
 {
-	static string Labels()
-	{
-		return string.Join(" ", GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
-	}
-
 	// The race list picks another race of the event, and another event from the menu replaces it: one race at a time, its labels with it.
 	[Fact]
 	public void Job2ReplaysTheChosenEventsLastRace()
@@ -24,12 +19,12 @@ public class JobTests
 		Assert.Equal(new[] { "AUH TEL", "PUM CPR" }, GameObject.Find("Races").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text.Substring(0, 7)));
 		race = TestScene.Load("EventButton(Clone)");
 		Assert.Equal(new[] { 1011 }, StateController.Instance.yachtRaces.Select(r => r.GetComponent<YachtRace>().ID));
-		Assert.Equal("AUH TEL", Labels());
+		Assert.Equal(new[] { "AUH", "TEL" }, TestScene.BoatLabels());
 
 		EngineHost.Command("send NGUITopBar menuReturn");
 		race = TestScene.Load("Demo2 Venue");
 		Assert.Equal(new[] { 2011 }, StateController.Instance.yachtRaces.Select(r => r.GetComponent<YachtRace>().ID));
-		Assert.Equal("GMA SAN", Labels());
+		Assert.Equal(new[] { "GMA", "SAN" }, TestScene.BoatLabels());
 		Assert.Contains("RACE 1 Demo Harbour", EngineHost.ScreenText());
 		Assert.False(UI_MainMenuHandler.Instance.liveRacePrompt.activeSelf);
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 // The start's own scene, built in a fresh copy of the start's data folder, driven frame by frame.
@@ -42,6 +43,12 @@ static class TestScene
 			EngineHost.Frame();
 		}
 		throw new TimeoutException("not reached in " + frames + " frames");
+	}
+
+	// The team names on the NGUI boat labels, in label order.
+	public static string[] BoatLabels()
+	{
+		return GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text).ToArray();
 	}
 
 	public static string Text(string objectName)

@@ -133,7 +133,7 @@ public class ViewTests
 		Assert.Equal(new[] { "START ", "MARK 1", "FINISH " }, marks.Select(t => t.Find("Name").GetComponent<UnityEngine.UI.Text>().text + " " + t.Find("Number").GetComponent<UnityEngine.UI.Text>().text));
 		Vector3 startGate = Camera.main.WorldToScreenPoint(Vector3.zero);
 		Near(new Vector3(startGate.x, startGate.y, 0), marks[0].position, 1);
-		Assert.Equal(new[] { "PUM", "CPR" }, GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
+		Assert.Equal(new[] { "PUM", "CPR" }, TestScene.BoatLabels());
 
 		// CPR's penalty (from 30 s) puts the penalty marker on its labels
 		Assert.Null(GameObject.Find("NGUIPhysicalLabels/CPR/Penalty"));
