@@ -139,7 +139,6 @@ public static class Scene
 		Button("RaceList", view.transform, () => { races.gameObject.SetActive(true); races.animateList(); });
 
 		NGUI();
-		EngineHost.EndScene();
 	}
 
 	static GameObject Go(string name, Transform parent, params Type[] types)

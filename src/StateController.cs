@@ -2295,6 +2295,7 @@ public class StateController : MonoBehaviour {
 		
 		if (yachtRaces != null && yachtRaces.Count > 0)
 		{
+			ClearAudioStreams();
 			for(int i=0; i<yachtRaces.Count; i++)
 			{
 				Destroy(yachtRaces[i]);

@@ -157,7 +157,7 @@ public class UI_TimeControl : MonoBehaviour
 		setStop();
 		// Within 2 s after the mark, go back two legs: from leg 5 this targets leg 3 with a -1 s
 		// offset.
-		if(StateController.Instance.getTimeSinceMark(StateController.Instance.getActiveYachtRace().currentLeg-1) < 2.0f)
+		if(StateController.Instance.getTimeSinceMark(Mathf.Max(StateController.Instance.getActiveYachtRace().currentLeg-1,0)) < 2.0f)
 		{
 			jumpToEndOfLegOffset(Mathf.Clamp(StateController.Instance.getActiveYachtRace().currentLeg-2,0,StateController.Instance.getActiveYachtRace().numLegs()),-1.0f);
 		}

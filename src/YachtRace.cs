@@ -1696,6 +1696,9 @@ private void updateWind (){
 	}
 
 	public void ClearAudioStreams(){
+		foreach (MediaInfo mI in mediaItems.Values)
+				mI.updateChannels (new int[0], true);
+		mediaItems.Clear ();
 	}
 	
 }

@@ -44,14 +44,19 @@ public class ExtraJobTests
 		Assert.False(StateController.Instance.HasActiveYachtRace());
 		Assert.True(UI_MainMenuHandler.Instance.mainMenuState);
 		EngineHost.Command("send NGUITopBar menuReturn");
-		StringWriter log = new StringWriter();
-		TextWriter was = EngineHost.Log;
-		EngineHost.Log = log;
-		try { TestScene.Load("Demo2 Venue"); }
-		finally { EngineHost.Log = was; }
-		Assert.Contains("Stripping Memory", log.ToString());
+		// Demo2's terrain is an asset bundle: its copy is shown, and the toggle switches it.
+		string bank2 = Path.Combine(TestScene.Folder, "events", "Demo2", "Demo2Bank");
+		File.WriteAllText(Path.Combine(bank2, "harbour.bundle"), "");
+		Edit(Path.Combine(bank2, "Demo2Bank.xml"), "<coords url=\"coords.txt\"/>", "<coords url=\"coords.txt\"/><universal url=\"harbour.bundle\"/>");
+		Assert.Contains("Stripping Memory", TestScene.Log(() => TestScene.Load("Demo2 Venue")));
 		Assert.Null(GameObject.Find("DemoBank"));
 		Assert.Equal(0, GameObject.Find("UTRterrainLoader").transform.childCount);
+		TestScene.Until(() => StateController.Instance.terrainLink != null);
+		Assert.True(StateController.Instance.terrainLink.activeInHierarchy);
+		EngineHost.Command("send NGUITopBar toggleTerrain");
+		Assert.False(StateController.Instance.terrainActive.getActive());
+		EngineHost.Command("key \\");
+		Assert.True(StateController.Instance.terrainActive.getActive());
 	}
 
 	[Fact]
@@ -111,7 +116,9 @@ public class ExtraJobTests
 	[Fact]
 	public void Job20ScreenHelpersShowTheFrameRateSizeTheGuiCameraAndSwitchFullScreen()
 	{
-		TestScene.Start();
+		// The inspector's viewport, given before the scene loads, is the main camera's.
+		TestScene.Start(null, "set StartupConfig StartupConfig viewportXMin 0.25", "set StartupConfig StartupConfig viewportYMax 0.5");
+		Assert.Equal(new Rect(0.25f, 0f, 0.75f, 0.5f), Camera.main.rect);
 		TestScene.Load("Demo Venue");
 		try
 		{

@@ -164,6 +164,18 @@ public class FeedTests
 		EngineHost.Command("click AudioButtons/AudioButton(Clone)");
 		EngineHost.Command("click AudioButtons/AudioButton(Clone)");
 		Assert.Equal(new[] { "sendAudioChannel(audio;0;true)", "sendAudioChannel(audio;0;false)" }, HostCalls("sendAudioChannel"));
+
+		// The next race shows only its own buttons, and the host's clear takes them away.
+		int ready = HostCalls("sendReady(99)").Length;
+		EngineHost.Command("send Engine setLiveRace events/PROCESSORU5;PROCESSORU5Bank;");
+		TestScene.Until(() => HostCalls("sendReady(99)").Length > ready);
+		EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(live));
+		TestScene.Until(() => StateController.Instance.hasBoats());
+		EngineHost.Frames(60);
+		Assert.Equal(2, GameObject.Find("AudioButtons").transform.childCount);
+		EngineHost.Command("send Engine clearAll");
+		EngineHost.Frames(2);
+		Assert.Equal(0, GameObject.Find("AudioButtons").transform.childCount);
 	}
 
 	[Theory]

@@ -60,6 +60,10 @@ public class ReplayTests
 		Assert.Equal(112.14f, Now(), 1);
 		Click("StepBack");
 		Assert.Equal(-1f, Now(), 1);
+		// Before the start (leg 0) a step back goes to the start.
+		At(-10);
+		Click("StepBack");
+		Assert.Equal(-1f, Now(), 1);
 		Click("ToFinish");
 		Assert.Equal(163.18f, Now(), 1);
 		At(500);

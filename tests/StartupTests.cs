@@ -80,4 +80,17 @@ public class StartupTests
 			Assert.False(StateController.Instance.hasBoats());
 		}
 	}
+
+	// A control whose handler throws (a bank naming no processor leaves Play without a race) is logged, and the host goes on.
+	[Fact]
+	public void AnExceptionInAControlsHandlerIsLoggedAndTheNextCommandRuns()
+	{
+		TestScene.Start();
+		string bank = Path.Combine(TestScene.Folder, "events/Demo/DemoBank/DemoBank.xml");
+		File.WriteAllText(bank, File.ReadAllText(bank).Replace("processor=\"MIROVIA2\"", "processor=\"NORMAL\""));
+		EngineHost.Command("click Demo Venue");
+		EngineHost.Frames(100);
+		Assert.Contains("at UI_TimeControl.setPlay", TestScene.Log(() => EngineHost.Command("click Play")));
+		Assert.Contains("\"Play\"", EngineHost.Command("screen"));
+	}
 }

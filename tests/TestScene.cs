@@ -8,8 +8,8 @@ static class TestScene
 {
 	public static string Folder;
 
-	// Builds the scene, takes a first command (as the start's first input line, before the first frame) and waits until the menu lists the configured events.
-	public static void Start(string startupConfig = null, string first = null)
+	// Builds the scene, takes the first commands (as the start's first input lines, before the first frame) and waits until the menu lists the configured events.
+	public static void Start(string startupConfig = null, params string[] first)
 	{
 		Folder = Path.Combine(Path.GetTempPath(), "rv-" + Guid.NewGuid().ToString("N"));
 		Copy(Path.Combine(AppContext.BaseDirectory, "events"), Path.Combine(Folder, "events"));
@@ -20,7 +20,7 @@ static class TestScene
 		else
 			File.WriteAllText(config, startupConfig);
 		Scene.Build(Folder);
-		if (first != null) EngineHost.Command(first);
+		foreach (string command in first) EngineHost.Command(command);
 		Until(() => StartupConfig.Instance != null && StartupConfig.Instance.Loaded && UI_MainMenuHandler.Instance != null);
 		EngineHost.Frames(5);
 	}
@@ -49,6 +49,17 @@ static class TestScene
 	public static string[] BoatLabels()
 	{
 		return GameObject.Find("NGUIBoatLabels").transform.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text).ToArray();
+	}
+
+	// What the engine logs while the action runs.
+	public static string Log(Action action)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter was = EngineHost.Log;
+		EngineHost.Log = log;
+		try { action(); }
+		finally { EngineHost.Log = was; }
+		return log.ToString();
 	}
 
 	public static string Text(string objectName)

@@ -127,8 +127,10 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in Live()) if (b.on && b.started) Send(b, message, null);
 		}
 
+		// The first frame loads the built scene (Awake, OnEnable), after what the inspector (`set`) gave it.
 		public static void Frame()
 		{
+			if (building) EndScene();
 			if (!focused)
 			{
 				focused = true;
@@ -234,6 +236,8 @@ namespace UnityEngine
 			string[] a = Regex.Matches(line, "\"[^\"]*\"|\\S+").Cast<Match>().Select(m => m.Value.Trim('"')).ToArray();
 			string r = "";
 			int n = 1;
+			bool inspector = building && a.Length > 0 && a[0] == "set"; // before the scene loads, as the inspector's values
+			if (building && !inspector) EndScene();
 			try
 			{
 				switch (a.Length == 0 ? "" : a[0])
@@ -266,8 +270,8 @@ namespace UnityEngine
 						else if (a[0] == "send") g.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null);
 						else if (a[0] == "set") r = Set(g, a[2], a[3], string.Join(" ", a.Skip(4)));
 						else if (a[0] == "drag") Drag(g, a[2]);
-						else if (g.GetComponent<UI.Button>() != null) g.GetComponent<UI.Button>().onClick.Invoke();
-						else if (g.GetComponent<UI.Toggle>() is UI.Toggle t) t.onValueChanged.Invoke(t.isOn = !t.isOn);
+						else if (g.GetComponent<UI.Button>() != null) Handle(g.GetComponent<UI.Button>().onClick.Invoke);
+						else if (g.GetComponent<UI.Toggle>() is UI.Toggle t) Handle(() => t.onValueChanged.Invoke(t.isOn = !t.isOn));
 						else g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 						break;
 					case "": break;
@@ -278,8 +282,14 @@ namespace UnityEngine
 			{
 				return "bad command: " + line.Trim();
 			}
-			Frames(n);
+			Frames(inspector ? 0 : n);
 			return r;
+		}
+		// A control's handler that throws is logged and the host goes on, as the engine's event system does.
+		static void Handle(Action handler)
+		{
+			try { handler(); }
+			catch (Exception e) { Debug.LogError(e); }
 		}
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 		static object To(string s, Type t) { return Convert.ChangeType(s, t, CultureInfo.InvariantCulture); }
@@ -300,7 +310,7 @@ namespace UnityEngine
 			float v = F(value);
 			Press(g, true);
 			UI.Slider s = g.GetComponent<UI.Slider>();
-			if (s != null) s.onValueChanged.Invoke(s.value = v);
+			if (s != null) Handle(() => s.onValueChanged.Invoke(s.value = v));
 			else Set(g, "UISlider", "sliderValue", value);
 			Frame();
 			Press(g, false);
@@ -308,7 +318,7 @@ namespace UnityEngine
 		static void Press(GameObject g, bool down)
 		{
 			EventSystems.EventTrigger t = g.GetComponent<EventSystems.EventTrigger>();
-			if (t != null) t.Execute(down ? EventSystems.EventTriggerType.PointerDown : EventSystems.EventTriggerType.PointerUp);
+			if (t != null) Handle(() => t.Execute(down ? EventSystems.EventTriggerType.PointerDown : EventSystems.EventTriggerType.PointerUp));
 			g.SendMessage("OnPress", down, SendMessageOptions.DontRequireReceiver);
 		}
 
@@ -360,7 +370,7 @@ namespace UnityEngine
 			string line, r;
 			while (true)
 			{
-				// The first frame waits for the first line, so a `set` given first is in place before start-up, as the inspector's values before Play.
+				// The first frame waits for the first line other than `set`, so the `set` lines given first are in place before the scene loads, as the inspector's values.
 				if (q.TryTake(out line, Time.time == 0f ? Timeout.Infinite : Math.Max(0, (int)(FrameStep * 1000 - clock.ElapsedMilliseconds))))
 				{
 					if ((r = Command(line)) == null) return;

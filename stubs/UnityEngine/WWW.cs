@@ -82,7 +82,7 @@ namespace UnityEngine
 				if (bundle == null && done && err == null)
 				{
 					GameObject go = new GameObject(Path.GetFileNameWithoutExtension(address.Replace('\\', '/')));
-					go.SetActive(false);
+					EngineHost.objects.Remove(go); // an asset: outside the scene, its copies active
 					bundle = new AssetBundle(go);
 				}
 				return bundle;
