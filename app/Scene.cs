@@ -119,8 +119,9 @@ public static class Scene
 		top.titleBarTitle = Txt("Title", top.transform);
 		top.raceTimeLabel = Txt("RaceTime", top.transform);
 		Ui("FPS", view.transform, typeof(Text), typeof(FPS));
-		UI_FleetClock fc = Ui("FleetClock", view.transform, typeof(UI_FleetClock)).GetComponent<UI_FleetClock>();
+		UI_FleetClock fc = Ui("FleetClock", view.transform, typeof(UI_FleetClock), typeof(CanvasGroup)).GetComponent<UI_FleetClock>();
 		fc.clockLabel = Txt("Clock", fc.transform);
+		fc.panelController = fc.GetComponent<CanvasGroup>();
 		UI_LabelHandler lh = Ui("Labels", ui.transform, typeof(UI_LabelHandler)).GetComponent<UI_LabelHandler>();
 		lh.labelPrefab = Label(typeof(UI_LabelBoat));
 		lh.buoyLabelPrefab = Label(typeof(UI_LabelBuoy));
@@ -192,7 +193,11 @@ public static class Scene
 		tc.legendHeader = new Texture2D(1, 1);
 		tc.prefab = Yacht();
 		tc.buoyPrefab = Buoy();
-		tc.windPrefab = Go("WindPoint", prefabs, typeof(WindPointController));
+		WindStretchArrow wind = Go("WindPoint", prefabs, typeof(WindPointController), typeof(WindStretchArrow)).GetComponent<WindStretchArrow>();
+		wind.mat = mat;
+		wind.colorGradient = new Gradient { colorKeys = new[] { new GradientColorKey(Color.blue, 0), new GradientColorKey(Color.red, 1) } };
+		wind.labelPrefab = wind.phoneLabelPrefab = Label(typeof(SpeedBillboard));
+		tc.windPrefab = wind.gameObject;
 		return tc.gameObject;
 	}
 
@@ -202,8 +207,9 @@ public static class Scene
 		YachtController yc = Go("Yacht", prefabs, typeof(YachtController)).GetComponent<YachtController>();
 		yc.frontMarkers = new GameObject[0];
 		yc.trajMat = yc.lineMat = mat;
-		GameObject hull = Go("Hull", yc.transform, typeof(YachtAttitude), typeof(MeshFilter), typeof(MeshRenderer), typeof(HullTexture), typeof(InvitationalTextureAdd));
-		hull.GetComponent<HullTexture>().ignores = new List<string>();
+		GameObject hull = Go("Hull", yc.transform, typeof(YachtAttitude), typeof(MeshFilter), typeof(MeshRenderer), typeof(HullTexture));
+		hull.GetComponent<HullTexture>().ignores = new List<string> { "Invitational" };
+		Model("Invitational", hull.transform).AddComponent<InvitationalTextureAdd>();
 		MainSailMorph sail = Model("Mainsail", hull.transform).AddComponent<MainSailMorph>();
 		sail.m_Meshes = new Mesh[] { Sail(-1f), Sail(1f) };
 		yc.mastTip = Go("MastTip", hull.transform).transform;
@@ -247,6 +253,8 @@ public static class Scene
 		BuoyController bc = Go("Buoy", prefabs, typeof(BuoyController), typeof(BuoyLayLines), typeof(LineRenderer), typeof(BuoyHalo)).GetComponent<BuoyController>();
 		bc.buoyEntries = new buoyEntry[0];
 		bc.sfLineMat = bc.GetComponent<BuoyLayLines>().mat = bc.GetComponent<BuoyHalo>().mat = mat;
+		bc.startLineColor = Color.white;
+		bc.startLineRacingColor = Color.green;
 		bc.buoyPrefab = Model("BuoyModel", prefabs);
 		bc.RCBoatPrefab = Model("CommitteeBoat", prefabs);
 		return bc.gameObject;
@@ -425,6 +433,7 @@ public static class Scene
 		row.name = Ng<UILabel>("Name", row.transform);
 		row.place = Ng<UILabel>("Place", row.transform);
 		row.time = Ng<UILabel>("Time", row.transform);
+		row.flag = Ng<UISprite>("Flag", row.transform);
 		row.labelOn = Go("LabelOn", row.transform);
 		row.labelOff = Go("LabelOff", row.transform);
 		lb.leaderboardEntry = row.gameObject;
@@ -446,7 +455,8 @@ public static class Scene
 		label.additionalSprites = new UISprite[0];
 		bl.boatLabelPrefab = label.gameObject;
 
-		NGUI_FleetClock fc = Ng<NGUI_FleetClock>("NGUIFleetClock", r);
+		NGUI_FleetClock fc = Go("NGUIFleetClock", r, typeof(UIPanel), typeof(NGUI_FleetClock)).GetComponent<NGUI_FleetClock>();
+		fc.panelController = fc.GetComponent<UIPanel>();
 		fc.clockLabel = Ng<UILabel>("Clock", fc.transform);
 		fc.clockBacking = Ng<UISprite>("Backing", fc.transform);
 		fc.clockLogo = Ng<UISprite>("Logo", fc.transform);
@@ -465,7 +475,7 @@ public static class Scene
 		bb.systemStem = Go("Stem", bb.transform);
 		bb.penaltyTab = Ng<UILabel>("Penalty", bb.transform).gameObject;
 		bb.penaltyTab.GetComponent<UILabel>().text = "PENALTY";
-		bb.additionalLabels = new UILabel[0];
+		bb.additionalLabels = new[] { bb.penaltyTab.GetComponent<UILabel>() };
 		bb.additionalSprites = new UISprite[0];
 		Ng<PhysicalBoatLabel>("NGUIPhysicalLabels", r).labelPrefab = bb.gameObject;
 

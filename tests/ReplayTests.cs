@@ -119,6 +119,13 @@ public class ReplayTests
 		At(175);
 		Assert.Equal("1 PUM  | 2 CPR +0:06 / 1 PUM  | 2 CPR +0:06", Rows());
 		Assert.Equal("02:55", Label("NGUILeaderBoard/RaceTime"));
+		Assert.Equal(new[] { "flag_PUM", "flag_CPR" }, GameObject.Find("NGUILeaderBoard/Grid").GetComponentsInChildren<NGUI_LegendValues>().OrderBy(v => v.gameObject.name).Select(v => v.flag.spriteName));
+	}
+
+	// The fleet clocks' panel alphas, uGUI then NGUI.
+	static float[] Panels()
+	{
+		return new[] { GameObject.Find("FleetClock").GetComponent<CanvasGroup>().alpha, GameObject.Find("NGUIFleetClock").GetComponent<UIPanel>().alpha };
 	}
 
 	[Fact]
@@ -131,7 +138,16 @@ public class ReplayTests
 		Assert.Equal(" 0:10", TestScene.Text("FleetClock/Clock"));
 		Assert.Equal(" 0:10", Label("NGUIFleetClock/Clock"));
 		Assert.Contains("GUI: START\nGUI: START\nGUI: <>\nGUI: <>\nGUI:  0:10", EngineHost.ScreenText());
+		Assert.Equal(new[] { 0.8f, 0.8f }, Panels());
+		// Mid-leg the clocks stay up about five seconds, then fade out
+		At(60);
+		EngineHost.Frames(120);
+		Assert.Equal(new[] { 0.8f, 0.8f }, Panels());
+		EngineHost.Frames(60);
+		Assert.Equal(new[] { 0f, 0f }, Panels());
 		At(115);
+		EngineHost.Frames(30);
+		Assert.Equal(new[] { 0.8f, 0.8f }, Panels());
 		Assert.Equal(" 0:01", TestScene.Text("FleetClock/Clock"));
 		Assert.Equal(" 0:01", Label("NGUIFleetClock/Clock"));
 		Assert.Contains("GUI: MARK 1\nGUI: MARK 1\nGUI: <>\nGUI: <>\nGUI:  0:01", EngineHost.ScreenText());

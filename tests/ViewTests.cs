@@ -142,6 +142,10 @@ public class ViewTests
 		EngineHost.Frames(3);
 		Assert.Equal(new[] { "CPR" }, GameObject.Find("NGUIPhysicalLabels").GetComponentsInChildren<boatBillBoard>().Where(b => b.penaltyTab.activeSelf).Select(b => b.gameObject.name));
 		Assert.Equal(new[] { "Team CPR" }, labels.GetComponentsInChildren<UI_LabelBoat>().Where(b => b.penaltyDot.activeSelf).Select(b => b.gameObject.name));
+		// Labels off: the penalty marker fades with the name
+		EngineHost.Command("click LabelsToggle");
+		EngineHost.Frames(15);
+		Assert.Equal(new[] { 0f, 0f }, new[] { "Name", "Penalty" }.Select(n => GameObject.Find("NGUIPhysicalLabels/CPR/" + n).GetComponent<UILabel>().color.a));
 	}
 
 	[Fact]
@@ -149,16 +153,22 @@ public class ViewTests
 	{
 		YachtRace race = Demo();
 		EngineHost.Command("click Play");
-		EngineHost.Frames(1200);
+		EngineHost.Frames(30);
+		// The start line: startLineRacingColor (green) before the start, startLineColor (white) once racing
+		Material start = race.GetComponentsInChildren<BuoyController>().First(b => b.ID == 0).transform.Find("StartFinishLine").GetComponent<Renderer>().sharedMaterial;
+		Assert.Equal(Color.green, start.color);
+		EngineHost.Frames(1170);
+		Assert.Equal(Color.white, start.color);
 		Transform wind = GameObject.Find("Engine/Wind").transform;
 		Renderer adv = race.transform.Find("Advantage Line").GetComponent<Renderer>(), trail = race.transform.Find("Trailing Line").GetComponent<Renderer>();
 		CanvasGroup label = GameObject.Find("Labels/Team PUM").GetComponent<CanvasGroup>();
 		YachtController[] boats = race.Yachts.Select(y => y.contr).ToArray();
 		Renderer[] tracks = boats.Select(b => b.boatTrail.GetComponent<Renderer>()).ToArray(), speeds = boats.Select(b => b.transform.Find("SpeedArrow").GetComponent<Renderer>()).ToArray();
+		Renderer[] winds = race.GetComponentsInChildren<WindStretchArrow>().Select(w => w.transform.Find("SpeedArrow").GetComponent<Renderer>()).ToArray();
 		Renderer dist = race.GetComponent<StretchArrow>().GOTran.GetComponent<Renderer>();
 		Assert.Equal(0, wind.childCount);
 		Assert.True(adv.enabled && trail.enabled && label.alpha > 0.9f);
-		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
+		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled && !winds.Any(r => r.enabled));
 		// The penalty overlay: CPR's arrow and its distance, none for PUM
 		Assert.Equal(new[] { false, true }, boats.Select(b => b.transform.Find("Penalty/DistanceArrow").GetComponent<Renderer>().enabled));
 		Assert.Equal("25m", Boat(race, "CPR").transform.Find("Penalty/PenaltyText(Clone)").GetComponent<TextMesh>().text);
@@ -170,6 +180,8 @@ public class ViewTests
 			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(90);
 		Assert.True(wind.childCount > 0);
+		// An arrow per wind point, blue to red with its speed: 11.5 and 29 knots
+		Assert.Equal(new[] { "RGBA(0.500, 0.000, 0.500, 1.000)", "RGBA(1.000, 0.000, 0.000, 1.000)" }, winds.Where(r => r.enabled).Select(r => r.sharedMaterial.color.ToString()));
 		Assert.True(adv.enabled && trail.enabled);
 		Assert.True(label.alpha < 0.1f);
 		Assert.True(!tracks.Any(r => r.enabled) && speeds.All(r => r.enabled) && dist.enabled);
@@ -181,7 +193,7 @@ public class ViewTests
 			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(150);
 		Assert.Equal(0, wind.childCount);
-		Assert.False(adv.enabled || trail.enabled);
+		Assert.False(adv.enabled || trail.enabled || winds.Any(r => r.enabled));
 		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
 		EngineHost.Command("click AdvantageLineToggle");
 		EngineHost.Frames(30);
@@ -226,9 +238,11 @@ public class ViewTests
 		// Foils: the board on the low side is down (PUM heels one way, CPR the other)
 		Assert.Equal(new[] { "-2 0", "0 -2" }, race.Yachts.Select(y => Mathf.RoundToInt(y.contr.transform.Find("Hull/LeftFoil").localPosition.y) + " " + Mathf.RoundToInt(y.contr.transform.Find("Hull/RightFoil").localPosition.y)));
 
-		// Demo2's LeadBoat.txt names GMA's team (5) for race 2011: its hull takes the invitational texture
+		// Demo2's LeadBoat.txt names GMA's team (5) for race 2011: its invitational layer keeps the texture while the hull takes its patch
 		TestScene.Start();
 		race = TestScene.Load("Demo2 Venue");
-		Assert.Equal(new[] { "invitational", null }, race.Yachts.Select(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture?.name));
+		TestScene.Until(() => race.Yachts.All(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture is RenderTexture));
+		EngineHost.Frames(5);
+		Assert.Equal(new[] { "invitational", null }, race.Yachts.Select(y => y.contr.transform.Find("Hull/Invitational").GetComponent<Renderer>().sharedMaterial.mainTexture?.name));
 	}
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
 	}
 
+	[System.Serializable] // copied with its owner, as the engine serializes gradients
 	public class Gradient
 	{
 		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
