@@ -472,9 +472,10 @@ public static class Scene
 		bb.boatName = Ng<UILabel>("Name", bb.transform);
 		bb.boatSpeed = Ng<UILabel>("Speed", bb.transform);
 		bb.systemStem = Go("Stem", bb.transform);
-		bb.penaltyTab = Ng<UILabel>("Penalty", bb.transform).gameObject;
-		bb.penaltyTab.GetComponent<UILabel>().text = "PENALTY";
-		bb.additionalLabels = new[] { bb.penaltyTab.GetComponent<UILabel>() };
+		UILabel penalty = Ng<UILabel>("Penalty", bb.transform);
+		penalty.text = "PENALTY";
+		bb.penaltyTab = penalty.gameObject;
+		bb.additionalLabels = new[] { penalty };
 		bb.additionalSprites = new UISprite[0];
 		Ng<PhysicalBoatLabel>("NGUIPhysicalLabels", r).labelPrefab = bb.gameObject;
 

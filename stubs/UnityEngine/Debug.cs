@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { EngineHost.Log.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogError(object message) { Log("Error: " + message); }
 	}
 }

@@ -50,11 +50,6 @@ namespace UnityEngine
 					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
 			return m;
 		}
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-			return MultiplyPoint3x4(p) * w;
-		}
 		public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyVector(p) + new Vector3(m03, m13, m23); }
 		public Vector3 MultiplyVector(Vector3 v)
 		{

@@ -79,7 +79,6 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(localRotation) * (position - localPosition);
 			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
 		}
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
