@@ -183,6 +183,7 @@ public class ServerData : MonoBehaviour
 
             try
             {
+                if(udpClient != null) udpClient.Close();
                 udpClient = new UdpClient();
                 udpEndpoint = new IPEndPoint(IPAddress.Any, portNum);
                 udpClient = new UdpClient(udpEndpoint);

@@ -2267,6 +2267,7 @@ public class StateController : MonoBehaviour {
 			activeYachtRace = null; 
 			activeRaceID = -1;
 		}
+		toBePurged.ClearAudioStreams();
 		Destroy(yachtRaces[0]); 
 		yachtRaces.RemoveAt(0); 
 		Debug.Log("Removed Race 0"); 

@@ -123,6 +123,18 @@ public class FeedTests
 			Assert.Equal("CONNECTED - RECEIVING RACE DATA", comments.text);
 			Assert.False(UI_MainMenuHandler.Instance.MainMenu_Base.activeSelf);
 		}
+
+		// Back to the menu, a replay, and Live again: the port is bound anew and the feed read again
+		EngineHost.Command("send NGUITopBar menuReturn");
+		TestScene.Load("Demo Venue");
+		EngineHost.Command("send NGUITopBar menuReturn");
+		EngineHost.Command("click Live");
+		TestScene.Until(() => comments.text == "CONNECTED - WAITING FOR DATA");
+		using (new Feed("events/MIROVIA/MIROVIA_R1.bin", "--udp", "8101", "--speed", "10"))
+		{
+			Wait(() => StateController.Instance.hasBoats());
+			Assert.Equal(3013, Active().ID);
+		}
 	}
 
 	// bRunningSlave is an inspector value of the host's scene; the first command sets it before start-up, as that scene would.
@@ -173,6 +185,20 @@ public class FeedTests
 		TestScene.Until(() => StateController.Instance.hasBoats());
 		EngineHost.Frames(60);
 		Assert.Equal(2, GameObject.Find("AudioButtons").transform.childCount);
+
+		// The same race as 7014 and 7015 in the same live run: at the race limit (2 here) 7015 evicts
+		// 7013, and 7013's buttons go with it; the audio packet gives each live race its two
+		foreach (byte id in new byte[] { 102, 103 })
+		{
+			byte[] next = (byte[])live.Clone();
+			for (int i = 0; i + 4 < next.Length; i++)
+				if (next[i] == 16 && next[i + 1] >= 177 && next[i + 1] <= 181 && next[i + 3] == 27) next[i + 4] = id;
+			EngineHost.Command("send Engine sendLiveData " + Convert.ToBase64String(next));
+		}
+		TestScene.Until(() => StateController.Instance.yachtRaces.Count == 2 && StateController.Instance.yachtRaces[1].GetComponent<YachtRace>().ID == 7015);
+		EngineHost.Frames(60);
+		Assert.Equal(7014, StateController.Instance.yachtRaces[0].GetComponent<YachtRace>().ID);
+		Assert.Equal(4, GameObject.Find("AudioButtons").transform.childCount);
 		EngineHost.Command("send Engine clearAll");
 		EngineHost.Frames(2);
 		Assert.Equal(0, GameObject.Find("AudioButtons").transform.childCount);
