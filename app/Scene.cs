@@ -108,11 +108,14 @@ public static class Scene
 		mm.liveRacePrompt.SetActive(false);
 		GameObject view = mm.ViewerUI_Base = Ui("Viewer", ui.transform);
 		mm.legendToggle = Ui("Legend", ui.transform, typeof(UI_ToggleMove)).GetComponent<UI_ToggleMove>();
+		Slide(mm.legendToggle, -400f, 0f, true);
 		Ui("LeaderBoard", mm.legendToggle.transform, typeof(UI_LeaderBoard)).GetComponent<UI_LeaderBoard>().leaderboardEntry = LegendRow();
 		UI_BaselineKey bk = Ui("BaselineKey", ui.transform, typeof(UI_ToggleMove), typeof(UI_BaselineKey)).GetComponent<UI_BaselineKey>();
 		bk.header = Txt("Header", bk.transform);
 		bk.message = Txt("Message", bk.transform);
+		Slide(bk.GetComponent<UI_ToggleMove>(), 0f, 150f, true);
 		mm.settingsToggle = Ui("Settings", view.transform, typeof(UI_ToggleMove)).GetComponent<UI_ToggleMove>();
+		Slide(mm.settingsToggle, 400f, 0f, false);
 		mm.flyTimePanel = FlyTimes(view.transform);
 		TimeControls(view.transform);
 		UI_TopBar top = Ui("TopBar", view.transform, typeof(UI_TopBar)).GetComponent<UI_TopBar>();
@@ -159,6 +162,16 @@ public static class Scene
 	static T Ng<T>(string name, Transform parent) where T : Component
 	{
 		return Go(name, parent, typeof(T)).GetComponent<T>();
+	}
+
+	// A slide-in panel's inspector values: bIsOffset true rests at its origin, false at the offset. The legend
+	// (shown from the start), settings and audio panels show at their origin and hide at the offset; the
+	// baseline key rests below the bottom edge and shows at its offset, as UI_BaselineKey.Show clears bIsOffset.
+	static void Slide(UI_ToggleMove move, float x, float y, bool atOrigin)
+	{
+		move.offset = new Vector3(x, y, 0f);
+		move.bIsOffset = atOrigin;
+		move.factor = atOrigin ? 0f : 1f;
 	}
 
 	static Text Txt(string name, Transform parent)
@@ -310,6 +323,7 @@ public static class Scene
 		au.buttonsBase = Ui("AudioButtons", au.transform);
 		au.ourToggleGroup = au.GetComponent<ToggleGroup>();
 		au.ourToggleMove = au.GetComponent<UI_ToggleMove>();
+		Slide(au.ourToggleMove, 0f, -200f, false);
 		au.audioButtonCanvas = au.GetComponent<CanvasGroup>();
 		au.ourToggleButton = au.GetComponent<Toggle>();
 		UI_audioControlButton b = Ui("AudioButton", prefabs, typeof(Toggle), typeof(UI_audioControlButton)).GetComponent<UI_audioControlButton>();

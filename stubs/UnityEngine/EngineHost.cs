@@ -329,7 +329,7 @@ namespace UnityEngine
 			foreach (string s in shown) sb.AppendLine("GUI: " + s);
 			return sb.ToString().TrimEnd();
 		}
-		// Writes the object's line and its children's; objects below the root without text in or under them are left out.
+		// Writes the object's line and its children's; objects below the root without text or alpha in or under them are left out.
 		static bool Lines(GameObject g, int depth, StringBuilder sb)
 		{
 			var sub = new StringBuilder();
@@ -343,8 +343,8 @@ namespace UnityEngine
 		{
 			MemberInfo[] ms;
 			Type t = c.GetType();
-			if (!shows.TryGetValue(t, out ms)) shows[t] = ms = new[] { Member(t, "text", typeof(string)), Member(t, "color", null) };
-			if (ms[0] == null) return "";
+			if (!shows.TryGetValue(t, out ms)) shows[t] = ms = new[] { Member(t, "text", typeof(string)), Member(t, "color", null), Member(t, "alpha", typeof(float)) };
+			if (ms[0] == null) return ms[2] == null ? "" : " alpha " + Value(ms[2], c);
 			string s = " \"" + Value(ms[0], c) + "\"";
 			return ms[1] == null ? s : s + " " + Value(ms[1], c);
 		}
