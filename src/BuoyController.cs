@@ -463,9 +463,8 @@ public class BuoyController : MonoBehaviour {
 			    displayState = datum.state;
 			}
 		} else {
-		    // Stops at Count-3, so with two samples PRTArr[buoyI + 1] is the last one and buoyI
-		    // stays 0.
-		    while(t > PRTArr[buoyI + 1].chron && buoyI < PRTArr.Count-3)
+		    // Walks up to the last sample whose time has passed.
+		    while(buoyI < PRTArr.Count-1 && t > PRTArr[buoyI + 1].chron)
 			{
 				buoyI++;
 			}
@@ -668,8 +667,7 @@ public class BuoyController : MonoBehaviour {
 			}
 		}
 		if (turnOffLast) {
-		    // Three hidden samples one second apart go after the end; UpdateState stops at
-		    // Count-3, so it needs them to reach a hidden state.
+		    // Three hidden samples one second apart go after the end.
 		    float lastTime = averageTimeAtLastLeg > PRTArr[PRTArr.Count - 1].chron ? averageTimeAtLastLeg : PRTArr[PRTArr.Count - 1].chron + 1f;
 		    PRTArr.Add(new BuoyPosRotTime((PRTArr[PRTArr.Count - 1].state & ~VISIBLE), 
 				PRTArr[PRTArr.Count - 1].positionX, PRTArr[PRTArr.Count - 1].positionY, PRTArr[PRTArr.Count - 1].theta, lastTime, PRTArr[PRTArr.Count - 1].dataPnt));

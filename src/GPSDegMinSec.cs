@@ -15,8 +15,8 @@ public class GPSDegMinSec
     {
         get
         {
-            // Minutes and seconds are added to degrees; 10 deg 30 min 0 sec gives 10.5.
-            return (float)degLat + (((float)minLat * 60.0f) + secLat) / 3600.0f;
+            // Minutes and seconds take the sign of the degrees; 10 deg 30 min 0 sec gives 10.5, -10 deg 30 min gives -10.5.
+            return (float)degLat + (degLat < 0 ? -1 : 1) * (((float)minLat * 60.0f) + secLat) / 3600.0f;
         }
 
     }
@@ -25,7 +25,7 @@ public class GPSDegMinSec
     {
         get
         {
-            return (float)degLon + (((float)minLon * 60.0f) + secLon) / 3600.0f;
+            return (float)degLon + (degLon < 0 ? -1 : 1) * (((float)minLon * 60.0f) + secLon) / 3600.0f;
         }
 
     }

@@ -563,7 +563,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 			foreach (BuoyPosRotTime pos in bw.contr.Positions)
 			{
-				if (Reduce && !(Mathf.Approximately ((int)pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin || (pos.state & 1) == 0))
+				if (Reduce && !(Mathf.Approximately ((float)pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin || (pos.state & 1) == 0))
 				{
 					continue;
 				}
@@ -697,8 +697,8 @@ class MiroViaPacketProcessor : PacketProcessor
 		Array.Copy (packet, 12, reverse, 0, 4);
 		double tmpPosYd = PacketProcessor.BitPosition (reverse) / 10000f;
 
-		float tmpspeed = (((int)packet[13] << 8) | ((int)packet[14])) / 100f;
-		float tmptheta = (((int)packet[15] << 8) | ((int)packet[16])) / 100f;
+		float tmpspeed = (((int)packet[16] << 8) | ((int)packet[17])) / 100f;
+		float tmptheta = (((int)packet[18] << 8) | ((int)packet[19])) / 100f;
 
 		float tmpPosX = 0;
 		float tmpPosY = 0;

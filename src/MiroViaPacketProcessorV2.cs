@@ -26,9 +26,9 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
     }
 
     /// <summary>
-    /// Returns false for packets under 3 bytes or, apart from the audio type, those whose race ID
-    /// is missing or does not match; any other type is dispatched and reported as handled even if
-    /// its decoder rejects it.
+    /// Returns false for packets under 3 bytes or, apart from the audio and wind point types, those
+    /// whose race ID is missing or does not match; any other type is dispatched and reported as
+    /// handled even if its decoder rejects it.
     /// </summary>
     public override bool ProcessPacket(YachtRace race , byte[] packet , bool processForward)
     {
@@ -37,7 +37,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
         PID = packet[0];
         dk = packet[1];
         // Check RaceID
-        if ((packet.Length < 4 || !CheckRaceID(race , packet)) && PID != 0xBA)
+        if ((packet.Length < 4 || !CheckRaceID(race , packet)) && PID != 0xBA && PID != WindPacket)
         {
             return false;
         }
@@ -669,7 +669,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
             foreach(BuoyPosRotTime thisPosition in thisBuoy.contr.Positions)
             {
                 // see Boat Position for description of hack
-                if(!Reduce || Mathf.Approximately(( int ) thisPosition.chron % 2f , 0f) || Mathf.Abs(( thisPosition.chron % 2f ) - 2f) <= StartupConfig.Instance.writeoutTimeMargin || ( ( thisPosition.state & 1 ) == 0 ))
+                if(!Reduce || Mathf.Approximately(thisPosition.chron % 2f , 0f) || Mathf.Abs(( thisPosition.chron % 2f ) - 2f) <= StartupConfig.Instance.writeoutTimeMargin || ( ( thisPosition.state & 1 ) == 0 ))
                 {
                     System.Collections.Generic.List<byte> toWrite = new System.Collections.Generic.List<byte>();
 

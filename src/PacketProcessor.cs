@@ -326,8 +326,7 @@ public class PacketProcessorU4 : TorronixPacketProcessor
 
         if (StateController.forceLVFleetRacing)
         {
-            // This override is replaced further down, because boatNum is always set to team after
-            // the texture lookup.
+            // Kept over the team number set after the texture lookup.
             yc.boatNum = tmp - 1;
         }
 
@@ -370,7 +369,8 @@ public class PacketProcessorU4 : TorronixPacketProcessor
             yc.legendHover = texContr.yachtEntries[texContrKey].legendHover;
         }
 
-        yc.boatNum = yc.team;
+        if (!StateController.forceLVFleetRacing)
+            yc.boatNum = yc.team;
         yc.flag = texContr.yachtEntries[texContrKey].flag;
 
         yc.BroadcastMessage("setYachtTexture", texContr.yachtEntries[texContrKey].boatTexture, SendMessageOptions.DontRequireReceiver);
@@ -608,7 +608,8 @@ public class PacketProcessorU5 : TorronixPacketProcessor
             yc.customData = texContr.yachtEntries[texContrKey].customData;
         }
 
-        yc.boatNum = yc.team;
+        if (!StateController.forceLVFleetRacing)
+            yc.boatNum = yc.team;
         yc.flag = texContr.yachtEntries[texContrKey].flag;
         // A missing texture is skipped, so a receiver is never sent null.
         if (texContr.yachtEntries[texContrKey].boatTexture != null)

@@ -44,9 +44,9 @@ public class PosRotTime
     chron = t;
     this.sails = sails;
     this.dataPnt = dataPnt;
-    // theta + 180 is passed to Sin and Cos unconverted, so 180 is added in radians.
-    tangX = Mathf.Sin(theta + 180);
-    tangY = Mathf.Cos(theta + 180);
+    // theta is in degrees; the tangent points a half turn from the heading.
+    tangX = Mathf.Sin((theta + 180) * Mathf.Deg2Rad);
+    tangY = Mathf.Cos((theta + 180) * Mathf.Deg2Rad);
     positionZ = 0;
   }
 

@@ -413,7 +413,11 @@ public class ServerData : MonoBehaviour
 		public IEnumerator openBinaryFile(byte[] data)
 		{
 			StateController.Instance.postRaceState = "BINARYLOADING";
-			UI_MainMenuHandler.Instance.setHardLoadingDetails("Processing Data...", 1f);
+			if(UI_MainMenuHandler.Instance != null) {
+				UI_MainMenuHandler.Instance.setHardLoadingDetails("Processing Data...", 1f);
+			} else {
+				NGUI_MainMenuHandler.Instance.setHardLoadingDetails("Processing Data...", 1f);
+			}
 
 			yield return null;
 
@@ -835,8 +839,9 @@ public class ServerData : MonoBehaviour
 					}
 
 				}else{
-					// A tail without its 16,3 is kept for the next read to complete.
-					if(data[data.Length-2] != 16 || data[data.Length-1] != 3){
+					// A tail without its 16,3 is kept for the next read to complete; a 16,3 that is the
+					// frame's own start or follows an escaped 16 does not end it.
+					if(data[data.Length-2] != 16 || data[data.Length-1] != 3 || idx > data.Length || (idx == data.Length-1 && idx > zeroIdx+4)){
 						remainingBytes = new byte[data.Length-zeroIdx];
 						Array.Copy(data, zeroIdx, remainingBytes, 0, remainingBytes.Length);
 						return;

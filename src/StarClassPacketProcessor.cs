@@ -45,8 +45,8 @@ public class StarClassPacketProcessor : MiroViaPacketProcessorV2
 			return;
 		}
 
-		// A team of 0 gives index -1, and a team above the entry count clamps to the last entry.
-		int teamIndex = Mathf.Clamp(yc.team,0,t.yachtEntries.Length) - 1;
+		// A team of 0 takes the first entry, and a team above the entry count clamps to the last entry.
+		int teamIndex = Mathf.Clamp(yc.team,1,t.yachtEntries.Length) - 1;
 
 		// Entries named "NONE" or left empty fall back to a generic "Boat N" label, but the flag
 		// is still taken from the entry.

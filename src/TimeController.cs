@@ -307,9 +307,9 @@ public class TimeController : MonoBehaviour {
         {
             // For the first 2 s after maxTime grows, the edge runs 2 s behind and advances in real
             // time. Example: 0.5 s after an update, actMaxTime = maxTime - 1.5. After that it
-            // holds at maxTime. Minutes is checked because Seconds is only the seconds component.
+            // holds at maxTime. The whole span is checked because Seconds is only the seconds component.
             TimeSpan diff = DateTime.Now.Subtract(liveRecMaxTime);
-            if (diff.Seconds < 2 && diff.Minutes < 1)
+            if (diff.TotalSeconds < 2)
                 actMaxTime = maxTime + diff.Seconds + (diff.Milliseconds / 1000.0f) - 2;
             else
                 actMaxTime = maxTime;

@@ -556,10 +556,10 @@ public class YachtController : MonoBehaviour {
 				PRTArr.Add(new PosRotTime(posX, posY, posZ, rot, heelAng, pitch, sails, t, true, status, speed, distToLeader));
 				posCurves.addCurves(t, PRTArr.Count, posX, posY, posZ, rot, heelAng, pitch, sails, foilPercentage);
 			}
-			else
+			else if (PRTArr.Count > 0)
 			{
 				// A status-only packet changes the latest sample in place. PosRotTime is copied on
-				// read, so it is written back. This needs at least one earlier sample.
+				// read, so it is written back. Before the first sample there is none to change.
 				PosRotTime prt = PRTArr[PRTArr.Count-1];
 				prt.status = status;
 				PRTArr[PRTArr.Count-1] = prt;
@@ -627,7 +627,9 @@ public class YachtController : MonoBehaviour {
 		get	{       
 			currentTime = yachtRaceLink.RaceTimeLink.raceTime;
 			// The curve index is clamped into PRTArr so a time outside the track still reads the
-			// first or last sample. This throws if PRTArr is empty.
+			// first or last sample. Before the first sample the status is 0.
+			if (PRTArr.Count == 0)
+				return 0;
 			int i = Mathf.Clamp(posCurves.getIndex(currentTime), 0, PRTArr.Count-1);
             return (int)PRTArr [i].status;
 		}
@@ -687,7 +689,9 @@ public class YachtController : MonoBehaviour {
 				
 		int legCount = 0;
 
-		// This needs at least one tracked position. With an empty PRTArr this throws.
+		// Without a tracked position there is no progress to compute yet.
+		if (PRTArr.Count == 0)
+			return;
 		float firstTime = PRTArr[0].chron;
 
 		// Before the boat's first sample there is no track, so progress is reported as zero.
@@ -872,12 +876,11 @@ public class YachtController : MonoBehaviour {
 	public bool getWakeVisibleModal(float thisOffset, float modal, bool bIsLeft) {
 		float shiftedTime = yachtRaceLink.RaceTimeLink.raceTime + thisOffset;
 		shiftedTime -= shiftedTime%modal;
-		return getFoilDown (shiftedTime, bIsLeft, getFlyingAtTime(shiftedTime));
+		return getFoilDown (shiftedTime - yachtRaceLink.RaceTimeLink.raceTime, bIsLeft, getFlyingAtTime(shiftedTime));
 	}
 
     /// <summary>
-    /// thisTime is an offset from race time, not an absolute time. The modal callers pass an
-    /// already shifted time, which gets race time added a second time.
+    /// thisTime is an offset from race time, not an absolute time.
     /// </summary>
     public bool getFoilDown(float thisTime, bool bIsLeft, bool bIsFlying)
     {
@@ -1014,6 +1017,7 @@ public class YachtController : MonoBehaviour {
 		// The index of the current sample selects the sail state. Sail IDs are discrete, so they
 		// are looked up and not interpolated.
 		int index = posCurves.getIndex(currentTime);
+		i = Mathf.Clamp(index, 0, PRTArr.Count-1);
 		transformLink.position = posCurves.getFlatPosition(currentTime);
 
 		boatSpd = posCurves.getCurveSpeed(currentTime);

@@ -261,7 +261,7 @@ public class YachtRace : MonoBehaviour {
 		var configIndex = (texContr.infoTitlesIndexString.Length>0) ? texContr.infoTitlesIndexString.Split('\n') : StateController.Instance.configLink.GetMatchInfoTitles().Split('\n');
 		foreach (string indexEntry in configIndex) {
 			string[] curLine = indexEntry.Split(';');
-			if (curLine [0].Equals(key+""))
+			if (curLine [0].Equals(key+"") && curLine.Length >= 4)
 			{
 				Debug.Log(curLine [0] + ";" + curLine [1] + ";" + curLine [2] + ";" + curLine [3]);
 				infoTitles[1] = curLine[2];
@@ -787,7 +787,7 @@ private void updateWind (){
 
 	public float GetLayLinesAngleDW () {
 		if (windManager)
-			return windManager.LLAngleUW;
+			return windManager.LLAngleDW;
 		// Downwind spread uses 1.3 times the lay-line angle; 10 kn gives 50.7 degrees, about 0.88
 		// rad.
 		return 1.3f  * GetLayLinesAngle () * Mathf.PI / 180;
@@ -1306,7 +1306,7 @@ private void updateWind (){
 			i = 1;
 			// Only the first thisMany boats in leader order are measured, at the given time along
 			// their position curves.
-			while(i < thisMany)
+			while(i < thisMany && i < yachts.Count)
 			{
 				YachtWrapper vx = yachts[i];
 				
@@ -1346,7 +1346,7 @@ private void updateWind (){
 			
 			// Starting at 0 counts the leader twice, which leaves the box unchanged.
 			i = 0;
-			while(i < thisMany)
+			while(i < thisMany && i < yachts.Count)
 			{
 				YachtWrapper vx = yachts[i];
 				

@@ -58,7 +58,7 @@ public class FeedTests
 
 	static string[] HostCalls(string prefix) { return AndroidJavaObject.HostCalls.Where(c => c.StartsWith(prefix)).ToArray(); }
 
-	static byte[] Frame(params byte[] body)
+	internal static byte[] Frame(params byte[] body)
 	{
 		var f = new List<byte> { 16 };
 		foreach (byte b in body)
@@ -69,6 +69,24 @@ public class FeedTests
 		f.Add(16);
 		f.Add(3);
 		return f.ToArray();
+	}
+
+	// Rewrites a race file of the scene's events in place.
+	internal static void Patch(string file, Func<byte[], byte[]> change)
+	{
+		string path = Path.Combine(TestScene.Folder, "events", file);
+		File.WriteAllBytes(path, change(File.ReadAllBytes(path)));
+	}
+
+	// The packets of a race file's frames, unescaped.
+	static List<byte[]> Bodies(byte[] file)
+	{
+		var bodies = new List<byte[]>();
+		var body = new List<byte>();
+		for (int i = 1; i < file.Length; i++)
+			if (file[i] == 16 && file[i + 1] == 3) { bodies.Add(body.ToArray()); body.Clear(); i += 2; }
+			else { body.Add(file[i]); if (file[i] == 16) i++; }
+		return bodies;
 	}
 
 	static byte[] Splash(string text)
@@ -229,6 +247,52 @@ public class FeedTests
 		}
 	}
 
+	// A key whose team bits are zero takes the bank's first entry: here GMA's boat (0x8141) sent as 0x8001.
+	[Fact]
+	public void Job6StarBoatWithoutTeamBitsTakesTheFirstEntry()
+	{
+		TestScene.Start();
+		Patch("STAR/STAR_R1.bin", d =>
+		{
+			for (int i = 0; i + 6 < d.Length; i++)
+				if (d[i] == 16 && d[i + 1] == 179 && d[i + 5] == 0x81 && d[i + 6] == 0x41) { d[i + 5] = 0x80; d[i + 6] = 1; }
+			return d;
+		});
+		TestScene.Load("STAR Venue");
+		Assert.Equal(new[] { "CPR", "PUM" }, Boats());
+	}
+
+	// Wind sensor packets are not tied to a race: sensor 2's packets sent with another source ID still reach the race.
+	[Fact]
+	public void Job6WindPointsOfAnotherSourceReachTheRace()
+	{
+		TestScene.Start();
+		Patch("Demo/Demo_R2.bin", d =>
+		{
+			for (int i = 0; i + 5 < d.Length; i++)
+				if (d[i] == 16 && d[i + 1] == 190 && d[i + 5] == 2) d[i + 4] = 99;
+			return d;
+		});
+		YachtRace race = TestScene.Load("Demo Venue");
+		Assert.Single(StateController.Instance.yachtRaces);
+		Assert.Equal(2, race.GetComponentsInChildren<WindPointController>().Length);
+	}
+
+	// A boat whose packets all come without a position (latitude and longitude zero: status only) has no track; the load and the frames run on without errors.
+	[Fact]
+	public void Job6BoatWithoutAPositionYetLeavesTheFramesRunning()
+	{
+		TestScene.Start();
+		Patch("PROCESSORU5/PROCESSORU5_R1.bin", d => Bodies(d).SelectMany(b =>
+		{
+			if (b[0] == 179 && b[4] == 0x80 && b[5] == 0x81)
+				for (int k = 10; k < 18; k++) b[k] = (byte)(k == 10 || k == 14 ? 0x80 : 0);
+			return Frame(b);
+		}).ToArray());
+		Assert.DoesNotContain("Exception", TestScene.Log(() => TestScene.Load("PROCESSORU5 Venue")));
+		Assert.Equal(new[] { "CPR", "TEL" }, Boats().OrderBy(n => n));
+	}
+
 	// Through the spectator socket: an escaped 16 (a 16-character text's length byte), a frame split
 	// over two reads, and short scrambled packets (207, 224) dropped without losing the frame after them.
 	[Fact]
@@ -253,6 +317,12 @@ public class FeedTests
 			Assert.Equal("Sixteen chars!!!", StateController.Instance.splashScreenMessage);
 			send(split.Skip(10).ToArray());
 			Assert.Equal("Split over reads", StateController.Instance.splashScreenMessage);
+
+			// A read that ends just after the next frame's 16 and type 3
+			byte[] next = Splash("Split after type");
+			send(Splash("Before the split").Concat(next.Take(2)).ToArray());
+			send(next.Skip(2).ToArray());
+			Assert.Equal("Split after type", StateController.Instance.splashScreenMessage);
 
 			send(Frame(207, 1, 2, 3, 4, 5, 6).Concat(Frame(224, 1, 2, 3)).Concat(Splash("After short ones")).ToArray());
 			Assert.Equal("After short ones", StateController.Instance.splashScreenMessage);

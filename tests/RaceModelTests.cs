@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,43 @@ public class RaceModelTests
 		Assert.Equal(100000f, clock.markTimesCopy[1]);
 		Assert.Equal(0, clock.GetMarkAtTime(399f));
 		Assert.Equal(2, clock.GetMarkAtTime(400f));
+	}
+
+	[Fact]
+	public void SouthernAndWesternDegreesTakeTheirMinutesAwayFromZero()
+	{
+		GPSDegMinSec gps = new GPSDegMinSec { degLat = -10, minLat = 30, degLon = -3, minLon = 15, secLon = 36f };
+		Assert.Equal(-10.5f, gps.DecimalLatitude, 4);
+		Assert.Equal(-3.26f, gps.DecimalLongitude, 4);
+	}
+
+	// Once the wind has come, the downwind lay lines take the wind manager's downwind angle (65% of the upwind one).
+	[Fact]
+	public void DownwindLayLinesTakeTheDownwindAngle()
+	{
+		TestScene.Start();
+		TestScene.Load("Demo Venue");
+		Assert.NotNull(StateController.Instance.getActiveYachtRace().windManager);
+		Assert.Equal(0.65f * StateController.Instance.GetLayLinesAngleUW(), StateController.Instance.GetLayLinesAngleDW(), 4);
+	}
+
+	// Mark 2 gets a hidden sample between its two visible ones: with three samples, the buoy hides once that time has passed.
+	[Fact]
+	public void DataControlledBuoyTakesTheStateOfItsLatestSample()
+	{
+		TestScene.Start();
+		byte[] hidden = FeedTests.Frame(0xB5, 1, 0x03, 0xFD, 0, 2, 1, 0, 0x32, 0, 0x4D, 0x0E, 0x90, 0x7F, 0xFF, 0x15, 0xA0, 0x80, 0, 0xC3, 0x50, 0, 0, 0, 0xFF);
+		// after the course information and the first five marks
+		FeedTests.Patch("Demo/Demo_R2.bin", d => d.Take(160).Concat(hidden).Concat(d.Skip(160)).ToArray());
+		YachtRace race = TestScene.Load("Demo Venue");
+		BuoyController mark = race.GetComponentsInChildren<BuoyController>().Single(b => b.ID == 2);
+		EngineHost.Command("click Stop");
+		StateController.Instance.toTimeAbs(50490f);
+		EngineHost.Frames(3);
+		Assert.True(mark.shouldBeVisible());
+		StateController.Instance.toTimeAbs(50550f);
+		EngineHost.Frames(3);
+		Assert.False(mark.shouldBeVisible());
 	}
 
 	[Fact]
