@@ -35,14 +35,15 @@ public class AnimatedTexture2D : MonoBehaviour
 		if(currentTime - lastTime > frameTime) {
 			switch(type) {
 				case AnimatedTextureType.LOOP:
-					// The loop wraps at Length - 1, so the last texture is skipped while looping.
-					// Example: 4 textures cycle 0, 1, 2.
-					idx = (int)Mathf.Repeat((float)(idx += playDirection), targets.Length - 1);
+					// The loop wraps at Length, so every texture is shown. Example: 4 textures
+					// cycle 0, 1, 2, 3.
+					idx = (int)Mathf.Repeat((float)(idx += playDirection), targets.Length);
 					break;
 				case AnimatedTextureType.FORWARDREVERSE:
-					// Clamped at the ends; playDirection never flips here, so the animation stops
-					// on the end frame.
+					// Clamped at the ends; playDirection flips there, so the animation plays back
+					// the other way.
 					idx = Mathf.Clamp((idx += playDirection), 0, targets.Length - 1);
+					if(idx == 0 || idx == targets.Length - 1) playDirection = -playDirection;
 					break;
 				default:
 					break;

@@ -95,8 +95,9 @@ private void Awake() {
 	protected abstract void PromptedAwake();
 
     void OnDestroy() {
-            // Source meshes are destroyed only on mobile platforms.
-            if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
+            // Source meshes are destroyed only on mobile platforms, and only when they are this
+            // sail's own copies taken from its children; a model's or the inspector's are shared.
+            if (getSourceMeshesInChildren && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)) {
                 foreach (Mesh mesh in m_Meshes) {
                     DestroyImmediate(mesh, true);
                 }
@@ -107,9 +108,10 @@ private void Awake() {
     }
     protected void GetTargNamesFromFile() {
             string[] names = targNamesTxt.text.Split('\n');
-            // Fewer lines than targets is only logged; the copy below then goes out of range.
+            // Fewer lines than targets is logged, and only the lines there are are copied; the
+            // names left unset leave their meshes unset for the check in Awake.
             if (names.Length < targNames.Length) {Debug.Log("Number of file targets is less than required");}
-            for (int i = 0; i < targNames.Length; i++) {targNames[i] = names[i];}
+            for (int i = 0; i < targNames.Length && i < names.Length; i++) {targNames[i] = names[i];}
         }
         private void GetMeshesFromModel() {
             if (m_Meshes.Length != targNames.Length) { Debug.Log("Error with mesh names and/or mesh count"); return; }

@@ -45,8 +45,8 @@ public class SkyControl : MonoBehaviour {
 			new Keyframe(1+dawnDuration, 1), new Keyframe(2-dawnDuration,1), new Keyframe(2,0));
 		// Night weight is 1 around each whole-number progress and 0 across the day, crossing over
 		// within half a dawnDuration either side.
-		dayNight=new AnimationCurve(new Keyframe(-dawnDuration/2,1), new Keyframe(dawnDuration/2, 0), new Keyframe(1-dawnDuration/2,0), new Keyframe(1+dawnDuration/2,1),
-			new Keyframe(2-dawnDuration/2,1), new Keyframe(2+dawnDuration/2,0));
+		dayNight=new AnimationCurve(new Keyframe(-dawnDuration/2,1), new Keyframe(dawnDuration/2, 0), new Keyframe(1-dawnDuration/2,0), new Keyframe(1,1), new Keyframe(1+dawnDuration/2,0),
+			new Keyframe(2-dawnDuration/2,0), new Keyframe(2+dawnDuration/2,1));
 	}
 	/// <summary>
 	/// Wraps the yaw into [-180, 180) and offsets four flare matrices a quarter turn apart, one
@@ -109,7 +109,7 @@ public class SkyControl : MonoBehaviour {
 
 
 			// Uses the sun's local yaw, so the flare follows the sun's heading around the sky.
-			SetSunFlare(sunObject.transform.localEulerAngles[1]);
+			if(sunObject) {SetSunFlare(sunObject.transform.localEulerAngles[1]);}
 
 			skyboxMaterial.SetColor("_CloudCombine", Color.white*(1f-clearness));
 			skyboxMaterial.SetColor("_NightCombine", Color.white*dayNight.Evaluate(dayProgress)); 

@@ -34,6 +34,7 @@ public class SpeedBillboard : UI_Label {
 			}
 		} else {
 			Destroy(gameObject);
+			return;
 		}
 
 		// Fades in or out over about one second, clamped to 0..1.

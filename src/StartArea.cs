@@ -322,9 +322,9 @@ public class StartArea : MonoBehaviour {
 			
 		}else{
 
-			// Checking only the start-line renderer avoids redundant writes, but it assumes all
-			// four renderers were disabled together.
-			if(lineLinkRend.enabled){
+			// Checking the start-line renderer and the first area line (the other two go with it)
+			// avoids redundant writes; either may be shown while the other is hidden.
+			if(lineLinkRend.enabled || line1Rend.enabled){
 				
 				lineLinkRend.enabled = false;
 				line1Rend.enabled = false;

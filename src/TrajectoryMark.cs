@@ -48,10 +48,6 @@ public class TrajectoryMark : MonoBehaviour {
 	}
 	
 	public void setCircle(int pntCount) {
-        // A count of 10 leaves the line as it is, without rebuilding it.
-        if (pntCount == 10)
-            return;
-
         lineLink.SetVertexCount(pntCount + 1);
 		int i;
 		
@@ -72,11 +68,15 @@ public class TrajectoryMark : MonoBehaviour {
 			rend.enabled = true;
 		}
 
-		// sharedMaterial is changed, so every marker using this material gets the same alpha.
-		Color col = rend.sharedMaterial.color;
+		// The marker's own material copy is changed, so each marker fades by its own age.
+		Color col = rend.material.color;
 		col.a = decay;
 
-		rend.sharedMaterial.color = col;
+		rend.material.color = col;
+	}
+
+	void OnDestroy() {
+		Destroy(rend.material);
 	}
 	
 	float age;

@@ -255,6 +255,7 @@ public class WakeNormal : MonoBehaviour {
 			if(i>0)
 			{
 				verts[i+wakeLength]=(centralVerts[i-1]+centralVerts[i])* 0.5f + tanget;
+				verts[i+2*wakeLength]=(centralVerts[i-1]+centralVerts[i])* 0.5f - tanget;
 				vertCols[i+wakeLength] = new Color(1,1,1,1);
 				vertCols[i+2*wakeLength] = new Color(1,1,1,1);
 				uv[i+wakeLength] = new Vector2(dv-0.2f,1f);

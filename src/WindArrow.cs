@@ -62,6 +62,13 @@ public class WindArrow : MonoBehaviour {
 		Destroy(gameObject, 0f);
 	}
 	
+	void OnDestroy()
+	{
+		// The arrow's own mesh and material copy go with it.
+		Destroy(this.mesh);
+		Destroy(rend.sharedMaterial);
+	}
+	
 	/// <summary>
 	/// Creates an Arrow - uses two triangle strips.
 	/// </summary>

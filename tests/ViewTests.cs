@@ -180,6 +180,9 @@ public class ViewTests
 			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(90);
 		Assert.True(wind.childCount > 0);
+		// Each wind arrow's own mesh and material copy go with it when the arrows are switched off
+		Object[] made = wind.GetComponentsInChildren<WindArrow>().SelectMany(a => new Object[] { a.GetComponent<MeshFilter>().sharedMesh, a.GetComponent<Renderer>().sharedMaterial }).Where(o => o != null).ToArray();
+		Assert.Contains(made, o => o is Mesh);
 		// An arrow per wind point, blue to red with its speed: 11.5 and 29 knots
 		Assert.Equal(new[] { "RGBA(0.500, 0.000, 0.500, 1.000)", "RGBA(1.000, 0.000, 0.000, 1.000)" }, winds.Where(r => r.enabled).Select(r => r.sharedMaterial.color.ToString()));
 		Assert.True(adv.enabled && trail.enabled);
@@ -193,6 +196,7 @@ public class ViewTests
 			EngineHost.Command("click " + toggle + "Toggle");
 		EngineHost.Frames(150);
 		Assert.Equal(0, wind.childCount);
+		Assert.True(made.All(o => o == null));
 		Assert.False(adv.enabled || trail.enabled || winds.Any(r => r.enabled));
 		Assert.True(tracks.All(r => r.enabled) && !speeds.Any(r => r.enabled) && !dist.enabled);
 		EngineHost.Command("click AdvantageLineToggle");
@@ -244,5 +248,21 @@ public class ViewTests
 		TestScene.Until(() => race.Yachts.All(y => y.contr.transform.Find("Hull").GetComponent<Renderer>().sharedMaterial.mainTexture is RenderTexture));
 		EngineHost.Frames(5);
 		Assert.Equal(new[] { "invitational", null }, race.Yachts.Select(y => y.contr.transform.Find("Hull/Invitational").GetComponent<Renderer>().sharedMaterial.mainTexture?.name));
+	}
+
+	[Fact]
+	public void OnAndroidTheNextEventsBoatsStillMorphTheirSails()
+	{
+		Demo();
+		Application.platform = RuntimePlatform.Android;
+		try
+		{
+			EngineHost.Command("send NGUITopBar menuReturn");
+			YachtRace race = TestScene.Load("Demo2 Venue");
+			EngineHost.Command("click Play");
+			EngineHost.Frames(600);
+			Assert.All(race.Yachts, y => Assert.NotEqual(0f, y.contr.transform.Find("Hull/Mainsail").GetComponent<MeshFilter>().mesh.vertices[2].x));
+		}
+		finally { Application.platform = RuntimePlatform.WindowsPlayer; }
 	}
 }
