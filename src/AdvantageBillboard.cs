@@ -41,6 +41,7 @@ public class AdvantageBillboard : SpeedBillboard
 		else
 		{
 			Destroy(gameObject);
+			return;
 		}
 		
 		

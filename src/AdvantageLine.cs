@@ -428,7 +428,7 @@ public class AdvantageLine : UI_freeLabelBase
 		this.calculateVerts();
 		this.calculateUVs();
 		// rotate the arrow
-		this.arrowTran.eulerAngles = new Vector3(this.arrowTran.eulerAngles.z, Quaternion.FromToRotation(Vector3.forward, arPerp).eulerAngles.y + 90f, this.arrowTran.eulerAngles.z);
+		this.arrowTran.eulerAngles = new Vector3(this.arrowTran.eulerAngles.x, Quaternion.FromToRotation(Vector3.forward, arPerp).eulerAngles.y + 90f, this.arrowTran.eulerAngles.z);
 
 		// work out left and right lines
 		float lineWidth = Mathf.Max(Vector3.Distance(pos1[0], pos1[1]) + 40f, 200f);

@@ -103,9 +103,9 @@ public class JibSailMorph : SailMorphBase {
 		else
 			sailHeight = 0;
 		if(Left)
-			sailSwing = morphPathLeftRight.Length-1;
-		else
 			sailSwing = 0;
+		else
+			sailSwing = morphPathLeftRight.Length-1;
 	}
 	
 	private void Update() {

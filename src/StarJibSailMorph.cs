@@ -178,19 +178,16 @@ public class StarJibSailMorph : SailMorphBase   {
 		// Wind angle 180 maps to 0; angles of 0 or 360 map to +MaxSailAngle and -MaxSailAngle.
 		sailAngle = Mathf.Clamp(-MaxSailAngle*(angle-180)/180,-MaxSailAngle,MaxSailAngle);
 		
-		if (!manualOveride){
+		if (Up) {
 			
-			if (Up) {
-				
-				// Hoisting lowers fFractionOut, which weights the blend toward the left/right
-				// pair.
-				fFractionOut = Mathf.Clamp01 (fFractionOut - hoistadd);
-				
-				
-			}
-			else{
-				fFractionOut = Mathf.Clamp01 (fFractionOut + hoistadd);
-			}
+			// Hoisting lowers fFractionOut, which weights the blend toward the left/right
+			// pair.
+			fFractionOut = Mathf.Clamp01 (fFractionOut - hoistadd);
+			
+			
+		}
+		else{
+			fFractionOut = Mathf.Clamp01 (fFractionOut + hoistadd);
 		}
 		if (swingSail){
 			if (Left){

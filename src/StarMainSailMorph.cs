@@ -83,6 +83,7 @@ public class StarMainSailMorph : SailMorphBase   {
 		m_SrcMesh = srcIndex;
 		m_DstMesh = dstIndex;
 		m_Weight = fraction;
+		m_forward = forward;
 		
 	}
 	

@@ -158,13 +158,13 @@ public class StretchArrow : SpeedStretchArrow
 				Vector3 dif = (targ2.position - targ1.position);
 				dist = dif.magnitude;
 				// Acos gives 0..180 degrees from +z, so the sign of x picks the side; dist of zero
-				// makes this NaN when both yachts coincide.
+				// makes this NaN when both yachts coincide, and the rotation is then left as it was.
 				float angle = Mathf.Acos(dif.z/dist)*180f/Mathf.PI;
 				
 				//rotate the Quaternion
 				if(dif.x > 0){
 					GOTran.rotation = Quaternion.Euler(0,angle,0);
-				} else {
+				} else if(dist > 0f) {
 					GOTran.rotation = Quaternion.Euler(0,180 - angle,0);
 				}
 			}

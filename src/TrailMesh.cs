@@ -253,12 +253,12 @@ public class TrailMesh : MonoBehaviour
         int uv2Idx = vertIdx + trailPointVertCount;
 
         // Always writes trailPointSideCount * 2 vertices. For quads the count is forced to 2,
-        // which matches the 4 corners.
+        // which matches the 4 corners. A ring that is not visible is written fully transparent.
         for (int i = 0; i < (trailPointSideCount * 2); i++)
         {
             verts[i + vertIdx] = circle[i] + pos;
             uv2s[i + vertIdx] = circleUV[i];
-            cols[i + vertIdx] = colour;
+            cols[i + vertIdx] = visible ? colour : new Color(colour.r, colour.g, colour.b, 0f);
         }
         if (bUpdate)
             UpdateMesh();

@@ -22,7 +22,7 @@ public class WingParentMorph : reciever_Sail
 			baseTransformLink = transform.parent.parent.parent;
 		
 		transformLink = transform;
-		if(Application.platform != RuntimePlatform.IPhonePlayer || Application.platform != RuntimePlatform.Android)
+		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)
 			rend = GetComponent<Renderer>();
 	}
 
@@ -42,7 +42,7 @@ public class WingParentMorph : reciever_Sail
 			angle = yachtRaceLink.getAngleToWind(baseTransformLink.eulerAngles.y);
 		}
 		
-		if(Application.platform != RuntimePlatform.IPhonePlayer || Application.platform != RuntimePlatform.Android)
+		if(Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)
 		{
 
 			if(rend.enabled != sailUsed){

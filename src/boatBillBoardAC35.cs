@@ -32,6 +32,7 @@ public class boatBillBoardAC35 : boatBillBoard
 		if(flagResource == null)
 		{
 			Debug.Log("Flag for "+ourYacht.teamName+" : "+filepath+" not found");
+			yield break;
 		}
 
 		var flagPack = ((GameObject)flagResource).GetComponent<UIAtlas>();

@@ -265,7 +265,7 @@ public class wakeCurved : MonoBehaviour {
 					// Near rows follow the exact path; farther rows use the stepped sampler so
 					// they match the stepped UV timing in CalculateVerts.
 					if (i>blendZone)
-						centralVerts[i] = yachtLink.getCurveStepModal(-i*wakeFrequency,.5f);
+						centralVerts[i] = yachtLink.getCurveStepModal(-i*wakeFrequency,wakeFrequency);
 					else
 						centralVerts[i] = yachtLink.getCurveStep(-i*wakeFrequency);
 				}
