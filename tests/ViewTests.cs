@@ -260,8 +260,9 @@ public class ViewTests
 			EngineHost.Command("send NGUITopBar menuReturn");
 			YachtRace race = TestScene.Load("Demo2 Venue");
 			EngineHost.Command("click Play");
-			EngineHost.Frames(600);
-			Assert.All(race.Yachts, y => Assert.NotEqual(0f, y.contr.transform.Find("Hull/Mainsail").GetComponent<MeshFilter>().mesh.vertices[2].x));
+			EngineHost.Frames(1200);
+			// The first race's boats are gone; the shared source meshes stay for these boats, whose clews swing out to a side
+			Assert.All(race.Yachts, y => Assert.InRange(Mathf.Abs(y.contr.transform.Find("Hull/Mainsail").GetComponent<MeshFilter>().mesh.vertices[2].x), 0.5f, 2f));
 		}
 		finally { Application.platform = RuntimePlatform.WindowsPlayer; }
 	}
