@@ -108,8 +108,8 @@ private void Awake() {
     }
     protected void GetTargNamesFromFile() {
             string[] names = targNamesTxt.text.Split('\n');
-            // Fewer lines than targets is logged, and only the lines there are are copied; the
-            // names left unset leave their meshes unset for the check in Awake.
+            // Fewer lines than targets is logged, and only as many names as there are lines are
+            // copied; a name left unset leaves its mesh unset for the check in Awake.
             if (names.Length < targNames.Length) {Debug.Log("Number of file targets is less than required");}
             for (int i = 0; i < targNames.Length && i < names.Length; i++) {targNames[i] = names[i];}
         }
