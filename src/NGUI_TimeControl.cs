@@ -78,7 +78,7 @@ public class NGUI_TimeControl : NGUI_Base
     {
         stateLink.rewind();
         currentPlayBackMode = ePlayBackMode.PLAY;
-        currentTimeStep = 1;
+        currentTimeStep = 0;
         StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = timeSteps[currentTimeStep];
     }
 
@@ -158,8 +158,9 @@ public class NGUI_TimeControl : NGUI_Base
         }
         else
         {
-            // Non-positive steps play backwards at the mirrored magnitude, e.g. step -3 gives -8.
-            StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = -timeSteps[Mathf.Abs(currentTimeStep)];
+            // Non-positive steps play backwards at the mirrored magnitude, e.g. step -3 gives 8, which
+            // TimeController runs backwards in FBWD.
+            StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = timeSteps[Mathf.Abs(currentTimeStep)];
 
         }
 

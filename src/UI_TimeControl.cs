@@ -66,7 +66,7 @@ public class UI_TimeControl : MonoBehaviour
 	{
 		StateController.Instance.rewind();
 		currentPlayBackMode =  ePlayBackMode.PLAY;
-		currentTimeStep = 1;
+		currentTimeStep = 0;
 		StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = (float)timeSteps[currentTimeStep];
 	}
 	
@@ -183,14 +183,15 @@ public class UI_TimeControl : MonoBehaviour
 			currentTimeStep = timeSteps.Length - 1;
 		}
 		
-		// Zero and negative steps run backwards: step -2 gives scale -4.
+		// Zero and negative steps run backwards: step -2 gives scale 4, which TimeController runs
+		// backwards in FBWD.
 		if(currentTimeStep>0)
 		{
 			StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = (float)timeSteps[currentTimeStep] ;
 		}
 		else
 		{
-			StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = -(float)timeSteps[Mathf.Abs(currentTimeStep)] ;
+			StateController.Instance.getActiveYachtRace().RaceTimeLink.raceTimeScale = (float)timeSteps[Mathf.Abs(currentTimeStep)] ;
 		}
 		// Step 1 is PLAY, above is FFWD, 0 and below FBWD.
 		if(currentTimeStep==1)

@@ -49,6 +49,18 @@ public class ReplayTests
 		Click("FastRewind");
 		EngineHost.Frames(30);
 		Assert.InRange(t - Now(), 1f, 1.2f);
+		// A fast forward while rewinding at 2x slows the rewind to 1x
+		At(100);
+		Click("FastRewind");
+		Click("FastForward");
+		t = Now();
+		EngineHost.Frames(30);
+		Assert.InRange(t - Now(), 1f, 1.2f);
+		// Rewind plays from before the start at normal speed
+		Click("Rewind");
+		t = Now();
+		EngineHost.Frames(30);
+		Assert.InRange(Now() - t, 1f, 1.2f);
 
 		At(60);
 		Near(-187.87f, 212.13f, Boat("PUM"));
@@ -98,6 +110,12 @@ public class ReplayTests
 		Assert.Equal(0f, Now(), 1);
 		EngineHost.Command("drag NGUITimeSlider 0.75");
 		Assert.Equal(138.16f, Now(), 1);
+		// NGUI's rewind sets normal speed for the playing clock
+		Click("Play");
+		EngineHost.Command("send NGUI rewind");
+		float t = Now();
+		EngineHost.Frames(30);
+		Assert.InRange(Now() - t, 1f, 1.2f);
 	}
 
 	// Rows top-down on the uGUI board, then by entry name on the NGUI board: place, name, gap, and "~" when dimmed.
