@@ -111,13 +111,13 @@ public class OnGUIDisplaySolvetro : OnGUIDisplayObject {
 
             for (int i = 0; i < boatRecords.Count; ++i)
             {
-                // Splits rows into columns of Count/2; fewer than two records makes that divisor 0
-                // and throws.
-                float offset = (boatRecords.Count / 2) - (i % (boatRecords.Count / 2));
+                // Splits rows into two columns of (Count+1)/2 rows; an odd last record ends the
+                // second column.
+                float offset = ((boatRecords.Count + 1) / 2) - (i % ((boatRecords.Count + 1) / 2));
                 // Index 7 of 10 rows goes to column 1, three rows from the column base.
-                GUI.DrawTexture(new Rect(listOffset[0] + Mathf.FloorToInt(i / (boatRecords.Count / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), rowTexture);
-                GUI.Label(new Rect(listOffset[0] + Mathf.FloorToInt(i / (boatRecords.Count / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), "" + (i + 1) + ": " + boatNames[i], titles);
-                GUI.Label(new Rect(listOffset[0] + Mathf.FloorToInt(i / (boatRecords.Count / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), boatScores[i] + "  ", scores);
+                GUI.DrawTexture(new Rect(listOffset[0] + Mathf.FloorToInt(i / ((boatRecords.Count + 1) / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), rowTexture);
+                GUI.Label(new Rect(listOffset[0] + Mathf.FloorToInt(i / ((boatRecords.Count + 1) / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), "" + (i + 1) + ": " + boatNames[i], titles);
+                GUI.Label(new Rect(listOffset[0] + Mathf.FloorToInt(i / ((boatRecords.Count + 1) / 2)) * lineLength, Screen.height - listOffset[1] - offset * lineHeight, lineLength - lineMargin, lineHeight), boatScores[i] + "  ", scores);
             }
         }
     }

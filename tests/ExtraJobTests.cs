@@ -91,6 +91,13 @@ public class ExtraJobTests
 		EngineHost.Frames(1);
 		Assert.Contains("1: TEL", EngineHost.ScreenText());
 		Assert.Contains("4: PUM", EngineHost.ScreenText());
+
+		// A file of one record (Demo2's LeadBoat.txt: "2011;5") shows it
+		TestScene.Start(null, "set Scores OnGUIDisplaySolvetro scoresFile events/Demo2/LeadBoat.txt");
+		scores = GameObject.Find("Scores").GetComponent<OnGUIDisplaySolvetro>();
+		TestScene.Until(() => scores.boatRecords.Count > 0);
+		EngineHost.Frames(1);
+		Assert.Contains("1: 2011", EngineHost.ScreenText());
 	}
 
 	[Fact]
