@@ -98,7 +98,7 @@ public class BoatFlagItem
 		// flag-heights above the point.
 		float newPos = (float)Screen.height - screenPnt.y - 3f * this.flagSize[1] * this.iPadScale;
 
-		GUI.DrawTexture(new Rect(screenPnt.x + this.flagOffset[0], newPos + this.flagOffset[1], this.flagSize[0] * this.iPadScale + this.flagOffset[0], this.flagSize[1] * this.iPadScale + this.flagOffset[1]), this.flag);
+		GUI.DrawTexture(new Rect(screenPnt.x + this.flagOffset[0], newPos + this.flagOffset[1], this.flagSize[0] * this.iPadScale, this.flagSize[1] * this.iPadScale), this.flag);
 		// draw the white line
 		GUI.DrawTexture(new Rect(screenPnt.x, newPos + 5f * this.iPadScale, this.iPadScale * 1f, 3f * this.flagSize[1] * this.iPadScale), this.whitePixel);
 		if(this.bNormalRace) {

@@ -272,7 +272,7 @@ public class MouseOrbitZoom : MonoBehaviour {
     	// This faster speed stays in effect for later transitions too, since nothing shown resets
     	// it.
     	propnSpeed = 1.3f;
-    	mode = activeMode;
+    	mode = TARGETMODE;
     	activeMode = -1;
     }
 

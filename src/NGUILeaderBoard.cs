@@ -131,7 +131,7 @@ public class NGUILeaderBoard : MonoBehaviour
             {
             	bDisplayTimes = true;	//grayed out
             	if(!timesCheckbox.isChecked)
-            		timesCheckbox.isChecked = false;
+            		timesCheckbox.isChecked = true;
             	timesCheckbox.gameObject.SetActive(false);
             }
             else
@@ -254,11 +254,11 @@ public class NGUILeaderBoard : MonoBehaviour
                     if (i == 0)
                         diststr = "";
 
-                    if (race.Yachts[i].contr.ourLegendEntry == null)
+                    if (markRoundingOrder[i].contr.ourLegendEntry == null)
                         bRequestPopulate = true;
                     else
                     {
-                    	if (i + 1 != race.Yachts[i].contr.ourLegendEntry.placing)
+                    	if (i + 1 != markRoundingOrder[i].contr.ourLegendEntry.placing)
                         	ourGrid.repositionNow = true;
                         markRoundingOrder[i].contr.ourLegendEntry.setvalues(i + 1, markRoundingOrder[i].contr.teamName, markRoundingOrder[i].contr.legendHover, diststr, markRoundingOrder[i].contr.colour,alpha,markRoundingOrder[i]);
 	                

@@ -175,7 +175,7 @@ public class NGUI_MainMenuHandler : MonoBehaviour
 		    	setLoadingComments("NO CONNECTION");
 				loadingButton.color	= Color.red;
 			}
-			else if(ServerData.Instance.connected == true && ServerData.Instance.heartBeat == true)
+			else if(ServerData.Instance.connected == true && ServerData.Instance.heartBeat == true && ServerData.Instance.firstBoat == false)
 			{
 		    	setLoadingComments("CONNECTED - OPEN CHANNEL");
 				loadingButton.color	= Color.magenta;

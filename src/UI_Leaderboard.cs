@@ -134,7 +134,7 @@ public class UI_LeaderBoard : MonoBehaviour {
 				{
 					if (!timesCheckbox.isChecked)
 					{
-						timesCheckbox.isChecked = false;
+						timesCheckbox.isChecked = true;
 					}
 					timesCheckbox.gameObject.SetActive(false);
 				}

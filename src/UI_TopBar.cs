@@ -33,12 +33,12 @@ public class UI_TopBar : MonoBehaviour
 			}
 			
 			// Speed trials rewrite the title every frame with the round.
-			if(race.speedTrials)
+			if(race != null && race.speedTrials)
 			{
 				pushTitles(race.InfoTitles[1].ToUpper() + " Round - "+ race.RaceTimeLink.SpeedTrialRound);
 			}
 			
-			if(raceTimeLabel)
+			if(raceTimeLabel && race != null)
 			{
 				raceTimeLabel.text = race.ElapsedTimeStr;
 			}

@@ -77,8 +77,8 @@ public class flyTimeControl : MonoBehaviour
 			bHasData = false;
 		}
 		
-		// Runs every frame and indexes Yachts[0] and [1] without checks, so the race must hold as
-		// many yachts as boatCount reports.
+		// Runs every frame once a race is bound and indexes Yachts[0] and [1] without checks, so the
+		// race must hold as many yachts as boatCount reports.
 		if(StateController.Instance.boatCount() > 1)
 		{
 			if(entryLeft.ourYacht == null || entryRight.ourYacht == null)
@@ -86,7 +86,7 @@ public class flyTimeControl : MonoBehaviour
 				assignBoatData(race.Yachts[0].contr,race.Yachts[1].contr);
 			}
 		}
-		else
+		else if(race != null)
 		{
 			if(entryLeft.ourYacht == null)
 			{
@@ -111,7 +111,7 @@ public class flyTimeControl : MonoBehaviour
 				
 		}
 
-		if(entryLeft.ourYacht.getFlying())
+		if(entryLeft.ourYacht != null && entryLeft.ourYacht.getFlying())
 		{
 			systemGotFlyData();
 		}
