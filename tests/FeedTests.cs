@@ -139,6 +139,7 @@ public class FeedTests
 			Assert.Equal(3013, Active().ID);
 			Assert.Equal(new[] { "PUM", "TEL" }, Boats());
 			Assert.Equal("CONNECTED - RECEIVING RACE DATA", comments.text);
+			Assert.Equal("CONNECTED - RECEIVING RACE DATA", NGUI_MainMenuHandler.Instance.loadingComments.text);
 			Assert.False(UI_MainMenuHandler.Instance.MainMenu_Base.activeSelf);
 		}
 
