@@ -182,13 +182,15 @@ public class FileLoadManager : MonoBehaviour
 
         if (setNode != null)
         {
-            // Assumes the platform tag exists once settings is found; a missing tag leaves setNode
-            // null.
+            // A missing platform tag leaves setNode null, and the inspector's values decide.
             setNode = setNode.GetNode(xmltag + ">0");
 
-            // If the attribute does not parse, TryParse sets loadFromDataPath to false.
-            bool.TryParse(setNode.GetValue("@usedatapath"), out loadFromDataPath);
-            srcFolder = setNode.GetValue("@folder");
+            if (setNode != null)
+            {
+                // If the attribute does not parse, TryParse sets loadFromDataPath to false.
+                bool.TryParse(setNode.GetValue("@usedatapath"), out loadFromDataPath);
+                srcFolder = setNode.GetValue("@folder");
+            }
         }
 
 

@@ -61,8 +61,8 @@ public class InvitationalTextureReplacer : MonoBehaviour {
 		int boatNum = -1;
 		// Second semicolon field is the team number; a missing or bad value ends the lookup with
 		// no change.
-		if (boatRecord.Length > 1)
-			int.TryParse(boatRecord[1], out boatNum);
+		if (boatRecord.Length > 1 && !int.TryParse(boatRecord[1], out boatNum))
+			boatNum = -1;
 		if (boatNum < 0)
 			yield break;
 

@@ -38,6 +38,10 @@ public class PatchImport : MonoBehaviour {
   private bool bNeedRender;
   private string currentImage;
   private WWW newTexWWW;
+  /// <summary>
+  /// The textures made for this boat's PNG patches, destroyed with the patches.
+  /// </summary>
+  private List<Texture2D> patchTextures = new List<Texture2D>();
   private int trimLength = 14;
 
   protected int raceID = -1;
@@ -99,6 +103,9 @@ public class PatchImport : MonoBehaviour {
     RenderTexture.active = null;
     foreach (GameObject obj in patches)
       Destroy(obj.gameObject);
+    foreach (Texture2D tex in patchTextures)
+      Destroy(tex);
+    patchTextures.Clear();
   }
 
   public void addYachtCall(YachtController thisYacht, int thisTeam)
@@ -167,8 +174,7 @@ public class PatchImport : MonoBehaviour {
       
       Debug.Log(legendName);
       Debug.Log(boatTex.GetValue("@name"));
-      // This only logs the node when the label is missing; the length check below still runs on
-      // the same value.
+      // A missing label logs the node and leaves an empty label for the length check below.
       try
       {
           int A = legendName.Length;
@@ -176,6 +182,7 @@ public class PatchImport : MonoBehaviour {
       catch
       {
           Debug.Log(boatTex);
+          legendName = string.Empty;
       }
       
       // With trimLength 14 a longer label keeps its first 12 characters plus "...", giving 15
@@ -248,6 +255,7 @@ public class PatchImport : MonoBehaviour {
             else
             {
               Texture2D texture = new Texture2D(imageSquare, imageSquare, TextureFormat.RGBA32, false);
+              patchTextures.Add(texture);
               newTexWWW.LoadImageIntoTexture(texture);
               texture.anisoLevel = 9;
               texture.filterMode = FilterMode.Bilinear;
@@ -297,6 +305,9 @@ public class PatchImport : MonoBehaviour {
 
       foreach (GameObject obj in patches)
         Destroy(obj.gameObject);
+      foreach (Texture2D tex in patchTextures)
+        Destroy(tex);
+      patchTextures.Clear();
     }
 
     textureQueue.Dequeue();

@@ -109,6 +109,7 @@ public class ResourceLoader
             // the same path.
             if (newfilewww.bytes.Length > 0)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(persistentPath));
                 FileStream saveFile = new FileStream(persistentPath, FileMode.Create);
                 saveFile.Write(newfilewww.bytes,0,newfilewww.bytes.Length);
                 saveFile.Close();
@@ -192,6 +193,7 @@ public class ResourceLoader
 
             if (newfilewww.bytes.Length > 0)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(persistentPath));
                 FileStream saveFile = new FileStream(persistentPath, FileMode.Create);
                 saveFile.Write(newfilewww.bytes,0,newfilewww.bytes.Length);
                 saveFile.Close();
@@ -242,8 +244,10 @@ public class ResourceLoader
             }
             else
             {
-                // The sprite spans the whole texture, with its pivot at the centre.
-                tex = Sprite.Create(filewww.texture, new Rect(0, 0, filewww.texture.width, filewww.texture.height), new Vector2(0.5f, 0.5f));
+                // The sprite spans the whole texture, with its pivot at the centre. Each read of
+                // texture makes a new one, so it is read once.
+                Texture2D fileTex = filewww.texture;
+                tex = Sprite.Create(fileTex, new Rect(0, 0, fileTex.width, fileTex.height), new Vector2(0.5f, 0.5f));
                 if (tex != null)
                 {
                     Debug.Log("Persistent download of " + fileSimple + " successful");
@@ -268,9 +272,11 @@ public class ResourceLoader
                 // file was not successfully downloaded
                 yield break;
             }
-            tex = Sprite.Create(newfilewww.texture, new Rect(0, 0, newfilewww.texture.width, newfilewww.texture.height), new Vector2(0.5f, 0.5f));
+            Texture2D newTex = newfilewww.texture;
+            tex = Sprite.Create(newTex, new Rect(0, 0, newTex.width, newTex.height), new Vector2(0.5f, 0.5f));
             if (newfilewww.bytes.Length > 0)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(persistentPath));
                 FileStream saveFile = new FileStream(persistentPath, FileMode.Create);
                 saveFile.Write(newfilewww.bytes,0,newfilewww.bytes.Length);
                 saveFile.Close();
@@ -431,6 +437,7 @@ public class ResourceLoader
 			if (ab != null)
 			{
 				thisAssetBundle = ab;
+				bIsDone = true;
 				yield break;
 			}
 			
@@ -527,6 +534,7 @@ public class ResourceLoader
 	void SaveBytesAsFile(string fPath, byte[] arr)
 	{
 		Debug.Log("Saving Binary file to: " + fPath);
+		Directory.CreateDirectory(Path.GetDirectoryName(fPath));
 		File.WriteAllBytes(fPath, arr);
 	}
 

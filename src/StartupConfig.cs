@@ -24,7 +24,7 @@ public class StartupConfig : MonoBehaviour
 
     public string configFilename = "StartupConfig.dat";
     public string configFilenameIOS = "StartupConfigIOS.dat";
-    public string resConfigFilename = "StartupConfig.txt";
+    public string resConfigFilename = "StartupConfig";
     public bool loadFromResources = false;
     public bool big_screen = false;
     public bool leaderBoardOnlyDist = false;
@@ -164,8 +164,8 @@ public class StartupConfig : MonoBehaviour
             yield return null;
         }
 
-        // Loaded needs both the titles and the config to finish. If either download fails, its
-        // flag is never set and startup waits here forever.
+        // Loaded needs both the titles and the config to finish; a failed download still sets its
+        // flag, so startup goes on with what the inspector gave.
         while (!Loaded)
         {
             yield return null;// Block until all files written and state control setup
@@ -257,6 +257,7 @@ public class StartupConfig : MonoBehaviour
             if (www.error != null)
             {
                 Debug.LogError(www.error);
+                matchInfoTitlesDone = true;
                 yield break;
             }
 
@@ -313,7 +314,7 @@ public class StartupConfig : MonoBehaviour
 			{
 				Debug.LogError("StartupConfigError: " + www.error);
 				Debug.LogError("StartupConfigURL: " + www.url);
-				yield break;
+				// data stays empty: nothing is parsed, and the inspector's values and menu stay.
 			} else {
 				data = www.text;
 			}
@@ -556,8 +557,7 @@ public class StartupConfig : MonoBehaviour
             NGUI_MainMenuHandler.Instance.setMenuButtons = true;
         }
         
-		// This flag is set last so that waiters see all parsed fields and menu state. Any early
-		// yield break leaves it false.
+		// This flag is set last so that waiters see all parsed fields and menu state.
 		configFileDone = true;
 	}
 

@@ -662,6 +662,8 @@ public class StateController : MonoBehaviour {
 		if (postMatchWWW.error != null)
 		{
 			Debug.Log(postMatchWWW.error);
+			// postRaceDir is cleared, so the next load of this folder reloads the list.
+			postRaceDir = string.Empty;
 			yield break;
 		}
 		
@@ -1127,6 +1129,9 @@ public class StateController : MonoBehaviour {
 			Debug.Log("Texture bank "+textureBankTag + " found");
 			yield return null;
 			tbObject = GameObject.Find(textureBankTag);
+			// CreateCacheTextureBank has already cancelled the load.
+			if (!tbObject)
+				yield break;
 		}
 
 		// Decrement memory,
@@ -1430,6 +1435,7 @@ public class StateController : MonoBehaviour {
 			if (tbObject == null)
 			{
 				Debug.Log("Failed to create texture bank: " + textureBankTag);
+				yield break;
 			}
 		}
 		else
@@ -2612,7 +2618,7 @@ public class StateController : MonoBehaviour {
 							
 							if (!activeYachtRace)
 							{
-								activateYachtRace(i);
+								activateYachtRace(i + 1);
 							}
 						}
 					}

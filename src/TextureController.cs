@@ -195,7 +195,7 @@ public class TextureController : MonoBehaviour {
 	IEnumerator ReleaseAssetBundle(bool returnState) 
 	{
 		if (terrainLoader != null) {
-			if (!terrainLoader.bIsDone) {
+			while (!terrainLoader.bIsDone) {
 				Debug.Log ("Waiting on terrain loader to finish");
 				yield return null;
 			}
@@ -472,7 +472,7 @@ public class TextureController : MonoBehaviour {
 		if (!StateController.Instance.setTerrainActive)
 			yield break;
 		
-		while (StateController.Instance == null && StartupConfig.Instance == null) {
+		while (StateController.Instance == null || StartupConfig.Instance == null) {
 			yield return null;
 		}
 		
@@ -480,8 +480,9 @@ public class TextureController : MonoBehaviour {
 			dataFolder = devDataFolder;
 		}
 
+		// The terrain is placed at the coordinates, so their file is awaited first.
 		if (!bHasCoords) {
-			StartCoroutine(getCoordsFile());
+			yield return StartCoroutine(getCoordsFile());
 		}
 		
 		returning = true;
@@ -759,7 +760,7 @@ public class TextureController : MonoBehaviour {
 			}
 			
 			string thisHeader = bankimgs.GetValue("@header");
-			if (legendHeader != null && legendHeader.name != Path.GetFileNameWithoutExtension(thisHeader) && thisHeader != String.Empty) {
+			if ((legendHeader == null || legendHeader.name != Path.GetFileNameWithoutExtension(thisHeader)) && thisHeader != String.Empty) {
 				Debug.Log ("\t\tNeed to get legendHeader");
 				yield return StartCoroutine(findObject(thisHeader,dataPath));
 				legendHeader = thisTex;

@@ -51,6 +51,8 @@ public class fileWriter : MonoBehaviour
 		if (newFile.error != null && newFile.error.Length > 0)
 		{
 			Debug.LogError("Error in Mesh loading: "+newFile.error);
+			bDone = true;
+			yield break;
 		}
 		
 		StartCoroutine(importObjectData(newFile.bytes));

@@ -32,6 +32,50 @@ public class StartupTests
 		Assert.DoesNotContain("Dropped Venue", EngineHost.ScreenText());
 	}
 
+	// A failed titles download, or a failed config download, still finishes start-up with the inspector's values.
+	[Fact]
+	public void FailedConfigOrTitlesDownloadsStillFinishStartUp()
+	{
+		TestScene.Start("live_event_folder;events/Nowhere\n" + DemoEvent);
+		Assert.Equal("", StartupConfig.Instance.GetMatchInfoTitles());
+		Assert.Contains("\"Demo Venue\"", EngineHost.ScreenText());
+		TestScene.Start(null, "set StartupConfig StartupConfig configFilename Missing.dat");
+		Assert.Empty(StartupConfig.Instance.menuItems);
+		Assert.True(UI_MainMenuHandler.Instance.menuButtons.activeSelf);
+	}
+
+	// settings.xml without this platform's tag leaves the folder to the inspector's values.
+	[Fact]
+	public void SettingsWithoutThePlatformsTagLeaveTheFolderToTheInspector()
+	{
+		TestScene.Start();
+		File.WriteAllText(Path.Combine(TestScene.Folder, "settings.xml"), "<settings><osxplayerfolder usedatapath=\"true\" folder=\"\"/></settings>");
+		Restart("set StartupConfig FileLoadManager windowsPlayerLoadFromDatapath true");
+		Assert.Equal(TestScene.Folder, FileLoadManager.Instance.folder);
+		Assert.Contains("\"Demo Venue\"", EngineHost.ScreenText());
+	}
+
+	[Fact]
+	public void ConfigAndTitlesFromTheBuiltInResources()
+	{
+		TestScene.Start();
+		string res = Directory.CreateDirectory(Path.Combine(TestScene.Folder, "Resources")).FullName;
+		File.WriteAllText(Path.Combine(res, "StartupConfig.txt"), DemoEvent);
+		File.WriteAllText(Path.Combine(res, "MatchInfoTitles.txt"), "Race 1;Resource Bay");
+		Restart("set StartupConfig StartupConfig loadFromResources true");
+		Assert.Equal("Demo Venue", StartupConfig.Instance.menuItems.Single().eventVenue);
+		Assert.Equal("Race 1;Resource Bay", StartupConfig.Instance.GetMatchInfoTitles());
+	}
+
+	// The start again in the same data folder, after the test has changed the files it reads before the first frame.
+	static void Restart(params string[] first)
+	{
+		Scene.Build(TestScene.Folder);
+		foreach (string command in first) EngineHost.Command(command);
+		TestScene.Until(() => StartupConfig.Instance != null && StartupConfig.Instance.Loaded && UI_MainMenuHandler.Instance != null);
+		EngineHost.Frames(5);
+	}
+
 	[Fact]
 	public void RaceListDropsEntriesWithoutY1AndLoadsTheLastCompleteOne()
 	{
