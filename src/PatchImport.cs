@@ -140,6 +140,8 @@ public class PatchImport : MonoBehaviour {
     // Peek, not Dequeue: the head must stay in the queue until the texture is done.
     yachtTarget thisBoat = textureQueue.Peek();
     bGenerateTex = true;
+    if (capturedBackground)
+      Destroy(capturedBackground);
     capturedBackground = new RenderTexture(imageSquare, imageSquare, 24);
 
     XMLParser parser = new XMLParser();

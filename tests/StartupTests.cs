@@ -89,6 +89,22 @@ public class StartupTests
 		Assert.Equal(1011, race.ID);
 	}
 
+	// A race list refresh that fails leaves the list to be read again by the next load of that event.
+	[Fact]
+	public void AFailedRaceListRefreshIsReadAgainByTheNextLoad()
+	{
+		TestScene.Start();
+		TestScene.Load("Demo Venue");
+		string list = Path.Combine(TestScene.Folder, "events/Demo/RacesList.dat");
+		File.Move(list, list + ".away");
+		EngineHost.Command("send Engine refreshRacesList");
+		EngineHost.Frames(5);
+		File.Move(list + ".away", list);
+		EngineHost.Command("send Engine clearAll");
+		EngineHost.Command("send NGUITopBar menuReturn");
+		Assert.Equal(1021, TestScene.Load("Demo Venue").ID);
+	}
+
 	[Fact]
 	public void BankXmlGivesYachtEntriesProcessorAndBoatNamesAndColours()
 	{
