@@ -86,6 +86,36 @@ public class RaceModelTests
 		Assert.Same(flags.blank, flags.GetFlag("XXX"));
 	}
 
+	// An animated flag's loop shows every frame, and one played forward and back turns at its last frame.
+	[Fact]
+	public void AnimatedFlagsLoopThroughEveryFrameAndTurnAtTheEnd()
+	{
+		EngineHost.Reset();
+		EngineHost.BeginScene();
+		Texture2D[] frames = { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
+		AnimatedTexture2D loop = Animated(frames, AnimatedTextureType.LOOP), back = Animated(frames, AnimatedTextureType.FORWARDREVERSE);
+		EngineHost.EndScene();
+		string looped = "", turned = "";
+		for (int i = 0; i < 8; i++)
+		{
+			EngineHost.Frames(1);
+			looped += System.Array.IndexOf(frames, loop.Current);
+			turned += System.Array.IndexOf(frames, back.Current);
+		}
+
+		Assert.Equal(3, looped.Distinct().Count());
+		Assert.Contains("21", turned);
+	}
+
+	static AnimatedTexture2D Animated(Texture2D[] frames, AnimatedTextureType type)
+	{
+		AnimatedTexture2D a = new GameObject(type.ToString()).AddComponent<AnimatedTexture2D>();
+		a.targets = frames;
+		a.type = type;
+		a.frameTime = 0f;
+		return a;
+	}
+
 	static void AddFlag(FlagManager flags, string acronym, Texture2D tex)
 	{
 		StaticFlag f = new GameObject(acronym).AddComponent<StaticFlag>();
