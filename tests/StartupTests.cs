@@ -50,7 +50,7 @@ public class StartupTests
 	{
 		TestScene.Start();
 		File.WriteAllText(Path.Combine(TestScene.Folder, "settings.xml"), "<settings><osxplayerfolder usedatapath=\"true\" folder=\"\"/></settings>");
-		Restart("set StartupConfig FileLoadManager windowsPlayerLoadFromDatapath true");
+		TestScene.Restart("set StartupConfig FileLoadManager windowsPlayerLoadFromDatapath true");
 		Assert.Equal(TestScene.Folder, FileLoadManager.Instance.folder);
 		Assert.Contains("\"Demo Venue\"", EngineHost.ScreenText());
 	}
@@ -62,18 +62,9 @@ public class StartupTests
 		string res = Directory.CreateDirectory(Path.Combine(TestScene.Folder, "Resources")).FullName;
 		File.WriteAllText(Path.Combine(res, "StartupConfig.txt"), DemoEvent);
 		File.WriteAllText(Path.Combine(res, "MatchInfoTitles.txt"), "Race 1;Resource Bay");
-		Restart("set StartupConfig StartupConfig loadFromResources true");
+		TestScene.Restart("set StartupConfig StartupConfig loadFromResources true");
 		Assert.Equal("Demo Venue", StartupConfig.Instance.menuItems.Single().eventVenue);
 		Assert.Equal("Race 1;Resource Bay", StartupConfig.Instance.GetMatchInfoTitles());
-	}
-
-	// The start again in the same data folder, after the test has changed the files it reads before the first frame.
-	static void Restart(params string[] first)
-	{
-		Scene.Build(TestScene.Folder);
-		foreach (string command in first) EngineHost.Command(command);
-		TestScene.Until(() => StartupConfig.Instance != null && StartupConfig.Instance.Loaded && UI_MainMenuHandler.Instance != null);
-		EngineHost.Frames(5);
 	}
 
 	[Fact]

@@ -19,6 +19,12 @@ static class TestScene
 			File.Copy(Path.Combine(AppContext.BaseDirectory, "StartupConfig.dat"), config);
 		else
 			File.WriteAllText(config, startupConfig);
+		Restart(first);
+	}
+
+	// The start again in the same data folder (after a test has changed the files it reads before the first frame).
+	public static void Restart(params string[] first)
+	{
 		Scene.Build(Folder);
 		foreach (string command in first) EngineHost.Command(command);
 		Until(() => StartupConfig.Instance != null && StartupConfig.Instance.Loaded && UI_MainMenuHandler.Instance != null);
