@@ -17,7 +17,7 @@ public class ExtraJobTests
 	}
 
 	[Fact]
-	public void Job15DemoBringsItsTerrainAndOceanTheToggleHidesTheTerrainAndAnotherEventClearsIt()
+	public void DemoBringsItsTerrainAndOceanTheToggleHidesTheTerrainAndAnotherEventClearsIt()
 	{
 		TestScene.Start();
 		string bank = Path.Combine(TestScene.Folder, "events", "Demo", "DemoBank");
@@ -60,7 +60,7 @@ public class ExtraJobTests
 	}
 
 	[Fact]
-	public void Job17ABankWithFlyTimesShowsThePanelWithBothBoats()
+	public void ABankWithFlyTimesShowsThePanelWithBothBoats()
 	{
 		TestScene.Start();
 		Edit(Path.Combine(TestScene.Folder, "events", "Demo2", "Demo2Bank", "Demo2Bank.xml"), "<customsettings ", "<customsettings flytime=\"true\" ");
@@ -81,7 +81,7 @@ public class ExtraJobTests
 	}
 
 	[Fact]
-	public void Job18TheScoresFileIsReadSortedByScoreAndShown()
+	public void TheScoresFileIsReadSortedByScoreAndShown()
 	{
 		TestScene.Start();
 		OnGUIDisplaySolvetro scores = GameObject.Find("Scores").GetComponent<OnGUIDisplaySolvetro>();
@@ -101,7 +101,7 @@ public class ExtraJobTests
 	}
 
 	[Fact]
-	public void Job19TickingPatchExportWritesItsBoatsPatchesAndAppendsOnTheNextTick()
+	public void TickingPatchExportWritesItsBoatsPatchesAndAppendsOnTheNextTick()
 	{
 		TestScene.Start();
 		EngineHost.Command("set PatchExport PatchExport bProcessAssets true");
@@ -121,7 +121,7 @@ public class ExtraJobTests
 	}
 
 	[Fact]
-	public void Job20ScreenHelpersShowTheFrameRateSizeTheGuiCameraAndSwitchFullScreen()
+	public void ScreenHelpersShowTheFrameRateSizeTheGuiCameraAndSwitchFullScreen()
 	{
 		// The inspector's viewport, given before the scene loads, is the main camera's.
 		TestScene.Start(null, "set StartupConfig StartupConfig viewportXMin 0.25", "set StartupConfig StartupConfig viewportYMax 0.5");

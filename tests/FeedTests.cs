@@ -95,7 +95,7 @@ public class FeedTests
 	}
 
 	[Fact]
-	public void Job3LiveChoiceReportsTheConnectionCreatesRacesAndSwitchesToTheOfferedRace()
+	public void LiveChoiceReportsTheConnectionCreatesRacesAndSwitchesToTheOfferedRace()
 	{
 		TestScene.Start();
 		Text comments = GameObject.Find("LoadingComments").GetComponent<Text>();
@@ -126,7 +126,7 @@ public class FeedTests
 	}
 
 	[Fact]
-	public void Job4SpectatorConfigReceivesTheLiveRaceOverUdp()
+	public void SpectatorConfigReceivesTheLiveRaceOverUdp()
 	{
 		TestScene.Start(Config("live_event_cartridge;MIROVIABank\nlive_event_folder;events/MIROVIA\nstart_spectator\nspectator_port;8101\n"));
 		Text comments = GameObject.Find("LoadingComments").GetComponent<Text>();
@@ -158,7 +158,7 @@ public class FeedTests
 
 	// bRunningSlave is an inspector value of the host's scene; the first command sets it before start-up, as that scene would.
 	[Fact]
-	public void Job5NativeHostPushesARaceAndClosesAndIsAnsweredWithItsCodes()
+	public void NativeHostPushesARaceAndClosesAndIsAnsweredWithItsCodes()
 	{
 		AndroidJavaObject.HostCalls.Clear();
 		TestScene.Start(null, "set Engine StateController bRunningSlave true");
@@ -177,7 +177,7 @@ public class FeedTests
 
 	// The host sends the live bytes after its OK; the audio packet comes once the boats are on screen. A click on a button switches its channel on, the next off.
 	[Fact]
-	public void Job13AudioPacketOfALiveRaceGivesAChannelButtonPerBoatThatSwitchesItsChannel()
+	public void AudioPacketOfALiveRaceGivesAChannelButtonPerBoatThatSwitchesItsChannel()
 	{
 		TestScene.Start();
 		AndroidJavaObject.HostCalls.Clear();
@@ -230,7 +230,7 @@ public class FeedTests
 	[InlineData("STAR1 Venue", 5013, "AUH", "SAN", -67.87f, 76.35f)]
 	[InlineData("PROCESSORU4 Venue", 6013, "PUM", "SAN", -67.87f, 76.35f)]
 	[InlineData("PROCESSORU5 Venue", 7013, "TEL", "CPR", -67.87f, 76.35f)]
-	public void Job6EachPacketFormatReplaysItsBoatsAtTheirPlacesInTheirColours(string venue, int id, string first, string second, float x1, float x2)
+	public void EachPacketFormatReplaysItsBoatsAtTheirPlacesInTheirColours(string venue, int id, string first, string second, float x1, float x2)
 	{
 		TestScene.Start();
 		YachtRace race = TestScene.Load(venue);
@@ -250,7 +250,7 @@ public class FeedTests
 
 	// A key whose team bits are zero takes the bank's first entry: here GMA's boat (0x8141) sent as 0x8001.
 	[Fact]
-	public void Job6StarBoatWithoutTeamBitsTakesTheFirstEntry()
+	public void StarBoatWithoutTeamBitsTakesTheFirstEntry()
 	{
 		TestScene.Start();
 		Patch("STAR/STAR_R1.bin", d =>
@@ -265,7 +265,7 @@ public class FeedTests
 
 	// Wind sensor packets are not tied to a race: sensor 2's packets sent with another source ID still reach the race.
 	[Fact]
-	public void Job6WindPointsOfAnotherSourceReachTheRace()
+	public void WindPointsOfAnotherSourceReachTheRace()
 	{
 		TestScene.Start();
 		Patch("Demo/Demo_R2.bin", d =>
@@ -281,7 +281,7 @@ public class FeedTests
 
 	// A boat whose packets all come without a position (latitude and longitude zero: status only) has no track; the load and the frames run on without errors.
 	[Fact]
-	public void Job6BoatWithoutAPositionYetLeavesTheFramesRunning()
+	public void BoatWithoutAPositionYetLeavesTheFramesRunning()
 	{
 		TestScene.Start();
 		Patch("PROCESSORU5/PROCESSORU5_R1.bin", d => Bodies(d).SelectMany(b =>

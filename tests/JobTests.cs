@@ -6,7 +6,7 @@ public class JobTests
 {
 	// The race list picks another race of the event, and another event from the menu replaces it: one race at a time, its labels with it.
 	[Fact]
-	public void Job2ReplaysTheChosenEventsLastRace()
+	public void ReplaysTheChosenEventsLastRace()
 	{
 		TestScene.Start();
 		YachtRace race = TestScene.Load("Demo Venue");

@@ -35,7 +35,7 @@ public class ReplayTests
 	static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
 	[Fact]
-	public void Job7PlayStopStepTheJumpButtonsAndTheSliderMoveTheBoatsAlongTheirTracks()
+	public void PlayStopStepTheJumpButtonsAndTheSliderMoveTheBoatsAlongTheirTracks()
 	{
 		TestScene.Start();
 		TestScene.Load("Demo Venue");
@@ -94,7 +94,7 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void Job7TheNguiControlsShowTheModeAndSeekThroughTheStateController()
+	public void TheNguiControlsShowTheModeAndSeekThroughTheStateController()
 	{
 		TestScene.Start();
 		TestScene.Load("Demo Venue");
@@ -129,7 +129,7 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void Job9TheLeaderboardsShowMetresOnOneLegAndTimesFromTheLastRounding()
+	public void TheLeaderboardsShowMetresOnOneLegAndTimesFromTheLastRounding()
 	{
 		TestScene.Start();
 		TestScene.Load("Demo Venue");
@@ -151,7 +151,7 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void Job12ClocksTitlesBaselineKeySplashAndHints()
+	public void ClocksTitlesBaselineKeySplashAndHints()
 	{
 		TestScene.Start();
 		TestScene.Load("Demo Venue");
@@ -194,7 +194,7 @@ public class ReplayTests
 	}
 
 	[Fact]
-	public void Job14F1WritesTheActiveRaceAndF2EveryRaceAndTheFileLoadsBackAsTheSameRace()
+	public void F1WritesTheActiveRaceAndF2EveryRaceAndTheFileLoadsBackAsTheSameRace()
 	{
 		TestScene.Start();
 		EngineHost.Command("key F1");

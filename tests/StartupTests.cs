@@ -10,7 +10,7 @@ public class StartupTests
 	const string DemoEvent = "start_event\nvenue;Demo Venue\nserver;local\nfolder;events/Demo\ncartridge;DemoBank\nend_event\n";
 
 	[Fact]
-	public void Job1StartsReadsTheConfigAndListsTheEvents()
+	public void StartReadsTheConfigAndListsTheEvents()
 	{
 		TestScene.Start();
 		Assert.Equal(TestScene.Folder, FileLoadManager.Instance.folder);
