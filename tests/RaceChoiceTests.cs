@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class RaceChoiceTests
 {
 	// The race list picks another race of the event, and another event from the menu replaces it: one race at a time, its labels with it.
 	[Fact]

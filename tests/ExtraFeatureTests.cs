@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ExtraJobTests
+public class ExtraFeatureTests
 {
 	static void Edit(string file, string find, string put)
 	{
