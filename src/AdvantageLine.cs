@@ -8,7 +8,7 @@ using UnityEngine;
 public class AdvantageLine : UI_freeLabelBase
 {
 	public Material mat;
-	private Renderer rend3;
+	private Renderer arrowRend;
 	private BillBoard labelBillBoard;
 	public float halfWidth = 1;
 	public float clearance = 2;
@@ -68,49 +68,49 @@ public class AdvantageLine : UI_freeLabelBase
 
 	private void createAdvantageLines ()
 	{
-		GameObject line1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		line1.name = "Advantage Line";
-		line1.transform.parent = transform;
-		advlTrans = line1.transform;
-		advlRend = line1.GetComponent<Renderer>();
+		GameObject line = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		line.name = "Advantage Line";
+		line.transform.parent = transform;
+		advlTrans = line.transform;
+		advlRend = line.GetComponent<Renderer>();
 		// Each line gets its own material copy, so setting its colour never changes advLMat or the
 		// other line.
 		advlRend.material = new Material(advLMat);
-		advlFade = line1.AddComponent<Fader>();
-		line1.layer = 11;
+		advlFade = line.AddComponent<Fader>();
+		line.layer = 11;
 		// Each cube's collider is removed so the lines never block raycasts or collide with
 		// anything.
-		Destroy(line1.GetComponent<Collider>());
+		Destroy(line.GetComponent<Collider>());
 
-		line1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		line1.name = "Trailing Line";
-		line1.transform.parent = transform;
-		trlTrans = line1.transform;
-		trlRend = line1.GetComponent<Renderer>();
+		line = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		line.name = "Trailing Line";
+		line.transform.parent = transform;
+		trlTrans = line.transform;
+		trlRend = line.GetComponent<Renderer>();
 		trlRend.material = new Material(advLMat);
-		trlFade = line1.AddComponent<Fader>();
-		line1.layer = 11;
-		Destroy(line1.GetComponent<Collider>());
+		trlFade = line.AddComponent<Fader>();
+		line.layer = 11;
+		Destroy(line.GetComponent<Collider>());
 	}
 
 	private void createAdvantageArrow ()
 	{
-		GameObject line2 = new GameObject("DistanceArrow");
-		line2.transform.parent = transform;
-		line2.layer = 11;
-		arrowTran = line2.transform;
-		line2.transform.position = new Vector3(2500f, 0.5f, -800f);
-		line2.AddComponent<MeshFilter>();
-		line2.AddComponent<MeshRenderer>();
-		arrowFader = line2.AddComponent<Fader>();
+		GameObject arrow = new GameObject("DistanceArrow");
+		arrow.transform.parent = transform;
+		arrow.layer = 11;
+		arrowTran = arrow.transform;
+		arrow.transform.position = new Vector3(2500f, 0.5f, -800f);
+		arrow.AddComponent<MeshFilter>();
+		arrow.AddComponent<MeshRenderer>();
+		arrowFader = arrow.AddComponent<Fader>();
 		arrowFader.setMaxFade(0.8f);
-		rend3 = line2.GetComponent<Renderer>();
+		arrowRend = arrow.GetComponent<Renderer>();
 		// The arrow material is copied so its colour can follow the leading boat without changing
 		// arrowMat.
-		rend3.sharedMaterial = new Material(arrowMat);
+		arrowRend.sharedMaterial = new Material(arrowMat);
 
 		mesh = new Mesh();
-		line2.GetComponent<MeshFilter>().sharedMesh = mesh;
+		arrow.GetComponent<MeshFilter>().sharedMesh = mesh;
 		calculateVerts();
 		calculateUVs();
 		// Six triangles over the eight vertices from calculateVerts; the index order depends on
@@ -126,10 +126,10 @@ public class AdvantageLine : UI_freeLabelBase
 
 	public override void setupLabel ()
 	{
-		if((int)StateController.Instance.deviceType != 0) {
-			StateController.Instance.getActiveYachtRace().registerFreeLabel((arrowTran).gameObject, labelPrefab, this);
+		if(StateController.Instance.deviceType != StateController.enDeviceType.PHONE) {
+			StateController.Instance.getActiveYachtRace().registerFreeLabel(arrowTran.gameObject, labelPrefab, this);
 		} else {
-			StateController.Instance.getActiveYachtRace().registerFreeLabel((arrowTran).gameObject, phoneLabelPrefab, this);
+			StateController.Instance.getActiveYachtRace().registerFreeLabel(arrowTran.gameObject, phoneLabelPrefab, this);
 		}
 	}
 
@@ -197,10 +197,10 @@ public class AdvantageLine : UI_freeLabelBase
 	{
 		// The advantage line also shows when only bAdvantageOn is set; the trailing line, arrow
 		// and label need bAdvantageDistOn.
-		this.advlFade.Display((StateController.Instance.bAdvantageOn || StateController.Instance.bAdvantageDistOn) && this.advLineState != 1 && this.raceLink.currentLeg > 0);
-		this.trlFade.Display(StateController.Instance.bAdvantageDistOn && this.advLineState != 1 && this.raceLink.currentLeg > 0);
-		this.arrowFader.Display(StateController.Instance.bAdvantageDistOn && this.advLineState != 1 && this.raceLink.currentLeg > 0);
-		this.bDisplay = (StateController.Instance.bAdvantageDistOn && this.advLineState != 1 && this.raceLink.currentLeg > 0);
+		this.advlFade.Display((StateController.Instance.bAdvantageOn || StateController.Instance.bAdvantageDistOn) && this.advLineState != ADVLINEOFF && this.raceLink.currentLeg > 0);
+		this.trlFade.Display(StateController.Instance.bAdvantageDistOn && this.advLineState != ADVLINEOFF && this.raceLink.currentLeg > 0);
+		this.arrowFader.Display(StateController.Instance.bAdvantageDistOn && this.advLineState != ADVLINEOFF && this.raceLink.currentLeg > 0);
+		this.bDisplay = (StateController.Instance.bAdvantageDistOn && this.advLineState != ADVLINEOFF && this.raceLink.currentLeg > 0);
 	}
 
 	/// <summary>
@@ -214,7 +214,7 @@ public class AdvantageLine : UI_freeLabelBase
 		}
 		Vector3 pos1 = Vector3.zero;
 		Vector3 pos2 = Vector3.zero;
-		Vector3 line = Vector3.zero;
+		Vector3 midPoint = Vector3.zero;
 		Vector3 arPerp = Vector3.zero;
 		Vector3[] farPos;
 
@@ -224,7 +224,7 @@ public class AdvantageLine : UI_freeLabelBase
 			Vector3 alignmentVec = Vector3.forward;
 			Vector3 velVec = this.raceLink.currentLegVec;
 			YachtWrapper[] bt = this.raceLink.leadingBoats();
-			YachtWrapper[] bt2 = bt;
+			YachtWrapper[] ranked = bt;
 			switch (this.advLineState) {
 			case ADVLINE_UWDW:
 			case ADVLINE_UW:
@@ -253,17 +253,17 @@ public class AdvantageLine : UI_freeLabelBase
 				// dot product leads; otherwise the higher one leads.
 				if(Vector3.Dot(velVec, alignmentVec) < 0f) {
 					if(Vector3.Dot(bt[0].trans.position, alignmentVec) < Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-						bt2 = bt;
+						ranked = bt;
 					} else {
-						bt2 = new YachtWrapper[2] {
+						ranked = new YachtWrapper[2] {
 						bt[1],
 						bt[0]
 					};
 					}
 				} else if(Vector3.Dot(bt[0].trans.position, alignmentVec) > Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-					bt2 = bt;
+					ranked = bt;
 				} else {
-					bt2 = new YachtWrapper[2] {
+					ranked = new YachtWrapper[2] {
 						bt[1],
 						bt[0]
 					};
@@ -271,9 +271,9 @@ public class AdvantageLine : UI_freeLabelBase
 				break;
 			case ADVLINE_UW:
 				if(Vector3.Dot(bt[0].trans.position, alignmentVec) > Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-					bt2 = bt;
+					ranked = bt;
 				} else {
-					bt2 = new YachtWrapper[2] {
+					ranked = new YachtWrapper[2] {
 						bt[1],
 						bt[0]
 					};
@@ -281,9 +281,9 @@ public class AdvantageLine : UI_freeLabelBase
 				break;
 			case ADVLINE_DW:
 				if(Vector3.Dot(bt[0].trans.position, alignmentVec) < Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-					bt2 = bt;
+					ranked = bt;
 				} else {
-					bt2 = new YachtWrapper[2] {
+					ranked = new YachtWrapper[2] {
 						bt[1],
 						bt[0]
 					};
@@ -291,9 +291,9 @@ public class AdvantageLine : UI_freeLabelBase
 				break;
 			case ADVLINE_REACH:
 				if(Vector3.Dot(bt[0].trans.position, alignmentVec) > Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-					bt2 = bt;
+					ranked = bt;
 				} else {
-					bt2 = new YachtWrapper[2] {
+					ranked = new YachtWrapper[2] {
 						bt[1],
 						bt[0]
 					};
@@ -302,11 +302,11 @@ public class AdvantageLine : UI_freeLabelBase
 			default:
 				if(this.advLineState >= 10) {
 					if(Vector3.Dot(bt[0].trans.position, alignmentVec) > Vector3.Dot(bt[1].trans.position, alignmentVec)) {
-						bt2 = bt;
+						ranked = bt;
 					} else {
-						// bt2[0] always ends up as the boat further ahead along alignmentVec, and
+						// ranked[0] always ends up as the boat further ahead along alignmentVec, and
 						// it sets the arrow and advantage-line colour.
-						bt2 = new YachtWrapper[] {
+						ranked = new YachtWrapper[] {
 							bt[1],
 							bt[0]
 						};
@@ -318,23 +318,23 @@ public class AdvantageLine : UI_freeLabelBase
 			// get the positions of the wide boats
 			farPos = raceLink.getWidestBoatsPosAlongVector(arPerp);
 
-			col = bt2[0].contr.colour;
-			col2 = bt2[1].contr.colour;
-			rend3.sharedMaterial.color = new Color(col.r, col.g, col.b, rend3.sharedMaterial.color.a);
+			col = ranked[0].contr.colour;
+			col2 = ranked[1].contr.colour;
+			arrowRend.sharedMaterial.color = new Color(col.r, col.g, col.b, arrowRend.sharedMaterial.color.a);
 
 			//get positions of the farthest back boats on axis alignment vec
 			Vector3[] positions = new Vector3[2] {
-				bt2[0].trans.TransformPoint(-Vector3.forward * bt2[0].contr.toFrontDist),
-				bt2[1].trans.TransformPoint(-Vector3.forward * bt2[1].contr.toFrontDist)
+				ranked[0].trans.TransformPoint(-Vector3.forward * ranked[0].contr.toFrontDist),
+				ranked[1].trans.TransformPoint(-Vector3.forward * ranked[1].contr.toFrontDist)
 			};
 
-			line = (positions[1] + positions[0]) / 2f;
+			midPoint = (positions[1] + positions[0]) / 2f;
 
 			// heads the advantage line
-			pos1 = positions[0] + Vector3.Project(line - positions[0], arPerp);
+			pos1 = positions[0] + Vector3.Project(midPoint - positions[0], arPerp);
 			// Both points are moved onto the line through their midpoint that runs along arPerp,
 			// so dist is the gap measured along the alignment only.
-			pos2 = positions[1] + Vector3.Project(line - positions[1], arPerp);
+			pos2 = positions[1] + Vector3.Project(midPoint - positions[1], arPerp);
 			dist = Vector3.Distance(pos1, pos2);
 
 		} catch (Exception ex) {
@@ -343,7 +343,7 @@ public class AdvantageLine : UI_freeLabelBase
 		}
 
 		// set the position of the advantage arrow
-		arrowTran.position = line;
+		arrowTran.position = midPoint;
 		// get the scaling factor
 		arrowLength = this.dist;
 		// The arrow grows with camera distance, 0.004 per unit and never below 1. Example: 1000
@@ -371,16 +371,16 @@ public class AdvantageLine : UI_freeLabelBase
 
 	private void drawAL ()
 	{
-		if(this.advLineState == 1) {
+		if(this.advLineState == ADVLINEOFF) {
 			return;
 		}
-		Vector3[] pos1;
+		Vector3[] farPos;
 		YachtWrapper[] bt;
 		Color col;
 		Color col2;
-		Vector3 pos;
-		Vector3 front;
-		Vector3 line;
+		Vector3 leadPos;
+		Vector3 trailPos;
+		Vector3 midPoint;
 		Vector3 arPerp;
 		try {
 
@@ -398,17 +398,17 @@ public class AdvantageLine : UI_freeLabelBase
 			bt = this.raceLink.leadingBoats();
 
 			// get the two widest boats' positions
-			pos1 = this.raceLink.getWidestBoatsPosAlongVector(arPerp);
+			farPos = this.raceLink.getWidestBoatsPosAlongVector(arPerp);
 
 			// get the boat colours
 			col = bt[0].contr.colour;
 			col2 = bt[1].contr.colour;
-			rend3.sharedMaterial.color = new Color(col.r, col.g, col.b, rend3.sharedMaterial.color.a);
+			arrowRend.sharedMaterial.color = new Color(col.r, col.g, col.b, arrowRend.sharedMaterial.color.a);
 
 			// get the positions of the leading boats measurement points
-			pos = bt[0].contr.getForwardPosition();
-			front = bt[1].contr.getForwardPosition();
-			line = (pos + front) / 2f;
+			leadPos = bt[0].contr.getForwardPosition();
+			trailPos = bt[1].contr.getForwardPosition();
+			midPoint = (leadPos + trailPos) / 2f;
 
 			// dist changes only when both boats are on the same leg; otherwise it keeps its last
 			// value.
@@ -420,7 +420,7 @@ public class AdvantageLine : UI_freeLabelBase
 		}
 
 		// set the position of the advantage arrow
-		arrowTran.position = line;
+		arrowTran.position = midPoint;
 		// get the scaling factor
 		arrowLength = dist;
 		this.scale = Mathf.Max(1f, Vector3.Distance(this.arrowTran.position, this.camTrans.position) * 0.004f);
@@ -431,13 +431,13 @@ public class AdvantageLine : UI_freeLabelBase
 		this.arrowTran.eulerAngles = new Vector3(this.arrowTran.eulerAngles.x, Quaternion.FromToRotation(Vector3.forward, arPerp).eulerAngles.y + 90f, this.arrowTran.eulerAngles.z);
 
 		// work out left and right lines
-		float lineWidth = Mathf.Max(Vector3.Distance(pos1[0], pos1[1]) + 40f, 200f);
-		this.advlTrans.position = pos + Vector3.Project((pos1[0] + pos1[1]) / 2f - pos, arPerp) + new Vector3(0f, 0.25f, 0f);
+		float lineWidth = Mathf.Max(Vector3.Distance(farPos[0], farPos[1]) + 40f, 200f);
+		this.advlTrans.position = leadPos + Vector3.Project((farPos[0] + farPos[1]) / 2f - leadPos, arPerp) + new Vector3(0f, 0.25f, 0f);
 		this.advlTrans.localScale = new Vector3(this.scale, 0.5f, lineWidth);
 		this.advlTrans.rotation = Quaternion.FromToRotation(Vector3.forward, arPerp);
 		this.advlRend.sharedMaterial.color = new Color(col.r, col.g, col.b, this.advlRend.sharedMaterial.color.a);
 
-		this.trlTrans.position = front + Vector3.Project((pos1[0] + pos1[1]) / 2f - front, arPerp) + new Vector3(0f, 0.25f, 0f);
+		this.trlTrans.position = trailPos + Vector3.Project((farPos[0] + farPos[1]) / 2f - trailPos, arPerp) + new Vector3(0f, 0.25f, 0f);
 		this.trlTrans.localScale = new Vector3(0.5f * this.scale, 0.5f, lineWidth);
 		this.trlTrans.rotation = this.advlTrans.rotation;
 		this.trlRend.sharedMaterial.color = new Color(col2.r, col2.g, col2.b, this.trlRend.sharedMaterial.color.a);
@@ -454,10 +454,10 @@ public class AdvantageLine : UI_freeLabelBase
 		this.advLineState = this.raceLink.getAdvLineState();
 		// In speed trials the state is forced to 1 (ADVLINEOFF), so no line is drawn.
 		if(this.raceLink.speedTrials) {
-			this.advLineState = 1;
+			this.advLineState = ADVLINEOFF;
 		}
 		// State 0 (ADVLINENORM) uses the leg-distance method and every other state uses drawAL2.
-		if(this.advLineState != 0) {
+		if(this.advLineState != ADVLINENORM) {
 			this.drawAL2();
 		} else {
 			this.drawAL();
