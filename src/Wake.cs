@@ -50,7 +50,7 @@ public class Wake : MonoBehaviour
         // A starting centre line along Z from -10, 0.1 apart, so the first tangents are not zero.
         for (int i = 0; i < this.wakeLength; i++)
         {
-            this.centralVerts[i] = new Vector3(0f, 0f, -10f + (float)i * 0.1f);
+            this.centralVerts[i] = new Vector3(0f, 0f, -10f + i * 0.1f);
         }
         if (this.catamaran)
         {
@@ -62,24 +62,24 @@ public class Wake : MonoBehaviour
         }
         // The loop starts at j = 1 because side vertices at index 0 are never written. Segment 0
         // keeps twelve zero indices, which form degenerate triangles.
-        int[] array = new int[12 * (this.wakeLength - 1)];
+        int[] triangles = new int[12 * (this.wakeLength - 1)];
         for (int j = 1; j < this.wakeLength - 1; j++)
         {
-            int num = j * 12;
-            array[num] = j;
-            array[num + 1] = this.wakeLength + j;
-            array[num + 2] = this.wakeLength + 1 + j;
-            array[num + 3] = j;
-            array[num + 4] = this.wakeLength + 1 + j;
-            array[num + 5] = j + 1;
-            array[num + 6] = j;
-            array[num + 7] = j + this.wakeLength * 2 + 1;
-            array[num + 8] = j + this.wakeLength * 2;
-            array[num + 9] = j;
-            array[num + 10] = j + 1;
-            array[num + 11] = j + this.wakeLength * 2 + 1;
+            int k = j * 12;
+            triangles[k] = j;
+            triangles[k + 1] = this.wakeLength + j;
+            triangles[k + 2] = this.wakeLength + 1 + j;
+            triangles[k + 3] = j;
+            triangles[k + 4] = this.wakeLength + 1 + j;
+            triangles[k + 5] = j + 1;
+            triangles[k + 6] = j;
+            triangles[k + 7] = j + this.wakeLength * 2 + 1;
+            triangles[k + 8] = j + this.wakeLength * 2;
+            triangles[k + 9] = j;
+            triangles[k + 10] = j + 1;
+            triangles[k + 11] = j + this.wakeLength * 2 + 1;
         }
-        this.mesh.triangles = array;
+        this.mesh.triangles = triangles;
         this.mesh.RecalculateNormals();
         this.mesh.RecalculateBounds();
         base.GetComponent<MeshFilter>().sharedMesh = this.mesh;
@@ -88,53 +88,53 @@ public class Wake : MonoBehaviour
     //  Cat wake
     void CalculateVerts2()
     {
-        Vector3 vector;
-        int num = 0;
-        float num2 = 0f;
-        for (num = 0; num < this.wakeLength; num++)
+        Vector3 tangent;
+        int i = 0;
+        float dv = 0f;
+        for (i = 0; i < this.wakeLength; i++)
         {
-            if (num == 0)
+            if (i == 0)
             {
                 // U follows distTravelled and drops by each segment's length over 26, so a
                 // 2.6-long segment lowers U by 0.1 and the texture stays fixed to the water.
-                num2 = this.yachtLink.distTravelled / 26f;
+                dv = this.yachtLink.distTravelled / 26f;
             }
             else
             {
-                num2 -= ((this.centralVerts[num] - this.centralVerts[num - 1]).magnitude / 26f);
+                dv -= ((this.centralVerts[i] - this.centralVerts[i - 1]).magnitude / 26f);
             }
-            this.uv[num] = new Vector2(num2, 0.5f);
+            this.uv[i] = new Vector2(dv, 0.5f);
             // uv2.x runs from 0 at the hull to 1 at the tail. Y is 0.5 on the centre line and 1 or
             // 0 on the sides.
-            this.uv2[num] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 0.5f);
-            this.verts[num] = this.centralVerts[num];
-            if (num == 0)
+            this.uv2[i] = new Vector2(1f * i / (this.wakeLength - 1), 0.5f);
+            this.verts[i] = this.centralVerts[i];
+            if (i == 0)
             {
                 // The tangent is a forward difference at the start, a central difference inside
                 // and a backward difference at the end.
-                vector = (this.centralVerts[1] - this.centralVerts[0]).normalized;
+                tangent = (this.centralVerts[1] - this.centralVerts[0]).normalized;
             }
-            else if (num < this.wakeLength - 1 && num > 0)
+            else if (i < this.wakeLength - 1 && i > 0)
             {
-                vector = (this.centralVerts[num + 1] - this.centralVerts[num - 1]).normalized;
+                tangent = (this.centralVerts[i + 1] - this.centralVerts[i - 1]).normalized;
             }
             else
             {
-                vector = (this.centralVerts[num] - this.centralVerts[num - 1]).normalized;
+                tangent = (this.centralVerts[i] - this.centralVerts[i - 1]).normalized;
             }
             // (-z, 0, x) turns the tangent 90 degrees in the XZ plane. The cat wake keeps a
             // constant half-width.
-            vector = this.catwidth * new Vector3(-vector.z, 0, vector.x);
-            if (num > 0)
+            tangent = this.catwidth * new Vector3(-tangent.z, 0, tangent.x);
+            if (i > 0)
             {
                 // Side vertices sit beside the midpoint of the previous segment, not beside the
                 // centre vertex.
-                this.verts[num + this.wakeLength] = (this.centralVerts[num - 1] + this.centralVerts[num]) / 2f + vector;
-                this.verts[num + 2 * this.wakeLength] = (this.centralVerts[num - 1] + this.centralVerts[num]) / 2f - vector;
-                this.uv[num + this.wakeLength] = new Vector2(num2 - 0.2f, 1f);
-                this.uv2[num + this.wakeLength] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 1f);
-                this.uv[num + 2 * this.wakeLength] = new Vector2(num2 - 0.2f, 0f);
-                this.uv2[num + 2 * this.wakeLength] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 0f);
+                this.verts[i + this.wakeLength] = (this.centralVerts[i - 1] + this.centralVerts[i]) / 2f + tangent;
+                this.verts[i + 2 * this.wakeLength] = (this.centralVerts[i - 1] + this.centralVerts[i]) / 2f - tangent;
+                this.uv[i + this.wakeLength] = new Vector2(dv - 0.2f, 1f);
+                this.uv2[i + this.wakeLength] = new Vector2(1f * i / (this.wakeLength - 1), 1f);
+                this.uv[i + 2 * this.wakeLength] = new Vector2(dv - 0.2f, 0f);
+                this.uv2[i + 2 * this.wakeLength] = new Vector2(1f * i / (this.wakeLength - 1), 0f);
             }
         }
         this.mesh.vertices = this.verts;
@@ -145,46 +145,46 @@ public class Wake : MonoBehaviour
 
     void CalculateVerts()
     {
-        Vector3 vector;
-        int num = 0;
-        float num2 = 0f;
-        for (num = 0; num < this.wakeLength; num++)
+        Vector3 tangent;
+        int i = 0;
+        float dv = 0f;
+        for (i = 0; i < this.wakeLength; i++)
         {
-            if (num == 0)
+            if (i == 0)
             {
-                num2 = this.yachtLink.distTravelled / 26f;
+                dv = this.yachtLink.distTravelled / 26f;
             }
             else
             {
-                num2 -= ((this.centralVerts[num] - this.centralVerts[num - 1]).magnitude / 26f);
+                dv -= ((this.centralVerts[i] - this.centralVerts[i - 1]).magnitude / 26f);
             }
-            this.uv[num] = new Vector2(num2, 0.5f);
-            this.uv2[num] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 0.5f);
-            this.verts[num] = this.centralVerts[num];
-            if (num == 0)
+            this.uv[i] = new Vector2(dv, 0.5f);
+            this.uv2[i] = new Vector2(1f * i / (this.wakeLength - 1), 0.5f);
+            this.verts[i] = this.centralVerts[i];
+            if (i == 0)
             {
-                vector = (this.centralVerts[1] - this.centralVerts[0]).normalized;
+                tangent = (this.centralVerts[1] - this.centralVerts[0]).normalized;
             }
-            else if (num < this.wakeLength - 1 && num > 0)
+            else if (i < this.wakeLength - 1 && i > 0)
             {
-                vector = (this.centralVerts[num + 1] - this.centralVerts[num - 1]).normalized;
+                tangent = (this.centralVerts[i + 1] - this.centralVerts[i - 1]).normalized;
             }
             else
             {
-                vector = (this.centralVerts[num] - this.centralVerts[num - 1]).normalized;
+                tangent = (this.centralVerts[i] - this.centralVerts[i - 1]).normalized;
             }
-            // Half-width grows with index as 0.05 times the total length times num, capped at 5
-            // times num. With length 10 and num 4 this gives 2.
-            float num3 = 0.2f * (this.centralVerts[this.wakeLength - 1] - this.centralVerts[0]).magnitude;
-            vector = this.wakeWidthScale * Mathf.Clamp(num3 * 0.25f * (float)num, 0f, 5f * (float)num) * new Vector3(-vector.z, 0, vector.x);
-            if (num > 0)
+            // Half-width grows with index as 0.05 times the total length times i, capped at 5
+            // times i. With length 10 and i 4 this gives 2.
+            float len = 0.2f * (this.centralVerts[this.wakeLength - 1] - this.centralVerts[0]).magnitude;
+            tangent = this.wakeWidthScale * Mathf.Clamp(len * 0.25f * i, 0f, 5f * i) * new Vector3(-tangent.z, 0, tangent.x);
+            if (i > 0)
             {
-                this.verts[num + this.wakeLength] = (this.centralVerts[num - 1] + this.centralVerts[num]) / 2f + vector;
-                this.verts[num + 2 * this.wakeLength] = (this.centralVerts[num - 1] + this.centralVerts[num]) / 2f - vector;
-                this.uv[num + this.wakeLength] = new Vector2(num2 - 0.2f, 1f);
-                this.uv2[num + this.wakeLength] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 1f);
-                this.uv[num + 2 * this.wakeLength] = new Vector2(num2 - 0.2f, 0f);
-                this.uv2[num + 2 * this.wakeLength] = new Vector2(1f * (float)num / (float)(this.wakeLength - 1), 0f);
+                this.verts[i + this.wakeLength] = (this.centralVerts[i - 1] + this.centralVerts[i]) / 2f + tangent;
+                this.verts[i + 2 * this.wakeLength] = (this.centralVerts[i - 1] + this.centralVerts[i]) / 2f - tangent;
+                this.uv[i + this.wakeLength] = new Vector2(dv - 0.2f, 1f);
+                this.uv2[i + this.wakeLength] = new Vector2(1f * i / (this.wakeLength - 1), 1f);
+                this.uv[i + 2 * this.wakeLength] = new Vector2(dv - 0.2f, 0f);
+                this.uv2[i + 2 * this.wakeLength] = new Vector2(1f * i / (this.wakeLength - 1), 0f);
             }
         }
         this.mesh.vertices = this.verts;

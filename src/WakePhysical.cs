@@ -107,44 +107,44 @@ public class WakePhysical : MonoBehaviour
         this.centralVel = 3f;
         for (int i = 0; i < this.wakeLength; i++)
         {
-            this.centralVerts[i] = new Vector3(0f, 0f, -10f + (float)i * 0.1f);
+            this.centralVerts[i] = new Vector3(0f, 0f, -10f + i * 0.1f);
         }
         this.CalculateVerts();
         // Each strip between adjacent keys gets two triangles per row pair, and the diagonal
         // alternates with j parity. With 5 keys and wakeLength 17 this gives 4 strips, adder 24
         // and 384 indices.
         int slength = pointKeys - 1;
-        int[] array = new int[(this.wakeLength - 1) * (slength*2) * 3]; //points * splits * 3 (triangles)
+        int[] triangles = new int[(this.wakeLength - 1) * (slength*2) * 3]; //points * splits * 3 (triangles)
 
         //write to triangles array!
         int adder = slength * 2 * 3; //how far to move each series of triangles
 
-        for (int i = 0; i < array.Length / adder; i++)
+        for (int i = 0; i < triangles.Length / adder; i++)
         {
             for (int j = 0; j < slength; j++)
             {
                 if (j % 2 == 0)
                 {
-                    array[i * adder + j * 6] = i * pointKeys + j;
-                    array[i * adder + j * 6 + 1] = i * pointKeys + 1 + j;
-                    array[i * adder + j * 6 + 2] = i * pointKeys + pointKeys + j;
-                    array[i * adder + j * 6 + 3] = i * pointKeys + pointKeys + j;
-                    array[i * adder + j * 6 + 4] = i * pointKeys + 1 + j;
-                    array[i * adder + j * 6 + 5] = i * pointKeys + 1 + pointKeys + j;
+                    triangles[i * adder + j * 6] = i * pointKeys + j;
+                    triangles[i * adder + j * 6 + 1] = i * pointKeys + 1 + j;
+                    triangles[i * adder + j * 6 + 2] = i * pointKeys + pointKeys + j;
+                    triangles[i * adder + j * 6 + 3] = i * pointKeys + pointKeys + j;
+                    triangles[i * adder + j * 6 + 4] = i * pointKeys + 1 + j;
+                    triangles[i * adder + j * 6 + 5] = i * pointKeys + 1 + pointKeys + j;
                 }
                 else
                 {
-                    array[i * adder + j * 6] = i * pointKeys + j;
-                    array[i * adder + j * 6 + 1] = i * pointKeys + 1 + j;
-                    array[i * adder + j * 6 + 2] = i * pointKeys + 1 + pointKeys + j;
-                    array[i * adder + j * 6 + 3] = i * pointKeys + j;
-                    array[i * adder + j * 6 + 4] = i * pointKeys + 1 + pointKeys + j;
-                    array[i * adder + j * 6 + 5] = i * pointKeys + pointKeys + j;
+                    triangles[i * adder + j * 6] = i * pointKeys + j;
+                    triangles[i * adder + j * 6 + 1] = i * pointKeys + 1 + j;
+                    triangles[i * adder + j * 6 + 2] = i * pointKeys + 1 + pointKeys + j;
+                    triangles[i * adder + j * 6 + 3] = i * pointKeys + j;
+                    triangles[i * adder + j * 6 + 4] = i * pointKeys + 1 + pointKeys + j;
+                    triangles[i * adder + j * 6 + 5] = i * pointKeys + pointKeys + j;
                 }
             }
         }
 
-        this.mesh.triangles = array;
+        this.mesh.triangles = triangles;
         this.mesh.RecalculateNormals();
         this.mesh.RecalculateBounds();
         base.GetComponent<MeshFilter>().sharedMesh = this.mesh;
@@ -152,8 +152,8 @@ public class WakePhysical : MonoBehaviour
 
     void CalculateVerts()
     {
-        float num2 = 0f;
-        float num;
+        float dv = 0f;
+        float alphaScale;
         // Shifts the whole wake ahead along the first segment. If the first two points coincide,
         // this offset is zero.
         WakeForward = (centralVerts[0]-centralVerts[1]).normalized * WakeForwardOffset;
@@ -172,15 +172,15 @@ public class WakePhysical : MonoBehaviour
 
             // t runs from 0 to (wakeLength-1)/wakeLength and never reaches 1. With 17 rows the
             // last t is about 0.94.
-            t = (float)i / (float)this.wakeLength;
+            t = (float)i / this.wakeLength;
 
             if (i == 0)
             {
-                num2 = this.yachtLink.distTravelled / 26f;
+                dv = this.yachtLink.distTravelled / 26f;
             }
             else
             {
-                num2 -= ((this.centralVerts[i] - this.centralVerts[i - 1]).magnitude / 26f);
+                dv -= ((this.centralVerts[i] - this.centralVerts[i - 1]).magnitude / 26f);
             }
             for (int j = 0; j < pointKeys; j++)
             {
@@ -202,12 +202,12 @@ public class WakePhysical : MonoBehaviour
                 // Key time x maps across the wake: 0 lands at -tDir, 0.5 on the centre line and 1
                 // at +tDir.
                 this.verts[i * pointKeys + j] = WakeForward + this.centralVerts[i] + ((-tDir) + tDir * 2f * x) * WakeWidth.Evaluate(t) * baseWidth + Vector3.up* baseHeight * WakeShape.Evaluate(x) * WakeHeight.Evaluate(t);
-                this.uv[i * pointKeys + j] = new Vector2(x,num2);
-                num = 1f;
+                this.uv[i * pointKeys + j] = new Vector2(x,dv);
+                alphaScale = 1f;
                 // Speed is divided by speedScale before lookup: with the default 10, a speed of 5
                 // evaluates the curve at 0.5.
-                float y = speedAlpha.Evaluate(yachtLink.getBoatSpd() / speedScale);
-                colors[i * pointKeys + j] = new Color(1, 1, 1, WakeAlpha.Evaluate(t) * num * y);
+                float speedAlphaLocal = speedAlpha.Evaluate(yachtLink.getBoatSpd() / speedScale);
+                colors[i * pointKeys + j] = new Color(1, 1, 1, WakeAlpha.Evaluate(t) * alphaScale * speedAlphaLocal);
             }
         }
 
