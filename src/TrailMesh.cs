@@ -126,7 +126,7 @@ public class TrailMesh : MonoBehaviour
         {
             // Repeat gives l mod trailPointVertCount, so every slot gets the same per-vertex UV
             // pattern.
-            uv2s[l] = circleUV[((int)Mathf.Repeat((float)l, (float)trailPointVertCount))];
+            uv2s[l] = circleUV[(int)Mathf.Repeat(l, trailPointVertCount)];
         }
         if(pointType == enPointType.Circle)
         {
@@ -230,19 +230,19 @@ public class TrailMesh : MonoBehaviour
         // repeats over trailNumPoints - 1, so it cycles 0..trailNumPoints-2. Example: with 150
         // points, it wraps from 148 to 0.
         trailDirection = Mathf.Clamp(trailDirection + direction, -1, 1);
-        trailPoint0Idx = Mathf.RoundToInt(Mathf.Repeat((float)(trailPoint0Idx + trailDirection), (float)(trailNumPoints - 1)));
+        trailPoint0Idx = Mathf.RoundToInt(Mathf.Repeat(trailPoint0Idx + trailDirection, trailNumPoints - 1));
         UpdateTrailPointVerts(position, trailPoint0Idx, visible, bUpdate);
 
         // A quarter of one slot's UV width. Example: 0.25 / 150 ≈ 0.00167.
-        float fBuffer = 0.25f / (float)trailNumPoints;
+        float fBuffer = 0.25f / trailNumPoints;
         if (trailDirection > 0)
         {
-            uvOffset = (((float)(trailPoint0Idx)) / (((float)trailNumPoints))) + fBuffer;
+            uvOffset = ((float)trailPoint0Idx / trailNumPoints) + fBuffer;
         }
         else
         {
             // When prepending, the offset sits one slot lower.
-            uvOffset = (((float)(trailPoint0Idx - 1)) / (((float)trailNumPoints))) + fBuffer;
+            uvOffset = ((float)(trailPoint0Idx - 1) / trailNumPoints) + fBuffer;
         }
         mat.SetFloat("_UVOffset", uvOffset);
 

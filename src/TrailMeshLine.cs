@@ -345,11 +345,11 @@ public class TrailMeshLine : MonoBehaviour {
 		}
 
 		if (mat) {
-			float test = Camera.main.transform.position[1];
-			if (test > trailIn) {
+			float camHeight = Camera.main.transform.position[1];
+			if (camHeight > trailIn) {
 				// Texture offset moves from -1 at trailIn toward 0 over the next trailMax units of
 				// height; for example a camera at 1500 gives -0.5.
-				mat.SetFloat("_texOffset", Mathf.Lerp(-1f, 0f, (test - trailIn) / trailMax));
+				mat.SetFloat("_texOffset", Mathf.Lerp(-1f, 0f, (camHeight - trailIn) / trailMax));
 				gameObject.GetComponent<Renderer>().enabled = true;
 			} else {
 				mat.SetFloat("_texOffset", -1f);
@@ -387,7 +387,7 @@ public class TrailMeshLine : MonoBehaviour {
 		currentTime = ourYachtController.getCurrentTime();
 		timeDistance = ourYachtController.getCurrentTime() - floatingPointTime;
 
-        int wastedCycles = 0;
+        int jumpCount = 0;
         
         // first things first, check if we need to dump all our point data. this happens if it's been too long?
 		// or at the start?
@@ -412,7 +412,7 @@ public class TrailMeshLine : MonoBehaviour {
 			if (ourYachtController.getCurrentTime() > floatingPointTime) {
 				// Steps forward one interval per point until the head is within setFrequency of
 				// the current time, or until trailJumpFill points have been added this frame.
-				while (wastedCycles < trailJumpFill && ourYachtController.getCurrentTime() - floatingPointTime > setFrequency) {
+				while (jumpCount < trailJumpFill && ourYachtController.getCurrentTime() - floatingPointTime > setFrequency) {
 					floatingPointTime += setFrequency;
 
 					AddTrailPoint(
@@ -422,14 +422,14 @@ public class TrailMeshLine : MonoBehaviour {
 					1,
 					true,
 					false,
-					Mathf.Abs(currentTime - floatingPointTime) < setFrequency || wastedCycles + 2 == trailJumpFill
+					Mathf.Abs(currentTime - floatingPointTime) < setFrequency || jumpCount + 2 == trailJumpFill
 					);
  
-					wastedCycles++;
+					jumpCount++;
 				}
 			} else {
 				
-				while (wastedCycles < trailJumpFill && ourYachtController.getCurrentTime() - floatingPointTime < -setFrequency) {
+				while (jumpCount < trailJumpFill && ourYachtController.getCurrentTime() - floatingPointTime < -setFrequency) {
 					
 					// In reverse, the oldest end of the window is rebuilt. Points from before the
 					// data's earliest time are still written, but flagged as not visible.
@@ -441,7 +441,7 @@ public class TrailMeshLine : MonoBehaviour {
 							-1,
 							true,
 							false,
-							Mathf.Abs(currentTime - floatingPointTime) < setFrequency || wastedCycles + 2 == trailJumpFill
+							Mathf.Abs(currentTime - floatingPointTime) < setFrequency || jumpCount + 2 == trailJumpFill
 							);
 					} else {
 						AddTrailPoint(
@@ -451,13 +451,13 @@ public class TrailMeshLine : MonoBehaviour {
 							-1,
 							false,
 							false,
-							Mathf.Abs(currentTime - floatingPointTime) < setFrequency || wastedCycles + 2 == trailJumpFill
+							Mathf.Abs(currentTime - floatingPointTime) < setFrequency || jumpCount + 2 == trailJumpFill
 							);
 					}
 					
 					floatingPointTime -= setFrequency;
 					
-					wastedCycles++;
+					jumpCount++;
 				}
 			}
 		}
