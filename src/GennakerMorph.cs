@@ -46,31 +46,31 @@ public class GennakerMorph : SailMorphBase {
 	/// </summary>
 	private void SetMorph() {
 		int[] thisPath;
-		float uhFloat;
+		float pathPosition;
 		
 		if (Mathf.Approximately(sailHeight, 1.0f)) {//if hoisted
 			thisPath = morphPathLeftRight;
-			uhFloat = sailSwing;
+			pathPosition = sailSwing;
 		} else if (hoisted) {//if transitioning between hoisted and lowered
 			if (upTransitionLeft) {
 				thisPath = morphPathDownLeft;
 			} else {
 				thisPath = morphPathDownRight;		
 			}
-			uhFloat = sailHeight;
+			pathPosition = sailHeight;
 		} else {//if transitioning between lowered and hoisted
 			if (upTransitionLeft) {
 				thisPath = morphPathUpLeft;
 			} else {
 				thisPath = morphPathUpRight;
 			}
-			uhFloat = sailHeight;
+			pathPosition = sailHeight;
 		}
 		
 		// Splits the 0 to 1 value into a key pair and a blend; with 5 keys, 0.6 gives keys 2 and 3
 		// at t 0.4.
-		int i = (int)Mathf.Clamp(uhFloat * (thisPath.Length-1), 0, thisPath.Length-2);
-		float t = Mathf.Clamp((uhFloat * (thisPath.Length-1)) - i, 0, 1);
+		int i = (int)Mathf.Clamp(pathPosition * (thisPath.Length-1), 0, thisPath.Length-2);
+		float t = Mathf.Clamp((pathPosition * (thisPath.Length-1)) - i, 0, 1);
 		
 		SetComplexMorph(thisPath[i], thisPath[i + 1], t);
 	}

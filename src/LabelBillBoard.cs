@@ -10,8 +10,8 @@ public class LabelBillBoard : MonoBehaviour {
 	Vector3 currentPos;
 	Camera orthoCam;
 	YachtController yachtLink;
-	Fader fade;
-	Fader fade2;
+	Fader labelFade;
+	Fader textFade;
 	
 	/// <summary>
 	/// Needs a camera tagged GUICAM and children named Label and BoatLabelText.
@@ -21,8 +21,8 @@ public class LabelBillBoard : MonoBehaviour {
 		cam = Camera.main;
 		orthoCam = GameObject.FindWithTag("GUICAM").GetComponent<Camera>();
 		camTrans = Camera.main.transform;
-		fade = transform.Find("Label").GetComponent<Fader>();
-		fade2 = transform.Find("BoatLabelText").GetComponent<Fader>();
+		labelFade = transform.Find("Label").GetComponent<Fader>();
+		textFade = transform.Find("BoatLabelText").GetComponent<Fader>();
 	}
 	
 	public void setTarget(Transform t) {
@@ -33,8 +33,8 @@ public class LabelBillBoard : MonoBehaviour {
 	public void PosOrthoLabels() {
 		if(targetT && orthoCam) {
 			bool vis = StateController.Instance.bLabelsOn && yachtLink.spdLabVis;
-			fade.Display(vis);
-			fade2.Display(vis);
+			labelFade.Display(vis);
+			textFade.Display(vis);
 			Vector3 aux = cam.WorldToScreenPoint(targetT.position + offset);
 			// Lifts the label up to 40 pixels as the camera tilts down, scaled by pitch/90.
 			aux.y += camTrans.eulerAngles.x / 90 * 40;

@@ -87,10 +87,10 @@ public class LayLines : MonoBehaviour {
 		
 		// Width grows with camera distance so the lines stay visible: 0.5 up to 125 units, 4 at
 		// 1000.
-		float dawnComp = Mathf.Max(0.5f, Vector3.Distance(top, camTrans.position) * 0.004f);
+		float width = Mathf.Max(0.5f, Vector3.Distance(top, camTrans.position) * 0.004f);
 
-		line1.SetWidth(dawnComp, dawnComp);
-		line2.SetWidth(dawnComp, dawnComp);
+		line1.SetWidth(width, width);
+		line2.SetWidth(width, width);
 		
 		// The lines run away from the top mark, each at half the lay-line angle either side of the
 		// wind.
