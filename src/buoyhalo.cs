@@ -57,7 +57,7 @@ public class BuoyHalo : MonoBehaviour {
 		    } else {
 		        cornerOffset = new Vector3(-bWidth, 0, bLength);
 		    }
-            float theta = (0.0174532925f * Mathf.Repeat(360f * i / segmentCount, 360f));
+            float theta = (Mathf.Deg2Rad * Mathf.Repeat(360f * i / segmentCount, 360f));
 			lineLink.SetPosition(i , new Vector3(cRad * Mathf.Sin(theta), 1f, cRad * Mathf.Cos(theta)) + cornerOffset + centerOffset);
 		}
 	}
@@ -86,7 +86,7 @@ public class BuoyHalo : MonoBehaviour {
 	{
 		lineLink.SetVertexCount(segmentCount+1);
 		int i;
-		float deltaTheta = (360f / segmentCount) * 3.1415927f / 180f; //conv to rads
+		float deltaTheta = (360f / segmentCount) * Mathf.PI / 180f; //conv to rads
 		// segmentCount+1 vertices so the last one repeats the first and closes the circle.
 		for ( i=0;i < segmentCount+1; i++)
 		{
