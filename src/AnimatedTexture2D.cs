@@ -37,7 +37,7 @@ public class AnimatedTexture2D : MonoBehaviour
 				case AnimatedTextureType.LOOP:
 					// The loop wraps at Length, so every texture is shown. Example: 4 textures
 					// cycle 0, 1, 2, 3.
-					idx = (int)Mathf.Repeat((float)(idx += playDirection), targets.Length);
+					idx = (int)Mathf.Repeat(idx += playDirection, targets.Length);
 					break;
 				case AnimatedTextureType.FORWARDREVERSE:
 					// Clamped at the ends; playDirection flips there, so the animation plays back

@@ -33,7 +33,7 @@ public class BillBoard : MonoBehaviour
 	{
 		// Does nothing until it has a target and the GUI camera; FindWithTag throws in Start if no
 		// "GUICAM" object exists.
-		if(!(targetT != null) || !(orthoCam != null)) {
+		if(targetT == null || orthoCam == null) {
 			return;
 		}
 		// The target is projected through the main camera onto the screen, then back into the

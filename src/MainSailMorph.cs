@@ -12,14 +12,14 @@ public class MainSailMorph : SailMorphBase {
 	
 	public override float GetSailPos() {
 		// Normalised 0..1 across the mesh list.
-		return sailState/(float)(m_Meshes.Length-1);
+		return sailState/(m_Meshes.Length-1);
 	}
 	
 	protected override void PromptedAwake() {
 		sailID = 1;
 		// Half the mesh index range, so pos -1..1 maps to 0..Length-1; 7 meshes give 0..6 with 3
 		// as centre.
-		sailPosMultiplier = (float)(m_Meshes.Length-1) / 2f;
+		sailPosMultiplier = (m_Meshes.Length-1) / 2f;
 	}
 	
 	private void setSailPos(float pos) {
@@ -57,7 +57,7 @@ public class MainSailMorph : SailMorphBase {
 		float rSD = Time.deltaTime * MorphSpeed;
 		// Eases sailState toward sailPos at MorphSpeed per second without overshooting.
 		if(sailState < sailPos) sailState = Mathf.Clamp(sailState + rSD, 0f, sailPos);
-		if(sailState > sailPos) sailState = Mathf.Clamp(sailState - rSD, sailPos, (float)(m_Meshes.Length-1));
+		if(sailState > sailPos) sailState = Mathf.Clamp(sailState - rSD, sailPos, m_Meshes.Length-1);
 		// Hidden sails skip the mesh update.
 		if(GetComponent<Renderer>().enabled)
 			SetMorph(sailState);
