@@ -59,7 +59,7 @@ public class UI_LabelHandler : MonoBehaviour {
 
 	public UI_LabelBuoy requestBuoyLabel (string thisName, GameObject thisTarget)
 	{
-		GameObject ourNewLabel = Instantiate (buoyLabelPrefab) as GameObject;
+		GameObject ourNewLabel = Instantiate (buoyLabelPrefab);
 		ourNewLabel.name = "lablel_" + thisName;
 		ourNewLabel.transform.SetParent(transform);
 		ourNewLabel.transform.localScale = Vector3.one;
@@ -88,7 +88,7 @@ public class UI_LabelHandler : MonoBehaviour {
 				continue;
 			}
 
-			GameObject newPrefab = Instantiate(thisFreeLabel.labelPrefab) as GameObject;
+			GameObject newPrefab = Instantiate(thisFreeLabel.labelPrefab);
 			newPrefab.name = "UIFreeLabel_";
 			newPrefab.transform.SetParent(transform);
 			newPrefab.transform.localScale = Vector3.one;
@@ -117,7 +117,7 @@ public class UI_LabelHandler : MonoBehaviour {
 		foreach (BuoyWrapper thisBuoy in StateController.Instance.getActiveYachtRace().Buoys)
 		{
 
-			GameObject newLabel = Instantiate (buoyLabelPrefab) as GameObject;
+			GameObject newLabel = Instantiate (buoyLabelPrefab);
 			newLabel.name = "label_Mark";
 			newLabel.transform.SetParent(transform);
 			newLabel.transform.localScale = Vector3.one;
@@ -133,7 +133,7 @@ public class UI_LabelHandler : MonoBehaviour {
 
 		foreach (YachtWrapper thisYacht in StateController.Instance.getActiveYachtRace().Yachts)
 		{
-			GameObject newLabel = Instantiate (labelPrefab) as GameObject;
+			GameObject newLabel = Instantiate (labelPrefab);
 			newLabel.name = thisYacht.contr.teamName;
 			newLabel.transform.SetParent(transform);
 			newLabel.transform.localScale = Vector3.one;

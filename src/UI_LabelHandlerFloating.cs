@@ -30,7 +30,7 @@ public class UI_LabelHandlerFloating : MonoBehaviour {
 	/// </summary>
 	public UI_Label requestLabel (string thisName, GameObject thisTarget)
 	{
-		GameObject ourNewLabel = Instantiate (floatingLabelPrefab) as GameObject;
+		GameObject ourNewLabel = Instantiate (floatingLabelPrefab);
 		ourNewLabel.name = "lablel_" + thisName;
 		ourNewLabel.transform.SetParent(transform);
 		ourNewLabel.transform.localScale = Vector3.one;
