@@ -88,12 +88,12 @@ public class UI_LabelHandler : MonoBehaviour {
 				continue;
 			}
 
-			GameObject newPrefab = Instantiate(thisFreeLabel.labelPrefab);
-			newPrefab.name = "UIFreeLabel_";
-			newPrefab.transform.SetParent(transform);
-			newPrefab.transform.localScale = Vector3.one;
+			GameObject newFreeLabel = Instantiate(thisFreeLabel.labelPrefab);
+			newFreeLabel.name = "UIFreeLabel_";
+			newFreeLabel.transform.SetParent(transform);
+			newFreeLabel.transform.localScale = Vector3.one;
 
-			SpeedBillboard newSta = newPrefab.GetComponent<SpeedBillboard>();
+			SpeedBillboard newSta = newFreeLabel.GetComponent<SpeedBillboard>();
 			newSta.sta = thisFreeLabel.arrowController;
 			// A free label with no target follows its arrow controller instead.
 			if (thisFreeLabel.target != null)
