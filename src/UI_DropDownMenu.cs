@@ -77,23 +77,23 @@ public class UI_DropDownMenu : MonoBehaviour {
 		for (int i = 0;i < thisList.Length;i++)
 		{
 			
-			GameObject tmp = Instantiate(buttonPrefab, gameObject.transform.position, gameObject.transform.rotation) as GameObject;
-			tmp.transform.SetParent(gameObject.transform);
-			tmp.transform.localScale = Vector3.one;
-			tmp.GetComponentInChildren<Text>().text = thisList[i];
+			GameObject newButton = Instantiate(buttonPrefab, gameObject.transform.position, gameObject.transform.rotation) as GameObject;
+			newButton.transform.SetParent(gameObject.transform);
+			newButton.transform.localScale = Vector3.one;
+			newButton.GetComponentInChildren<Text>().text = thisList[i];
 
-			Button tmpButton = tmp.GetComponent<Button>();
+			Button thisButton = newButton.GetComponent<Button>();
 
 			// A fresh local is captured for each loop pass, so each listener keeps its own index.
 			string legCall = i.ToString();
 
-			tmpButton.onClick.RemoveAllListeners();
-			tmpButton.onClick.AddListener( () => {returnSelectButton(legCall);} );	
+			thisButton.onClick.RemoveAllListeners();
+			thisButton.onClick.AddListener( () => {returnSelectButton(legCall);} );	
 
 			// An entry that exactly matches liveRaceString has the images on its direct children
 			// tinted.
 			if (thisList[i] == liveRaceString) {
-				foreach(Transform child in tmp.transform) {
+				foreach(Transform child in newButton.transform) {
 					Image imageComponent  = child.gameObject.GetComponent<Image>();
 					if (imageComponent != null) {
 						imageComponent.color = liveCol;

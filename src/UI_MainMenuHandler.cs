@@ -82,11 +82,11 @@ public class UI_MainMenuHandler : MonoBehaviour
 		foreach(PostRacesMenuItem thisItem in StartupConfig.Instance.menuItems)
 		{
 			string	thisTag = thisItem.eventVenue;
-			GameObject tmp = Instantiate(eventButtonPrefab, menuButtons.transform.position, menuButtons.transform.rotation) as GameObject;
-			tmp.transform.SetParent(menuButtons.transform);
-			tmp.name = thisTag;
-			tmp.GetComponentInChildren<Text>().text = thisTag;
-			tmp.GetComponent<Button>().onClick.AddListener( () => {postRaceSelection(thisTag);} );
+			GameObject newButton = Instantiate(eventButtonPrefab, menuButtons.transform.position, menuButtons.transform.rotation) as GameObject;
+			newButton.transform.SetParent(menuButtons.transform);
+			newButton.name = thisTag;
+			newButton.GetComponentInChildren<Text>().text = thisTag;
+			newButton.GetComponent<Button>().onClick.AddListener( () => {postRaceSelection(thisTag);} );
 		}
 	}
 
