@@ -72,19 +72,19 @@ public class UI_TimeControl : MonoBehaviour
 	
 	void skipForward()
 	{
-		int i = StateController.Instance.getCurrentLeg();
+		int leg = StateController.Instance.getCurrentLeg();
 		// Past 75% of a leg while going backwards, count from the next leg.
 		if(StateController.Instance.getLegProg()>0.75f && currentPlayBackMode == ePlayBackMode.FBWD)
 		{
-			i++;
+			leg++;
 		}
 		
 		// Below numLegs jumps to that leg's end, equal goes to the finish, above ends playback.
-		if(i<StateController.Instance.numLegs())
+		if(leg<StateController.Instance.numLegs())
 		{
-			jumpToEndOfLeg(i);
+			jumpToEndOfLeg(leg);
 		}
-		else if(i==StateController.Instance.numLegs())
+		else if(leg==StateController.Instance.numLegs())
 		{
 			toRaceFinish();
 		}
@@ -96,18 +96,18 @@ public class UI_TimeControl : MonoBehaviour
 	
 	void skipBackwards()
 	{
-		int i = StateController.Instance.getCurrentLeg();
+		int leg = StateController.Instance.getCurrentLeg();
 		// In a leg's first 25%, unless going backwards, target the previous leg.
 		if(StateController.Instance.getLegProg()<0.25f && currentPlayBackMode != ePlayBackMode.FBWD)
 		{
-			i--;
+			leg--;
 		}
 		
-		if(i>1)
+		if(leg>1)
 		{
-			jumpToEndOfLeg(i-1);
+			jumpToEndOfLeg(leg-1);
 		}
-		else if(i==1)
+		else if(leg==1)
 		{
 			rewindStart();
 		}
