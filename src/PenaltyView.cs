@@ -39,7 +39,7 @@ public class PenaltyView : MonoBehaviour
   public Material textMat;
   public GameObject labelPrefab;
 
-  Renderer rend3;
+  Renderer arrowRend;
   BillBoard labelBillBoard;
   TextMesh labelTextMesh;
   Transform arrowTran;
@@ -81,25 +81,25 @@ public class PenaltyView : MonoBehaviour
 
   void createPenaltyLines()
   {
-    GameObject obj = GameObject.CreatePrimitive(PrimitiveType.Cube);
-    obj.name = "Lead Penalty Line";
-    obj.transform.parent = this.transform;
-    advlTrans = obj.transform;
-    advlRend = obj.GetComponent<Renderer>();
+    GameObject leadLine = GameObject.CreatePrimitive(PrimitiveType.Cube);
+    leadLine.name = "Lead Penalty Line";
+    leadLine.transform.parent = this.transform;
+    advlTrans = leadLine.transform;
+    advlRend = leadLine.GetComponent<Renderer>();
     advlRend.material = new Material(advLMat);
-    advlFade = obj.AddComponent<Fader>();
-    obj.layer = 11;
-    Destroy(obj.GetComponent<Collider>());
+    advlFade = leadLine.AddComponent<Fader>();
+    leadLine.layer = 11;
+    Destroy(leadLine.GetComponent<Collider>());
 
-    GameObject obj2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-    obj2.name = "Trailing penalty Line";
-    obj2.transform.parent = this.transform;
-    trlTrans = obj2.transform;
-    trlRend = obj2.GetComponent<Renderer>();
+    GameObject trailLine = GameObject.CreatePrimitive(PrimitiveType.Cube);
+    trailLine.name = "Trailing penalty Line";
+    trailLine.transform.parent = this.transform;
+    trlTrans = trailLine.transform;
+    trlRend = trailLine.GetComponent<Renderer>();
     trlRend.material = new Material(advLMat);
-    trlFade = obj2.AddComponent<Fader>();
-    obj2.layer = 11;
-    Destroy(obj2.GetComponent<Collider>());
+    trlFade = trailLine.AddComponent<Fader>();
+    trailLine.layer = 11;
+    Destroy(trailLine.GetComponent<Collider>());
   }
 
   void createPenaltyArrow()
@@ -115,8 +115,8 @@ public class PenaltyView : MonoBehaviour
     arrowFader = baseObj.AddComponent<Fader>();
         arrowFader.setMaxFade(0.8f);
 
-    rend3 = baseObj.GetComponent<Renderer>();
-    rend3.sharedMaterial = new Material(arrowMat);
+    arrowRend = baseObj.GetComponent<Renderer>();
+    arrowRend.sharedMaterial = new Material(arrowMat);
     mesh = new Mesh();
 
     baseObj.GetComponent<MeshFilter>().sharedMesh = mesh;
