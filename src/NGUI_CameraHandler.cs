@@ -28,7 +28,7 @@ public class NGUI_CameraHandler : NGUI_Base {
 			
 			for(int i = 0; i < cameraCommands.Length; i++)
 			{
-				string	thisTag = (string)cameraCommands[i].name;
+				string	thisTag = cameraCommands[i].name;
 				ourPopupList.items.Add(thisTag);
 			}
 		}

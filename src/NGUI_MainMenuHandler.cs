@@ -86,7 +86,7 @@ public class NGUI_MainMenuHandler : MonoBehaviour
 			
 			for(int i = 0; i < StartupConfig.Instance.menuItems.Length; i++)
 			{
-				string	thisTag = (string)StartupConfig.Instance.menuItems[i].eventVenue;
+				string	thisTag = StartupConfig.Instance.menuItems[i].eventVenue;
 				postRaceList.items.Add(thisTag);
 			}
 		}

@@ -135,11 +135,11 @@ public class PenaltyView : MonoBehaviour
     mesh.RecalculateNormals();
 
     //Block for the text label on the arrow.
-    baseObj = Instantiate(labelPrefab) as GameObject;
+    baseObj = Instantiate(labelPrefab);
     baseObj.transform.parent = this.transform;
     labelBillBoard = baseObj.GetComponent<BillBoard>();
     labelTextMesh = baseObj.GetComponent <TextMesh>();
-    baseObj.GetComponent<Renderer>().sharedMaterial = Instantiate(textMat) as Material;
+    baseObj.GetComponent<Renderer>().sharedMaterial = Instantiate(textMat);
     textFader = baseObj.GetComponent<Fader>();
     labelBillBoard.setTarget(arrowTran);
   }
@@ -163,7 +163,7 @@ public class PenaltyView : MonoBehaviour
   void calculateVerts()
   {
       float halfWidthScaled = scale * halfWidth;
-      float zero = clearance * scale - arrowLength / 2; ;
+      float zero = clearance * scale - arrowLength / 2;
       // Short arrows below 20 scaled units get a fixed 6-unit offset instead of the clearance, so
       // the shape stays drawable.
       if (arrowLength < 20 * scale)

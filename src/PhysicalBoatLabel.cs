@@ -53,7 +53,7 @@ public class PhysicalBoatLabel : NGUI_Base {
 
     foreach (YachtWrapper yacht in stateLink.getActiveYachtRace().Yachts)
     {
-      GameObject basePre = Instantiate(labelPrefab) as GameObject;
+      GameObject basePre = Instantiate(labelPrefab);
       basePre.name = yacht.contr.teamName;
       basePre.transform.parent = transform;
       boatBillBoard billBoard = basePre.GetComponent<boatBillBoard>();
