@@ -176,12 +176,12 @@ public class NGUILeaderBoard : MonoBehaviour
                	bool anythingStarted = false;
                	// Gaps are relative to the first yacht's distance to the mark. 350 m against 200 m
                	// shows "+150m".
-               	float lowestimit = race.Yachts[0].contr.currentLegDistToMark;
+               	float lowestDist = race.Yachts[0].contr.currentLegDistToMark;
                		for (int i = 0; i < race.Yachts.Count; i++)
 						{
 							if(race.Yachts[i].contr.HasSpeedTrialTime)
 							{
-								string diststr = "+"+ Mathf.Round(race.Yachts[i].contr.currentLegDistToMark - lowestimit) +"m";
+								string diststr = "+"+ Mathf.Round(race.Yachts[i].contr.currentLegDistToMark - lowestDist) +"m";
 
 								if (race.Yachts[i].contr.ourLegendEntry == null)
 									bRequestPopulate = true;

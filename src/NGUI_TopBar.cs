@@ -86,8 +86,8 @@ public class NGUI_TopBar : NGUI_Base
 
             for (int i = 0; i < labels.Length; i++)
             {
-                string boatName = labels[i];
-                raceListPopup.items.Add(boatName);
+                string raceName = labels[i];
+                raceListPopup.items.Add(raceName);
             }
         }
         else
