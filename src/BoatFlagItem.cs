@@ -96,7 +96,7 @@ public class BoatFlagItem
 
 		// GUI space has y pointing down, so screen y is flipped, and the flag sits three
 		// flag-heights above the point.
-		float newPos = (float)Screen.height - screenPnt.y - 3f * this.flagSize[1] * this.iPadScale;
+		float newPos = Screen.height - screenPnt.y - 3f * this.flagSize[1] * this.iPadScale;
 
 		GUI.DrawTexture(new Rect(screenPnt.x + this.flagOffset[0], newPos + this.flagOffset[1], this.flagSize[0] * this.iPadScale, this.flagSize[1] * this.iPadScale), this.flag);
 		// draw the white line
@@ -126,25 +126,25 @@ public class BoatFlagItem
 				col = Color.red;
 				col.a = this.loopFade;
 				GUI.color = col;
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 24f) * (double)this.iPadScale), 200f, 30f), "Penalty", "TeamLabelStats");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 24f) * this.iPadScale, 200f, 30f), "Penalty", "TeamLabelStats");
 				Penalty tempPen = new Penalty();
 				tempPen = this.thisController.PenaltyDistance;
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 34f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), tempPen.distance.ToString("f0"), "TeamLabelStatValue");
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 34f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), "M", "TeamLabelStatWhite");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 34f) * this.iPadScale, this.labelWidth, this.labelHeight), tempPen.distance.ToString("f0"), "TeamLabelStatValue");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 34f) * this.iPadScale, this.labelWidth, this.labelHeight), "M", "TeamLabelStatWhite");
 				col = Color.white;
 				col.a = this.loopFade;
 				GUI.color = col;
 			} else {
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 24f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), "Boat Speed", "TeamLabelStats");
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 34f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), this.thisController.GetBoatSpeed(unit).ToString("f1"), "TeamLabelStatValue");
-				GUI.Label(new Rect(screenPnt.x, (float)((double)newPos + (double)((float)this.flagSize[1] + 34f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), this.Unit, "TeamLabelStatWhite");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 24f) * this.iPadScale, this.labelWidth, this.labelHeight), "Boat Speed", "TeamLabelStats");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 34f) * this.iPadScale, this.labelWidth, this.labelHeight), this.thisController.GetBoatSpeed(unit).ToString("f1"), "TeamLabelStatValue");
+				GUI.Label(new Rect(screenPnt.x, newPos + (this.flagSize[1] + 34f) * this.iPadScale, this.labelWidth, this.labelHeight), this.Unit, "TeamLabelStatWhite");
 			}
 			// Two-digit placings need an extra 8 pixels before the name.
-			this.screenPnt.x = this.screenPnt.x + (float)((placing < 10) ? 8 : 16);
+			this.screenPnt.x = this.screenPnt.x + ((placing < 10) ? 8 : 16);
 		}
 		// In speed trials the name moves right by stOffx, scaled.
-		GUI.Label(new Rect(screenPnt.x + (float)(this.bSpeedTrials ? this.stOffx : 0) * this.iPadScale, (float)((double)newPos + (double)((float)this.flagSize[1] + 8f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), this.thisController.teamName, "TeamLabelNameBG");
-		GUI.Label(new Rect(screenPnt.x + (float)(this.bSpeedTrials ? this.stOffx : 0) * this.iPadScale, (float)((double)newPos + (double)((float)this.flagSize[1] + 8f) * (double)this.iPadScale), (float)this.labelWidth, (float)this.labelHeight), this.thisController.teamName, "TeamLabelName");
+		GUI.Label(new Rect(screenPnt.x + (this.bSpeedTrials ? this.stOffx : 0) * this.iPadScale, newPos + (this.flagSize[1] + 8f) * this.iPadScale, this.labelWidth, this.labelHeight), this.thisController.teamName, "TeamLabelNameBG");
+		GUI.Label(new Rect(screenPnt.x + (this.bSpeedTrials ? this.stOffx : 0) * this.iPadScale, newPos + (this.flagSize[1] + 8f) * this.iPadScale, this.labelWidth, this.labelHeight), this.thisController.teamName, "TeamLabelName");
 		// The colour is reset so later GUI drawing is not faded.
 		GUI.color = Color.white;
 	}
