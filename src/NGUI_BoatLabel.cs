@@ -18,7 +18,7 @@ public class NGUI_BoatLabel : MonoBehaviour
 	public UILabel[] additionalLabels;
 	public UISprite[] additionalSprites;
 	
-	private Vector3 depth3;
+	private Vector3 screenPoint;
 
 	void Start () {
 	}
@@ -52,7 +52,7 @@ public class NGUI_BoatLabel : MonoBehaviour
 	{
 		// A negative screen depth means the point is behind the camera, so the label is hidden
 		// rather than drawn mirrored.
-		if(depth3.z < 0)
+		if(screenPoint.z < 0)
 		{
 			alpha = 0f;	
 		}
@@ -73,9 +73,9 @@ public class NGUI_BoatLabel : MonoBehaviour
 	{
 		// Screen pixels are used directly as local position, so the label parent must map one unit
 		// to one pixel with its origin at the bottom-left.
-		depth3 = Camera.main.WorldToScreenPoint(target.position);
+		screenPoint = Camera.main.WorldToScreenPoint(target.position);
 
-		transform.localPosition = new Vector3(depth3[0], depth3[1], 0);
+		transform.localPosition = new Vector3(screenPoint[0], screenPoint[1], 0);
 	}
 
 }
