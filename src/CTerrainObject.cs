@@ -123,7 +123,7 @@ public class CTerrainObject : MonoBehaviour, GLRenderer {
 		// get screen pixel width at unit distance from camera, used to aid terrain seam comparisons 
 		// and LOD
 		int pixelHeightOfCam = UnityEngine.Screen.height;
-		float camFovInRadians = ((sceneCamara.fieldOfView)*(Mathf.PI/180.0f));
+		float camFovInRadians = sceneCamara.fieldOfView*Mathf.Deg2Rad;
 		mOneScreenPixelWidthA = 0;
 		// Tangent of half the vertical FOV over half the pixel height gives the world width of one
 		// pixel at unit distance; 60 degrees on 1000 px gives about 0.00115.
@@ -335,8 +335,7 @@ public class CTerrainObject : MonoBehaviour, GLRenderer {
 	
 	public void KeepTrackOfNearestDistance ( Bounds bb) {
 		
-		Vector3 pt = new Vector3();
-		pt = sceneCamara.transform.position;
+		Vector3 pt = sceneCamara.transform.position;
 		// Clamps the camera position onto the box, giving the box point nearest the camera.
 		for (int i = 0; i < 3; i++) {
 			if (pt[i] < bb.min[i]) {
