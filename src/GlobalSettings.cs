@@ -19,7 +19,7 @@ public class GlobalSettings : MonoBehaviour {
 	/// Each read creates a new material copy, which the caller must own and destroy.
 	/// </summary>
 	public Material QuadMaterialInstance {
-		get { return (Material) Instantiate(quadMaterial); }
+		get { return Instantiate(quadMaterial); }
 	}
 
 	// DEBUG INFO

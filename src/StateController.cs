@@ -2532,7 +2532,7 @@ public class StateController : MonoBehaviour {
 				if(yachtRaces.Count >= maxRaces)
 					purge();
 				
-				GameObject newRace = Instantiate(racePrefab) as GameObject;
+				GameObject newRace = Instantiate(racePrefab);
 				
 				Debug.Log("Creating race: " + passID);
 				
