@@ -229,11 +229,11 @@ public class StateController : MonoBehaviour {
 		
 		double eastOfs, northOfs;
 		
-		int xzoneOut = 0;
+		int zoneLetter = 0;
 		
 		// The UTM conversion sets the east and north offsets and the zone that all race
 		// coordinates are made relative to.
-		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref xzoneOut, out eastOfs, out northOfs);
+		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref zoneLetter, out eastOfs, out northOfs);
 		
 		mOffsetX = eastOfs;
 		mOffsetY = northOfs;

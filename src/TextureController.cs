@@ -436,11 +436,11 @@ public class TextureController : MonoBehaviour {
 	{
 		double x = 0;
 		double y = 0;
-		int strxzone = 0;
+		int zoneLetter = 0;
 		
 		// xzone is passed by ref, so the converter can replace the zone; mOffsetZone stores
 		// whatever it leaves there, not necessarily the zone that was passed in.
-		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref strxzone, out x, out y);
+		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref zoneLetter, out x, out y);
 		
 		mOffsetX = x;
 		mOffsetY = y;
