@@ -50,17 +50,17 @@ public class AlignTerrain : MonoBehaviour {
 		decGpsPoint3.y=gpsPoint3.DecimalLatitude;
 		decGpsPoint3.x=gpsPoint3.DecimalLongitude;
 
-		double tempX, tempY;
+		double refEasting, refNorthing;
 		double pointX, pointY;
 
 		// Zones go by ref, so the zone chosen for the reference point carries into the later
 		// conversions and all points share one projection.
-		UTMConverter.latlon2utm(decGpsRef.y, decGpsRef.x, 361, ref xzone, ref yzone, out tempX, out tempY);
+		UTMConverter.latlon2utm(decGpsRef.y, decGpsRef.x, 361, ref xzone, ref yzone, out refEasting, out refNorthing);
 		
 		// Places this object so the given UTM origin maps to world zero; the three points are then
 		// left untouched.
 		if(fromUTMZero) {
-			transform.position=new Vector3((float)(utmXmeters-tempX), 0, (float)(utmNmeters-tempY));
+			transform.position=new Vector3((float)(utmXmeters-refEasting), 0, (float)(utmNmeters-refNorthing));
 			return;
 		}
 		
@@ -68,15 +68,15 @@ public class AlignTerrain : MonoBehaviour {
 		
 		// Points are metres east and north of the reference on the XZ plane, height always zero;
 		// float keeps only local offsets precise.
-		point1.position=new Vector3((float)(pointX-tempX), 0, (float)(pointY-tempY));
+		point1.position=new Vector3((float)(pointX-refEasting), 0, (float)(pointY-refNorthing));
 		
 		UTMConverter.latlon2utm(gpsPoint2.DecimalLatitude, gpsPoint2.DecimalLongitude, 361, ref xzone, ref yzone, out pointX, out pointY);
 		
-		point2.position=new Vector3((float)(pointX-tempX), 0, (float)(pointY-tempY));
+		point2.position=new Vector3((float)(pointX-refEasting), 0, (float)(pointY-refNorthing));
 		
 		UTMConverter.latlon2utm(gpsPoint3.DecimalLatitude, gpsPoint3.DecimalLongitude, 361, ref xzone, ref yzone, out pointX, out pointY);
 		
-		point3.position=new Vector3((float)(pointX-tempX), 0, (float)(pointY-tempY));
+		point3.position=new Vector3((float)(pointX-refEasting), 0, (float)(pointY-refNorthing));
 
 		
 	}
