@@ -674,7 +674,7 @@ public class StateController : MonoBehaviour {
 		createPostRaceLookup(dataFileLines);
 	}
 	
-	private void LoadPostRaceDataFile2()
+	private void StartPostRaceDataFileDownload()
 	{
 		if (postRaceServ == string.Empty || postRaceDir == string.Empty)
 			return;
@@ -688,16 +688,16 @@ public class StateController : MonoBehaviour {
 		Debug.Log(postMatchWWW.progress);
 	}
 	
-	private void createPostRaceLookup(string[] ss)
+	private void createPostRaceLookup(string[] dataFileLines)
 	{
 
 		MatchEntry mtEnt = null;
 		postRaces = new MatchEntriesArray();
 		
-		for(int i = 0; i<ss.Length; i++)
+		for(int i = 0; i<dataFileLines.Length; i++)
 		{
-			ss[i] = ss[i].Replace("\t", string.Empty);
-			string[] strSplit = ss[i].Split('=');
+			dataFileLines[i] = dataFileLines[i].Replace("\t", string.Empty);
+			string[] strSplit = dataFileLines[i].Split('=');
 			
 			// Lines without '=' are skipped. A value containing '=' is cut at its first '='.
 			if (strSplit.Length == 1)
@@ -884,13 +884,13 @@ public class StateController : MonoBehaviour {
 			Destroy(terrainLink);
 		}
 		if ( textureBankTag != string.Empty){
-			GameObject textureBank = GameObject.Find(textureBankTag);
-			if(!textureBank)
+			GameObject tbObject = GameObject.Find(textureBankTag);
+			if(!tbObject)
 			{
-				textureBank = GameObject.FindWithTag( textureBankTag);
+				tbObject = GameObject.FindWithTag( textureBankTag);
 			}
 			
-			textureBank.GetComponent<TextureController>().cancelReturn();
+			tbObject.GetComponent<TextureController>().cancelReturn();
 			textureBankTag = string.Empty;
 		}
 		runMode = MODENOTSET;
@@ -912,12 +912,12 @@ public class StateController : MonoBehaviour {
 		StartCoroutine(loadPatchesLive(configLink.liveEventFolder));
 		
 		Debug.Log("Live TextureBank Tag: " + textureBankTag);
-		GameObject textureBank = GameObject.Find(textureBankTag);
-		if(!textureBank)
+		GameObject tbObject = GameObject.Find(textureBankTag);
+		if(!tbObject)
 		{
-			textureBank = GameObject.FindWithTag( textureBankTag);
+			tbObject = GameObject.FindWithTag( textureBankTag);
 		}
-		TextureController txBank = textureBank.GetComponent<TextureController>();
+		TextureController txBank = tbObject.GetComponent<TextureController>();
 		Instance.calculateOffsets(txBank.gpsDataOrigin.x, txBank.gpsDataOrigin.y, txBank.gpsXZone);
 		
 		packetProcessor = PacketProcessor.GetPacketProcessor(StartupConfig.Instance.packetProcessorType);
@@ -1218,7 +1218,7 @@ public class StateController : MonoBehaviour {
 			}
 			else
 			{
-				LoadPostRaceDataFile2();
+				StartPostRaceDataFileDownload();
 				while(!postMatchWWW.isDone)
 				{
 					// The list download fills only the first 10% of coroutineProgress, from 0.0 to
