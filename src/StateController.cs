@@ -2389,12 +2389,12 @@ public class StateController : MonoBehaviour {
 			// Layout: byte 3 selects which baseline string to set, byte 4 is the text length, and
 			// the text starts at byte 5. The guard rejects a length running past the end of the
 			// packet.
-			if (packet.Length < 5 || 5 + (int)packet[4] > packet.Length)
+			if (packet.Length < 5 || 5 + packet[4] > packet.Length)
 				return;
 			
 			ASCIIEncoding asc = new ASCIIEncoding();
-			string baseline = asc.GetString(packet, 5, (int)packet[4]);
-			int state = (int)packet[3];
+			string baseline = asc.GetString(packet, 5, packet[4]);
+			int state = packet[3];
 			
 			try
 			{
@@ -2421,11 +2421,11 @@ public class StateController : MonoBehaviour {
 		{
 			// Layout: byte 5 is the message length and the text starts at byte 6; a length running
 			// past the packet end is ignored.
-			if (packet.Length < 6 || 6 + (int)packet[5] > packet.Length)
+			if (packet.Length < 6 || 6 + packet[5] > packet.Length)
 				return;
 			
 			ASCIIEncoding asc = new ASCIIEncoding();
-			this.splashScreenMessage = asc.GetString(packet, 6, (int)packet[5]);
+			this.splashScreenMessage = asc.GetString(packet, 6, packet[5]);
 			
 			Debug.Log(packet[0] + " " + this.splashScreenMessage);
 			return;
