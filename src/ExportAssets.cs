@@ -29,7 +29,6 @@ public class PatchExport : MonoBehaviour {
 	
 	void processAsset()
 	{
-		GameObject boatObj = gameObject;
 
 
 		// Without a file this logs an error and clears the flag, but the export still runs,

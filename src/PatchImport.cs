@@ -398,7 +398,6 @@ public class PatchImport : MonoBehaviour {
 	/// </summary>
 	void processAsset()
 	{
-		GameObject gameObject = this.gameObject;
 		bProcessAssets = false;
 		string path = System.IO.Path.Combine(Application.streamingAssetsPath, "PatchExport.txt");
 		
