@@ -15,7 +15,7 @@ public class fileWriter : MonoBehaviour
 
 	private int shortShift = 32767; //For shifting negative values into the unsigned short range
 	/// <summary>
-	/// Neither this nor int24Max is read by the shown code.
+	/// Neither this nor int24Max is read anywhere.
 	/// </summary>
 	private System.UInt32 intShift = 2147483648; //Used to shift from 24 to 32 bits
 	private int int24Max = 16777215; //Max number possible for 24 bit
@@ -225,9 +225,7 @@ public class fileWriter : MonoBehaviour
 	{
 		Vector3 newPos = thisVert / precision;
 		
-		Vector3 worldPosition = transform.TransformPoint(newPos);
-		
-		return worldPosition;
+		return transform.TransformPoint(newPos);
 	}
 	// Update is called once per frame
 	void Update ()
