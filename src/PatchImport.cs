@@ -179,7 +179,7 @@ public class PatchImport : MonoBehaviour {
       // A missing label logs the node and leaves an empty label for the length check below.
       try
       {
-          int A = legendName.Length;
+          int labelLength = legendName.Length;
       }
       catch
       {
