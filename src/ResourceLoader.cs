@@ -228,7 +228,7 @@ public class ResourceLoader
         if (File.Exists(persistentPath))
         {
             Debug.Log(fileSimple + " Exists");
-            Sprite tex;
+            Sprite sprite;
             WWW filewww = new WWW(FileLoadManager.Instance.FormatFolderString(persistentPath));
             while (!filewww.isDone)
             {
@@ -247,11 +247,11 @@ public class ResourceLoader
                 // The sprite spans the whole texture, with its pivot at the centre. Each read of
                 // texture makes a new one, so it is read once.
                 Texture2D fileTex = filewww.texture;
-                tex = Sprite.Create(fileTex, new Rect(0, 0, fileTex.width, fileTex.height), new Vector2(0.5f, 0.5f));
-                if (tex != null)
+                sprite = Sprite.Create(fileTex, new Rect(0, 0, fileTex.width, fileTex.height), new Vector2(0.5f, 0.5f));
+                if (sprite != null)
                 {
                     Debug.Log("Persistent download of " + fileSimple + " successful");
-                    thisSprite = tex;
+                    thisSprite = sprite;
                     bIsDone = true;
                     yield break;
                 }
@@ -262,7 +262,7 @@ public class ResourceLoader
         {
             WWW newfilewww = new WWW(StateController.Instance.dataPath + thisItem);
 
-            Sprite tex;
+            Sprite sprite;
             yield return newfilewww;
 
             if (newfilewww.error != null)
@@ -273,17 +273,17 @@ public class ResourceLoader
                 yield break;
             }
             Texture2D newTex = newfilewww.texture;
-            tex = Sprite.Create(newTex, new Rect(0, 0, newTex.width, newTex.height), new Vector2(0.5f, 0.5f));
+            sprite = Sprite.Create(newTex, new Rect(0, 0, newTex.width, newTex.height), new Vector2(0.5f, 0.5f));
             if (newfilewww.bytes.Length > 0)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(persistentPath));
                 FileStream saveFile = new FileStream(persistentPath, FileMode.Create);
                 saveFile.Write(newfilewww.bytes,0,newfilewww.bytes.Length);
                 saveFile.Close();
-                Debug.Log("Cache saved: " + tex);
+                Debug.Log("Cache saved: " + sprite);
                 Debug.Log("\tSavePath: " + persistentPath);
             }
-            thisSprite = tex;
+            thisSprite = sprite;
         }
         bIsDone = true;
         yield return null;
