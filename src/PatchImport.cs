@@ -572,6 +572,6 @@ public class Penalty
       this.timePen = t;
       this.type = type;
       this.distance = dist;
-      this.angle = angle;;
+      this.angle = angle;
   }
 };
