@@ -179,7 +179,7 @@ public class PatchImport : MonoBehaviour {
       // A missing label logs the node and leaves an empty label for the length check below.
       try
       {
-          int A = legendName.Length;
+          int labelLength = legendName.Length;
       }
       catch
       {
@@ -398,7 +398,6 @@ public class PatchImport : MonoBehaviour {
 	/// </summary>
 	void processAsset()
 	{
-		GameObject gameObject = this.gameObject;
 		bProcessAssets = false;
 		string path = System.IO.Path.Combine(Application.streamingAssetsPath, "PatchExport.txt");
 		
@@ -573,6 +572,6 @@ public class Penalty
       this.timePen = t;
       this.type = type;
       this.distance = dist;
-      this.angle = angle;;
+      this.angle = angle;
   }
 };

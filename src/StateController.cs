@@ -229,11 +229,11 @@ public class StateController : MonoBehaviour {
 		
 		double eastOfs, northOfs;
 		
-		int xzoneOut = 0;
+		int zoneLetter = 0;
 		
 		// The UTM conversion sets the east and north offsets and the zone that all race
 		// coordinates are made relative to.
-		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref xzoneOut, out eastOfs, out northOfs);
+		UTMConverter.latlon2utm(lat, lon, 361, ref xzone, ref zoneLetter, out eastOfs, out northOfs);
 		
 		mOffsetX = eastOfs;
 		mOffsetY = northOfs;
@@ -674,7 +674,7 @@ public class StateController : MonoBehaviour {
 		createPostRaceLookup(dataFileLines);
 	}
 	
-	private void LoadPostRaceDataFile2()
+	private void StartPostRaceDataFileDownload()
 	{
 		if (postRaceServ == string.Empty || postRaceDir == string.Empty)
 			return;
@@ -688,16 +688,16 @@ public class StateController : MonoBehaviour {
 		Debug.Log(postMatchWWW.progress);
 	}
 	
-	private void createPostRaceLookup(string[] ss)
+	private void createPostRaceLookup(string[] dataFileLines)
 	{
 
 		MatchEntry mtEnt = null;
 		postRaces = new MatchEntriesArray();
 		
-		for(int i = 0; i<ss.Length; i++)
+		for(int i = 0; i<dataFileLines.Length; i++)
 		{
-			ss[i] = ss[i].Replace("\t", string.Empty);
-			string[] strSplit = ss[i].Split('=');
+			dataFileLines[i] = dataFileLines[i].Replace("\t", string.Empty);
+			string[] strSplit = dataFileLines[i].Split('=');
 			
 			// Lines without '=' are skipped. A value containing '=' is cut at its first '='.
 			if (strSplit.Length == 1)
@@ -884,13 +884,13 @@ public class StateController : MonoBehaviour {
 			Destroy(terrainLink);
 		}
 		if ( textureBankTag != string.Empty){
-			GameObject textureBank = GameObject.Find(textureBankTag);
-			if(!textureBank)
+			GameObject tbObject = GameObject.Find(textureBankTag);
+			if(!tbObject)
 			{
-				textureBank = GameObject.FindWithTag( textureBankTag);
+				tbObject = GameObject.FindWithTag( textureBankTag);
 			}
 			
-			textureBank.GetComponent<TextureController>().cancelReturn();
+			tbObject.GetComponent<TextureController>().cancelReturn();
 			textureBankTag = string.Empty;
 		}
 		runMode = MODENOTSET;
@@ -912,12 +912,12 @@ public class StateController : MonoBehaviour {
 		StartCoroutine(loadPatchesLive(configLink.liveEventFolder));
 		
 		Debug.Log("Live TextureBank Tag: " + textureBankTag);
-		GameObject textureBank = GameObject.Find(textureBankTag);
-		if(!textureBank)
+		GameObject tbObject = GameObject.Find(textureBankTag);
+		if(!tbObject)
 		{
-			textureBank = GameObject.FindWithTag( textureBankTag);
+			tbObject = GameObject.FindWithTag( textureBankTag);
 		}
-		TextureController txBank = textureBank.GetComponent<TextureController>();
+		TextureController txBank = tbObject.GetComponent<TextureController>();
 		Instance.calculateOffsets(txBank.gpsDataOrigin.x, txBank.gpsDataOrigin.y, txBank.gpsXZone);
 		
 		packetProcessor = PacketProcessor.GetPacketProcessor(StartupConfig.Instance.packetProcessorType);
@@ -1218,7 +1218,7 @@ public class StateController : MonoBehaviour {
 			}
 			else
 			{
-				LoadPostRaceDataFile2();
+				StartPostRaceDataFileDownload();
 				while(!postMatchWWW.isDone)
 				{
 					// The list download fills only the first 10% of coroutineProgress, from 0.0 to
@@ -2389,12 +2389,12 @@ public class StateController : MonoBehaviour {
 			// Layout: byte 3 selects which baseline string to set, byte 4 is the text length, and
 			// the text starts at byte 5. The guard rejects a length running past the end of the
 			// packet.
-			if (packet.Length < 5 || 5 + (int)packet[4] > packet.Length)
+			if (packet.Length < 5 || 5 + packet[4] > packet.Length)
 				return;
 			
 			ASCIIEncoding asc = new ASCIIEncoding();
-			string baseline = asc.GetString(packet, 5, (int)packet[4]);
-			int state = (int)packet[3];
+			string baseline = asc.GetString(packet, 5, packet[4]);
+			int state = packet[3];
 			
 			try
 			{
@@ -2421,11 +2421,11 @@ public class StateController : MonoBehaviour {
 		{
 			// Layout: byte 5 is the message length and the text starts at byte 6; a length running
 			// past the packet end is ignored.
-			if (packet.Length < 6 || 6 + (int)packet[5] > packet.Length)
+			if (packet.Length < 6 || 6 + packet[5] > packet.Length)
 				return;
 			
 			ASCIIEncoding asc = new ASCIIEncoding();
-			this.splashScreenMessage = asc.GetString(packet, 6, (int)packet[5]);
+			this.splashScreenMessage = asc.GetString(packet, 6, packet[5]);
 			
 			Debug.Log(packet[0] + " " + this.splashScreenMessage);
 			return;
@@ -2532,7 +2532,7 @@ public class StateController : MonoBehaviour {
 				if(yachtRaces.Count >= maxRaces)
 					purge();
 				
-				GameObject newRace = Instantiate(racePrefab) as GameObject;
+				GameObject newRace = Instantiate(racePrefab);
 				
 				Debug.Log("Creating race: " + passID);
 				
