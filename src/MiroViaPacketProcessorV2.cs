@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class MiroViaPacketProcessorV2 : PacketProcessor
 {
-    protected int dk;
+    protected int packetVersion;
     public MiroViaPacketProcessorV2()
     {
         Undefined = 0xFF;
@@ -21,7 +21,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
         Message = 0xB8;
         this.CourseBoundary = 0xB9;
         this.AdvantageLine = 0xBB;
-        dm = 0xBA;
+        Audio = 0xBA;
         WindPacket = 0xBE;
     }
 
@@ -35,9 +35,9 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
         if (packet.Length < 3) return false;
 
         PID = packet[0];
-        dk = packet[1];
+        packetVersion = packet[1];
         // Check RaceID
-        if ((packet.Length < 4 || !CheckRaceID(race , packet)) && PID != 0xBA && PID != WindPacket)
+        if ((packet.Length < 4 || !CheckRaceID(race , packet)) && PID != Audio && PID != WindPacket)
         {
             return false;
         }
@@ -82,7 +82,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
         {
             ProcessCourseBoundaryPacket(race , packet , processForward);
         }
-        else if (PID == dm)
+        else if (PID == Audio)
         {
             ProcessAudioPacket(race , packet , processForward);
         }

@@ -27,7 +27,7 @@ public abstract class PacketProcessor
     protected int StateNotification = 8;
     protected int Message = 9;
     protected int CourseBoundary = 16;
-    protected int dm = 10;
+    protected int Audio = 10;
 
     protected int WindPacket = 0xBE;
 

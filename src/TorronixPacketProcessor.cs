@@ -6,7 +6,7 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 	
 	public TorronixPacketProcessor()
 	{
-		// Message type codes for this feed, in decimal with the hex in the trailing comments; dm
+		// Message type codes for this feed, in decimal with the hex in the trailing comments; Audio
 		// takes 186, the code between CourseBoundary and AdvantageLine.
 		Undefined = 255;
 		HeartBeat = 176;              //176 : 0xB0
@@ -20,7 +20,7 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		Message = 184;                //184 : 0xB8
 		CourseBoundary = 185;         //185 : 0xB9
 		AdvantageLine = 187;          //187 : 0xBB
-		dm = 186;
+		Audio = 186;
 	}
 	
 	protected override bool PromptedProcessPacket(YachtRace race, byte[] packet, bool processForward)
