@@ -207,7 +207,7 @@ class MiroViaPacketProcessor : PacketProcessor
 	if (packet.Length < 3)
 	return false;
 
-	int audioVersion = (int)packet[0];
+	int audioPacketID = (int)packet[0];
 	int VID = (int)packet[1];
 	int noChannels = (int)packet[2];
 
@@ -703,14 +703,14 @@ class MiroViaPacketProcessor : PacketProcessor
 		float tmpPosX = 0;
 		float tmpPosY = 0;
 
-		double outx = 0;
-		double outz = 0;
-		int outz2 = 0;
-		int outzz = 0;
-		UTMConverter.latlon2utm (tmpPosXd, tmpPosYd, 361, ref outzz, ref outz2, out outx, out outz);
+		double easting = 0;
+		double northing = 0;
+		int zoneLetter = 0;
+		int zone = 0;
+		UTMConverter.latlon2utm (tmpPosXd, tmpPosYd, 361, ref zone, ref zoneLetter, out easting, out northing);
 		
-		tmpPosX = (float)(outx - race.texContr.offsetX);
-		tmpPosY = (float)(outz - race.texContr.offsetY);
+		tmpPosX = (float)(easting - race.texContr.offsetX);
+		tmpPosY = (float)(northing - race.texContr.offsetY);
 		
 		race.AddWindPointData(vehicleId, windPointKey, timeStamp, tmpPosX, tmpPosY, tmptheta, tmpspeed);
 	}

@@ -373,14 +373,14 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
     public override void SetupYacht(YachtController yc , int key)
     {
         int type = 0;
-        int team = 1;
+        int sailNumber = 1;
         type = key >> 15;
         yc.team = (key >> 6) & 0x1ff;
-        team = (key) & 0x3f;
+        sailNumber = (key) & 0x3f;
         yc.setBoatNum(type);
         if(StateController.forceLVFleetRacing)
         {
-            yc.boatNum = team - 1;
+            yc.boatNum = sailNumber - 1;
         }
 
         TextureController tc;
@@ -452,7 +452,7 @@ public class MiroViaPacketProcessorV2 : PacketProcessor
             PatchImport.Instance.addYachtCall(yc , yc.team);
         }
 
-        yc.BroadcastMessage("setYachtTexture" , tc.getSailTexture(team , yc.team) , SendMessageOptions.DontRequireReceiver);
+        yc.BroadcastMessage("setYachtTexture" , tc.getSailTexture(sailNumber , yc.team) , SendMessageOptions.DontRequireReceiver);
         yc.BroadcastMessage("setCrewForTeam" , tc.getCrewTexture(yc.team) , SendMessageOptions.DontRequireReceiver);
 
     }

@@ -313,7 +313,7 @@ public class PacketProcessorU4 : TorronixPacketProcessor
     public override void SetupYacht(YachtController yc, int key)
     {
         int group = 0;
-        int tmp = 1;
+        int sailNumber = 1;
         // The key is packed as bits: bits 15 and up give the group, bits 6 to 14 give a 9-bit team
         // (0 to 511), and bits 0 to 5 give a 6-bit value. For example key 0x8283 gives group 1,
         // team 10, low value 3.
@@ -321,13 +321,13 @@ public class PacketProcessorU4 : TorronixPacketProcessor
 
         yc.team = (key >> 6) & 511;
 
-        tmp = key & 63;
+        sailNumber = key & 63;
         yc.setBoatNum(group);
 
         if (StateController.forceLVFleetRacing)
         {
             // Kept over the team number set after the texture lookup.
-            yc.boatNum = tmp - 1;
+            yc.boatNum = sailNumber - 1;
         }
 
         TextureController texContr = null;
@@ -426,16 +426,16 @@ public class PacketProcessorU4 : TorronixPacketProcessor
         Array.Copy(packet, 14, lon, 0,4);
         double longitude = BitPosition(lon)/1000f;
 
-        // Speed is offset by 32768, so raw 32768 means 0 and the result spans about -32.8 to
+        // Height is offset by 32768, so raw 32768 means 0 and the result spans about -32.8 to
         // +32.8.
-        float speed = ((((packet[18]) << 8) | (packet[19])) - 32768) / 1000.0f;
-        float flow = (((packet[20]) << 8) | (packet[21])) / 100.0f;
+        float positionZ = ((((packet[18]) << 8) | (packet[19])) - 32768) / 1000.0f;
+        float theta = (((packet[20]) << 8) | (packet[21])) / 100.0f;
         // These angles are stored as unsigned hundredths with +180 added. For example, raw 18000
         // decodes to 0 degrees.
-        float mag = (((packet[22]) << 8) | (packet[23])) / 100.0f - 180.0f;
-        float ma = (((packet[24]) << 8) | (packet[25])) / 100.0f - 180.0f;
-        byte wa = packet[26];
-        byte da = packet[27];
+        float pitch = (((packet[22]) << 8) | (packet[23])) / 100.0f - 180.0f;
+        float heel = (((packet[24]) << 8) | (packet[25])) / 100.0f - 180.0f;
+        byte sails = packet[26];
+        byte status = packet[27];
 
         float hdg = 0;
         float wd = 0;
@@ -457,7 +457,7 @@ public class PacketProcessorU4 : TorronixPacketProcessor
 
 
         //Send Boat data to the race
-        race.AddBoatData(PID, boatID, timer, xVal, yVal, speed, flow, mag, ma, wa, da, processForward, false, hdg, wd, 0);
+        race.AddBoatData(PID, boatID, timer, xVal, yVal, positionZ, theta, pitch, heel, sails, status, processForward, false, hdg, wd, 0);
         return true;
     }
     protected override bool ProcessBuoyPacket(YachtRace race, byte[] packet, bool processForward)
@@ -555,17 +555,17 @@ public class PacketProcessorU5 : TorronixPacketProcessor
     public override void SetupYacht(YachtController yc, int key)
     {
         int group = 0;
-        int tmp = 1;
+        int sailNumber = 1;
         group = key >> 15;
 
         yc.team = (key >> 6) & 511;
 
-        tmp = key & 63;
+        sailNumber = key & 63;
         yc.setBoatNum(group);
 
         if (StateController.forceLVFleetRacing)
         {
-            yc.boatNum = tmp - 1;
+            yc.boatNum = sailNumber - 1;
         }
 
         TextureController texContr = null;
@@ -662,12 +662,12 @@ public class PacketProcessorU5 : TorronixPacketProcessor
         Array.Copy(packet, 14, lon, 0, 4);
         double longitude = U5BitPosition(lon);
 
-        float speed = ((((packet[18]) << 8) | (packet[19])) - 32768) / 1000.0f;
-        float flow = (((packet[20]) << 8) | (packet[21])) / 100.0f;
-        float mag = (((packet[22]) << 8) | (packet[23])) / 100.0f - 180.0f;
-        float ma = (((packet[24]) << 8) | (packet[25])) / 100.0f - 180.0f;
-        byte wa = packet[26];
-        byte da = packet[27];
+        float positionZ = ((((packet[18]) << 8) | (packet[19])) - 32768) / 1000.0f;
+        float theta = (((packet[20]) << 8) | (packet[21])) / 100.0f;
+        float pitch = (((packet[22]) << 8) | (packet[23])) / 100.0f - 180.0f;
+        float heel = (((packet[24]) << 8) | (packet[25])) / 100.0f - 180.0f;
+        byte sails = packet[26];
+        byte status = packet[27];
 
         float hdg = 0;
         float wd = 0;
@@ -692,7 +692,7 @@ public class PacketProcessorU5 : TorronixPacketProcessor
 
         // The sample is flagged when latitude and longitude are both near zero, or when the timer
         // is zero. The && binds tighter than ||.
-        race.AddBoatData(PID, boatID, timer, xVal, yVal, speed, flow, mag, ma, wa, da, processForward, Mathf.Approximately((float)latitude,0) && Mathf.Approximately((float)longitude,0) || Mathf.Approximately(timer,0), hdg, wd, speed_wd);
+        race.AddBoatData(PID, boatID, timer, xVal, yVal, positionZ, theta, pitch, heel, sails, status, processForward, Mathf.Approximately((float)latitude,0) && Mathf.Approximately((float)longitude,0) || Mathf.Approximately(timer,0), hdg, wd, speed_wd);
         return true;
     }
     protected override bool ProcessBuoyPacket(YachtRace race, byte[] packet, bool processForward)

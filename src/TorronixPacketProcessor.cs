@@ -33,10 +33,10 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		// 28 bytes covers every base field, bytes 0 to 27.
 		if (packet == null || packet.Length < 28)
 			return false;
-		int LoopCount = packet[1]; // Byte 1
+		int version = packet[1]; // Byte 1
 		// Byte 1 sets the layout: above 1 adds bytes 28 to 32, so 33 bytes are needed; above 2
 		// adds bytes 33 to 34, so 35 are needed.
-		if ((LoopCount > 2 && packet.Length < 35) || (LoopCount > 1 && packet.Length < 33))
+		if ((version > 2 && packet.Length < 35) || (version > 1 && packet.Length < 33))
 			return false;
 		int boatID = ((packet[4] << 8) | packet[5]); // Bytes 4 & 5	
 		// Big-endian 32-bit count of hundredths: 0x00000190 is 400, giving 4.00. The shifts go
@@ -54,26 +54,26 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 
 		// Unsigned 16-bit value with two15 subtracted, in thousandths. It is replaced below when
 		// byte 1 is above 2.
-		float DevThree = ((packet[18] << 8 | packet[19]) - two15)/1000f; //  Bytes 18 - 19 
-	  	float velocity = ((packet[20] << 8) | packet[21]) / 100f;
+		float positionZ = ((packet[18] << 8 | packet[19]) - two15)/1000f; //  Bytes 18 - 19 
+	  	float theta = ((packet[20] << 8) | packet[21]) / 100f;
 		// Hundredths with 180 subtracted: a raw 18000 gives 0 degrees and a raw 0 gives -180.
-		float Heading = ((packet[22] << 8 | packet[23])/100f) - 180f;
+		float pitch = ((packet[22] << 8 | packet[23])/100f) - 180f;
 		float heel = ((packet[24] << 8 | packet[25])/100f) - 180f;
-		byte dm1 = packet[26]; // Byte 26
-		byte dm2 = packet[27]; // Byte 27
+		byte sails = packet[26]; // Byte 26
+		byte status = packet[27]; // Byte 27
 		
 		float Vmg = 0f;
 		float Rmg = 0f;
 		
-		if (LoopCount > 1) //phase 2 or above packet
+		if (version > 1) //phase 2 or above packet
 		{
 			Vmg = ((packet[28] << 8 | packet[29])/100f); // Bytes 28 - 29
 			// Unsigned 24-bit big-endian value in thousandths.
 			Rmg = ((packet[30] << 16 | packet[31] << 8 | packet[32]) / 1000f); // Bytes 30 - 32
 		}
-		if (LoopCount > 2)
+		if (version > 2)
 		{
-			DevThree = ((packet[33] << 8 | packet[34]) - two15)/1000f; // Bytes 33 - 34 
+			positionZ = ((packet[33] << 8 | packet[34]) - two15)/1000f; // Bytes 33 - 34 
 		}
 
 		float boatX = 0f;
@@ -92,29 +92,29 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		boatX = (float)(x-race.texContr.offsetX);
 		boatZ = (float)(y-race.texContr.offsetY);
 		
-		race.AddBoatData(PID, boatID, Realtime, boatX, boatZ, DevThree, velocity, Heading, heel, dm1, dm2, processForward, false, Vmg, Rmg, 0.0f);
+		race.AddBoatData(PID, boatID, Realtime, boatX, boatZ, positionZ, theta, pitch, heel, sails, status, processForward, false, Vmg, Rmg, 0.0f);
 
 		return true;
 	}
 
 	/// <summary>
-	/// key bits: 15 and up give boatArr, bits 6 to 14 give the team (0 to 511), and bits 0 to 5
-	/// give boatDapet (0 to 63). For example, 33091 = (1&lt;&lt;15)|(5&lt;&lt;6)|3 gives boatArr 1,
-	/// team 5 and boatDapet 3.
+	/// key bits: 15 and up give boatType, bits 6 to 14 give the team (0 to 511), and bits 0 to 5
+	/// give sailNumber (0 to 63). For example, 33091 = (1&lt;&lt;15)|(5&lt;&lt;6)|3 gives boatType 1,
+	/// team 5 and sailNumber 3.
 	/// </summary>
 	public override void SetupYacht(YachtController yc, int key)
 	{
-		int boatArr = 0;
-		int boatDapet = 1;
-		boatArr = key >> 15;
+		int boatType = 0;
+		int sailNumber = 1;
+		boatType = key >> 15;
 		yc.team = (key >> 6) & 511;
-		boatDapet = key & 63;
+		sailNumber = key & 63;
 		
-		yc.setBoatNum(boatArr);
+		yc.setBoatNum(boatType);
 		if(StateController.forceLVFleetRacing)
 		{
-			// A boatDapet of 0 gives a boat number of -1.
-			yc.boatNum = boatDapet-1;		
+			// A sailNumber of 0 gives a boat number of -1.
+			yc.boatNum = sailNumber-1;		
 		}		
 		
 		// Looked up by name first, then by tag if no object has that name.
@@ -182,7 +182,7 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 			
 		// Every yacht gets this sail texture message, including yachts that already got the team
 		// texture above; it arrives after that one.
-		yc.BroadcastMessage("setYachtTexture", tc.getSailTexture(boatDapet, yc.team), SendMessageOptions.DontRequireReceiver);
+		yc.BroadcastMessage("setYachtTexture", tc.getSailTexture(sailNumber, yc.team), SendMessageOptions.DontRequireReceiver);
 		yc.BroadcastMessage("setCrewForTeam", tc.getCrewTexture(yc.team), SendMessageOptions.DontRequireReceiver);
 	}
 
@@ -191,9 +191,9 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		// 25 bytes covers every field, bytes 0 to 24.
 		if (packet == null || packet.Length < 25)
 			return false;
-		int LoopCount = packet[1]; // Byte 1
+		int version = packet[1]; // Byte 1
 		int markID = ((packet[4] << 8) | packet[5]); // Bytes 4 - 5
-		int markGateId = ((packet[6] << 8) | packet[7]); // Bytes 6 - 7
+		int state = ((packet[6] << 8) | packet[7]); // Bytes 6 - 7
 		byte markType = packet[8]; // Byte 8
 	
 		float Realtime = (((packet[9] << 24) | packet[10] << 16) | packet[11] << 8 | packet[12]) / 100f; // Bytes 9 - 12
@@ -202,9 +202,9 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		float Lat = BitPosition(bytes)/1000f; //  Bytes 13 - 16
 		System.Array.Copy(packet, 17, bytes, 0, 4);
 		float Long = BitPosition(bytes)/1000f; //  Bytes 17 - 20 
-		float Depth = ((packet[21] << 8 | packet[22])/100f); // Bytes 21 - 22
-		int boatArr  = packet[23]; // Byte 23
-		int boatId = packet[24]; // Byte 24
+		float heading = ((packet[21] << 8 | packet[22])/100f); // Bytes 21 - 22
+		int firstLegVisible  = packet[23]; // Byte 23
+		int lastLegVisible = packet[24]; // Byte 24
 		
 		float boatX = 0f;
 		float boatZ = 0f;
@@ -219,7 +219,7 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		boatX = (float)x-(float)race.texContr.offsetX;
 		boatZ = (float)y-(float)race.texContr.offsetY;
 		
-		race.AddBuoyData(markID, markGateId, markType, boatX, boatZ, Realtime, Depth, boatArr, boatId);		
+		race.AddBuoyData(markID, state, markType, boatX, boatZ, Realtime, heading, firstLegVisible, lastLegVisible);		
 		return true;		
 	}
 	protected override bool ProcessCourseBoundaryPacket(YachtRace race, byte[] packet, bool processForward)
