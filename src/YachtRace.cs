@@ -520,11 +520,11 @@ public class YachtRace : MonoBehaviour {
 		}
 
 		if(raceFormat == FLEET_RACING && cycleLabels){
-					float currentTime = Time.realtimeSinceStartup - lastTime;
+					float sinceLastCycle = Time.realtimeSinceStartup - lastTime;
 
 					// Label groups rotate every 5 real seconds, so pausing or scrubbing race time
 					// does not change the rate.
-					if (currentTime > 5.0) {
+					if (sinceLastCycle > 5.0) {
 							cycleSpdLabVis();
 							lastTime = Time.realtimeSinceStartup;
 					}
@@ -551,14 +551,14 @@ public class YachtRace : MonoBehaviour {
 				float currentTime = RaceTimeLink.getRaceElapsedTime();
 				string returnString = string.Empty;
 				switch (raceStatus) {
-				case 1:
+				case NORMSTAT:
 					if (currentTime>0f)
 						returnString = raceElTimeToStr(currentTime);
 					break;
-				case 2:
+				case POSTSTAT:
 					returnString = "Postponed";
 					break;
-				case 3:
+				case ABANSTAT:
 					returnString = "Abandoned";
 					break;
 				case UDEFSTAT:
@@ -1031,8 +1031,8 @@ private void updateWind (){
 		public bool allBoatsSameLeg(){
 			if (yachts.Count == 0)
 				return false;
-			YachtWrapper y2 =  yachts[yachts.Count-1];
-			if(y2.contr.getCurrentLeg() == currentLeg)
+			YachtWrapper lastYacht =  yachts[yachts.Count-1];
+			if(lastYacht.contr.getCurrentLeg() == currentLeg)
 				return true;
 			return false;
 		}
@@ -1409,7 +1409,7 @@ private void updateWind (){
 
 	public void AddWindPointData(int BID, int state, float time, float X, float Y, float TWD, float TWS){
 		
-		bool notFound = false;
+		bool found = false;
 		
 		Vector3 pos = new Vector3(X,0.2f,Y);
 		
@@ -1441,27 +1441,27 @@ private void updateWind (){
 	/// accepts it, a new boat is created whose prefab is chosen from bits 6-14 of BID.
 	/// </summary>
 	public void AddBoatData(byte PID, int BID, float time, float X, float Y, float Z, float heading, float heel, float pitch, byte sails, byte status, bool processForward, bool bStatusOnly = false, float speed = 0.0f, float distToLeader = 0.0f, float foilPercentage=0.0f){
-		bool notFound = false;
+		bool found = false;
 
 		for (int i = 0; i < yachts.Count; i++) {
 
 			if(processForward)
 			{
-				notFound = yachts[i].contr.AddPosByKey(BID, X, Y, Z, heading, heel, pitch, sails, time, status, speed, distToLeader,boatDataFrequency, bStatusOnly,foilPercentage);
+				found = yachts[i].contr.AddPosByKey(BID, X, Y, Z, heading, heel, pitch, sails, time, status, speed, distToLeader,boatDataFrequency, bStatusOnly,foilPercentage);
 				// For forward data the playable end trails the newest sample by 3 seconds.
 				// Backfilled data only extends the start.
 				RaceTimeLink.setMaxTime(time - 3.0f);
 			}
 			else
 			{
-				notFound = yachts[i].contr.InsertPosByKey(BID, X, Y, Z, heading, heel, pitch, sails, time, status, speed, distToLeader,foilPercentage);
+				found = yachts[i].contr.InsertPosByKey(BID, X, Y, Z, heading, heel, pitch, sails, time, status, speed, distToLeader,foilPercentage);
 				RaceTimeLink.setMinTime(time);
 			}
-			if(notFound)
+			if(found)
 				break;
 		}
 
-		if(!notFound)
+		if(!found)
 		{
 			GameObject boatobj = (GameObject)Instantiate (texContr.getYachtPrefab((BID >> 6) & 0x1ff), new Vector3 (X, 0, Y), Quaternion.Euler (0f, heading +180f, 0f));
 			boatobj.transform.localScale=Vector3.one;
@@ -1537,16 +1537,16 @@ private void updateWind (){
 		Vector3 pos = new Vector3(buoyX,0.2f,buoyY);
 		
 		int j = 0;
-		bool notFound = false;
-		while(!notFound && j<buoys.Count)
+		bool found = false;
+		while(!found && j<buoys.Count)
 		{
 			  // The search stops at the first buoy that accepts the key; otherwise a new buoy is
 			  // created.
-			  notFound = buoys[j].contr.AddPosByKey(buoyID, 0, pos, -1f, 0f, -1, -1);
+			  found = buoys[j].contr.AddPosByKey(buoyID, 0, pos, -1f, 0f, -1, -1);
 			j++;
 		}
 		
-		if(!notFound)
+		if(!found)
 		{
 			GameObject buoyObj = (GameObject)Instantiate(texContr.buoyPrefab, pos, Quaternion.identity);
 			
