@@ -27,7 +27,7 @@ public class YachtController : MonoBehaviour {
 	public Color colBlue = new Color (0.4756766f, 0.7745098f, 0.9058824f);
 	public Color colYellow = new Color (0.9921569f, 0.8823529f, 0.4627451f);
 	private bool invalidated = false;
-	private int i;
+	private int sampleIndex;
 	private bool has3DLabel = false;
 	private float boatRoll = 0f;
 	public float yachtTimeout = 120.0f;
@@ -1017,7 +1017,7 @@ public class YachtController : MonoBehaviour {
 		// The index of the current sample selects the sail state. Sail IDs are discrete, so they
 		// are looked up and not interpolated.
 		int index = posCurves.getIndex(currentTime);
-		i = Mathf.Clamp(index, 0, PRTArr.Count-1);
+		sampleIndex = Mathf.Clamp(index, 0, PRTArr.Count-1);
 		transformLink.position = posCurves.getFlatPosition(currentTime);
 
 		boatSpd = posCurves.getCurveSpeed(currentTime);
@@ -1121,21 +1121,21 @@ public class YachtController : MonoBehaviour {
 
 		GL.Color(colour);
 
-		int i2 = i;
-		float tot = (float)PRTArr[i].chron; 
+		int drawIndex = sampleIndex;
+		float tot = PRTArr[sampleIndex].chron; 
 			
 		float lastT = tot;
 
-		// Walks backward from sample i until trajHist seconds of track are covered. Only every 8th
+		// Walks backward from sampleIndex until trajHist seconds of track are covered. Only every 8th
 		// sample is drawn, except in race format 1 or forced fleet racing, where every sample is
 		// drawn.
-		for (float maxT = lastT - trajHist; (i2 > 0 && lastT > maxT); i2--) 
+		for (float maxT = lastT - trajHist; (drawIndex > 0 && lastT > maxT); drawIndex--) 
 		{
-			if (i2%8 == 0 || yachtRaceLink.raceFormat == 1 || StateController.forceLVFleetRacing)
+			if (drawIndex%8 == 0 || yachtRaceLink.raceFormat == YachtRace.MATCH_RACING || StateController.forceLVFleetRacing)
 			{
-				PosRotTime curPrt = PRTArr[i2]; 
+				PosRotTime curPrt = PRTArr[drawIndex]; 
 				Vector3 position = curPrt.pos3();
-				lastT = (float)curPrt.chron;
+				lastT = curPrt.chron;
 
 				// Older marks fade linearly to zero over trajHist, capped at 0.9 alpha.
 				colour.a = Mathf.Clamp(1 - ((tot - lastT) / trajHist), 0, 0.9f);
@@ -1145,7 +1145,7 @@ public class YachtController : MonoBehaviour {
 				{
 					// Type 0 draws each circle as line pairs. Type 1 draws quads between the inner
 					// circle and one 0.25 larger.
-					for (int p = -0; p < circle2.Length - 1; p++) {
+					for (int p = 0; p < circle2.Length - 1; p++) {
 						GL.Vertex(circle2[p] + position);
 						GL.Vertex(circle2[p + 1] + position);
 					}
@@ -1181,12 +1181,12 @@ public class YachtController : MonoBehaviour {
 		// Holding T hides the mesh marks.
 		if (!Input.GetKey(KeyCode.T))
 		{
-			int i2 = i;
-			for (float maxT = PRTArr[i].chron; (i2 > 0 && PRTArr[i2].chron > maxT - 300f); i2--) 
+			int drawIndex = sampleIndex;
+			for (float maxT = PRTArr[sampleIndex].chron; (drawIndex > 0 && PRTArr[drawIndex].chron > maxT - 300f); drawIndex--) 
 			{
-				if (i2%8 == 0) 
+				if (drawIndex%8 == 0) 
 				{
-					PosRotTime curPrt = PRTArr[i2]; 
+					PosRotTime curPrt = PRTArr[drawIndex]; 
 			
 					Graphics.DrawMesh(trajMesh, new Vector3(curPrt.positionX, 0.2f, curPrt.positionY), Quaternion.identity, trajMat, 1, cam);
 				}
