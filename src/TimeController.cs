@@ -110,8 +110,7 @@ public class TimeController : MonoBehaviour {
     }
     public float getFinishTime()
     {
-        float tm = markTimes.getMark(markTimes.marks.Length-1);
-        return tm;
+        return markTimes.getMark(markTimes.marks.Length-1);
     }
 
     public int GetMarkAtTime(float t)
@@ -283,22 +282,21 @@ public class TimeController : MonoBehaviour {
 
     public float getMaxLegFraction()
     {
-        int i = 0;
-        float j = 0;
-        i = markTimes.getMarkAtTime(maxTime);
+        int leg = 0;
+        float legFraction = 0;
+        leg = markTimes.getMarkAtTime(maxTime);
 
         // Returns the leg index plus the fraction through that leg. Example: leg 2, 300 s past its
         // mark and approxLegTime 600 gives 2.5.
-        if (i >= stateLink.numLegs())
+        if (leg >= stateLink.numLegs())
             return stateLink.numLegs();
 
         if (stateLink.getRunMode() == StateController.POSTRACE)
         {
             approxLegTime = maxTime/stateLink.numLegs();
         }
-        j = Mathf.Clamp((maxTime - markTimes.getMark(i)) / approxLegTime, 0, 1);
-        float retVal = (i + j);
-        return retVal;
+        legFraction = Mathf.Clamp((maxTime - markTimes.getMark(leg)) / approxLegTime, 0, 1);
+        return leg + legFraction;
     }
 
     void Update () 

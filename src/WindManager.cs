@@ -270,9 +270,7 @@ public class WindManager : MonoBehaviour {
 		}
 		
 		// The result wraps to [0,360) because LerpAngle can return values outside that range.
-		float ret =Mathf.Repeat(newWind,360f);
-	
-		return ret;
+		return Mathf.Repeat(newWind,360f);
 	}
 	
 	
