@@ -3,8 +3,7 @@ using UnityEngine;
 public abstract class Position
 {
 	/// <summary>
-	/// Meters per degree along a meridian; SetLatLon repeats the literal instead of using this
-	/// constant.
+	/// Meters per degree along a meridian.
 	/// </summary>
 	private const float DEG2MET = 111194.695f;
 
@@ -76,8 +75,8 @@ public abstract class Position
 		this.lon = lon;
 		// Equirectangular projection: longitude is shrunk by cos(refLat). Example: 0.01° east at
 		// refLat 60 is about 556 m before dataScale.
-		this.x = (lon - refLon) * 111194.695f * Mathf.Cos(refLat * 3.14159274f / 180f) * dataScale;
-		this.y = (lat - refLat) * 111194.695f * dataScale;
+		this.x = (lon - refLon) * DEG2MET * Mathf.Cos(refLat * Mathf.PI / 180f) * dataScale;
+		this.y = (lat - refLat) * DEG2MET * dataScale;
 		pos = new Vector3(x, 0, y);
 	}
 
@@ -85,8 +84,6 @@ public abstract class Position
 	{
 		this.lat = (float)lat;
 		this.lon = (float)lon;
-		UTMConverter c = new UTMConverter();
-
 		double refX = 0;
 		double refY = 0;
 		double tx = 0;
