@@ -491,20 +491,20 @@ public class ServerData : MonoBehaviour
 		if((stateLink.getRunMode() != StateController.POSTRACE && !stateLink.bRunningSlave) || bAlwaysConnect) {
 
 			//check first boat time
-			float diff = Time.realtimeSinceStartup - lastReceivedBoatTime;
-			if(diff > 4) {
+			float sinceBoatData = Time.realtimeSinceStartup - lastReceivedBoatTime;
+			if(sinceBoatData > 4) {
 				firstBoat = false;
 			}
 			
-			float diff2 = Time.realtimeSinceStartup - lastReceivedDataTime;
-			if(diff2 > 4)
+			float sinceData = Time.realtimeSinceStartup - lastReceivedDataTime;
+			if(sinceData > 4)
 			{
 				heartBeat = false;
 			}
 			
 			// Resets the timer first so reconnects happen at most every 10 seconds; spectator UDP
 			// is never reconnected here.
-			if(diff2 > 10)
+			if(sinceData > 10)
 			{
 				lastReceivedDataTime = Time.realtimeSinceStartup;
 				if( configLink == null || !configLink.startSpectator) {

@@ -7,10 +7,10 @@ public class WindPointWrapper
 	public WindPointController contr;
 	public Transform trans;
 
-	public WindPointWrapper (GameObject buoy)
+	public WindPointWrapper (GameObject windPoint)
 	{
-		// Stays null if the buoy lacks a WindPointController; nothing checks it.
-		contr = buoy.GetComponent<WindPointController>();
-		trans = buoy.transform;
+		// Stays null if the wind point lacks a WindPointController; nothing checks it.
+		contr = windPoint.GetComponent<WindPointController>();
+		trans = windPoint.transform;
 	}
 }
