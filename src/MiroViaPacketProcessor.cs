@@ -61,11 +61,11 @@ class MiroViaPacketProcessor : PacketProcessor
 
 		if (PID == MarkV2 || PID == BoatV2)
 		{
-			return ((int)packet[2] << 8) | ((int)packet[3]);
+			return (packet[2] << 8) | (packet[3]);
 		}
 		else
 		{
-			return ((int)packet[1] << 8) | ((int)packet[2]);
+			return (packet[1] << 8) | (packet[2]);
 		}
 	}
 
@@ -76,9 +76,9 @@ class MiroViaPacketProcessor : PacketProcessor
 			return false;
 		}
 		
-		long tmpStartTime = ((int)packet[3] << 24) | ((int)packet[4] << 16) | ((int)packet[5] << 8) | ((int)packet[6]);
-		int numLegs = (int)packet[7];
-		float tmpCourseAngle = (long)(((int)packet[8] << 8) | ((int)packet[9]));
+		long tmpStartTime = (packet[3] << 24) | (packet[4] << 16) | (packet[5] << 8) | (packet[6]);
+		int numLegs = packet[7];
+		float tmpCourseAngle = ((packet[8] << 8) | (packet[9]));
 		byte tmpRaceStatus = packet[10];
 
 		race.UpdateRaceInformation (tmpStartTime, tmpCourseAngle, numLegs, tmpRaceStatus);
@@ -88,11 +88,11 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override bool ProcessWindPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpChron = ((int)packet[3] << 16) | ((int)packet[4] << 8) | ((int)packet[5]);
-		float tmpSpeed = (((int)packet[6] << 8) | ((int)packet[7])) / 1000f;
-		float tmpTheta = (((int)packet[8] << 8) | ((int)packet[9]))/100f;
-		float tmpUpwindLLAngle = (((int)packet[10] << 8) | ((int)packet[11]))/100f;
-		float tmpDwnwindLLAngle = (((int)packet[12] << 8) | ((int)packet[13]))/100f;
+		int tmpChron = (packet[3] << 16) | (packet[4] << 8) | (packet[5]);
+		float tmpSpeed = ((packet[6] << 8) | (packet[7])) / 1000f;
+		float tmpTheta = ((packet[8] << 8) | (packet[9]))/100f;
+		float tmpUpwindLLAngle = ((packet[10] << 8) | (packet[11]))/100f;
+		float tmpDwnwindLLAngle = ((packet[12] << 8) | (packet[13]))/100f;
 		
 		race.AddWindData (tmpSpeed, tmpTheta, tmpChron, tmpUpwindLLAngle, tmpDwnwindLLAngle);
 		
@@ -101,8 +101,8 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override bool ProcessBoatPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpVID = ((int)packet[3] << 8) | ((int)packet[4]);
-		float tmpChron = (((int)packet[5] << 24) | ((int)packet[6] << 16) | ((int)packet[7] << 8) | ((int)packet[8])) / 100f;
+		int tmpVID = (packet[3] << 8) | (packet[4]);
+		float tmpChron = ((packet[5] << 24) | (packet[6] << 16) | (packet[7] << 8) | (packet[8])) / 100f;
 
 		byte[] reverse = new byte[4];
 		Array.Copy (packet, 9, reverse, 0, 4);
@@ -113,10 +113,10 @@ class MiroViaPacketProcessor : PacketProcessor
 		Array.Reverse (reverse);
 		float tmpPosY = ((float)((long)BitConverter.ToUInt32 (reverse, 0) - 2147483648)) / 1000f;
 
-		float tmpPosZ = ((((int)packet[17] << 8) | ((int)packet[18])) - two15) / 1000f;
-		float tmpTheta = (((int)packet[19] << 8) | ((int)packet[20])) / 100f;
-		float tmpHeel = ((((int)packet[21] << 8) | ((int)packet[22]))/100f) - 90f;
-		float tmpPitch = ((((int)packet[23] << 8) | ((int)packet[24]))/100f) - 90f;
+		float tmpPosZ = (((packet[17] << 8) | (packet[18])) - two15) / 1000f;
+		float tmpTheta = ((packet[19] << 8) | (packet[20])) / 100f;
+		float tmpHeel = (((packet[21] << 8) | (packet[22]))/100f) - 90f;
+		float tmpPitch = (((packet[23] << 8) | (packet[24]))/100f) - 90f;
 		byte tmpSails = packet[25];
 		byte tmpConfigurationFlags = packet[26];
 
@@ -127,9 +127,9 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected bool ProcessBoatPacketV2(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpBoatType = (int)packet[1];
-		int tmpVID = ((int)packet[4] << 8) | ((int)packet[5]);
-		float tmpChron = (((int)packet[6] << 24) | ((int)packet[7] << 16) | ((int)packet[8] << 8) | ((int)packet[9])) / 100f;
+		int tmpBoatType = packet[1];
+		int tmpVID = (packet[4] << 8) | (packet[5]);
+		float tmpChron = ((packet[6] << 24) | (packet[7] << 16) | (packet[8] << 8) | (packet[9])) / 100f;
 		
 		byte[] reverse = new byte[4];
 		Array.Copy (packet, 10, reverse, 0, 4);
@@ -140,18 +140,18 @@ class MiroViaPacketProcessor : PacketProcessor
 		Array.Reverse (reverse);
 		float tmpPosY = ((float)((long)BitConverter.ToUInt32 (reverse, 0) - 2147483648)) / 1000f;
 		
-		float tmpPosZ = ((((int)packet[18] << 8) | ((int)packet[19])) - two15) / 1000f;
-		float tmpTheta = (((int)packet[20] << 8) | ((int)packet[21])) / 100f;
-		float tmpHeel = ((((int)packet[22] << 8) | ((int)packet[23]))/100f) - 180f;
-		float tmpPitch = ((((int)packet[24] << 8) | ((int)packet[25]))/100f) - 180f;
+		float tmpPosZ = (((packet[18] << 8) | (packet[19])) - two15) / 1000f;
+		float tmpTheta = ((packet[20] << 8) | (packet[21])) / 100f;
+		float tmpHeel = (((packet[22] << 8) | (packet[23]))/100f) - 180f;
+		float tmpPitch = (((packet[24] << 8) | (packet[25]))/100f) - 180f;
 		byte tmpSails = packet[26];
 		byte tmpConfigurationFlags = packet[27];
 
 		float tmpVDGPS = 0;
 		float tmpSOG = 0;
 		if(tmpBoatType == 2){
-			tmpVDGPS = (((int)packet[28] << 8) | ((int)packet[29])) / 100f;
-			tmpSOG = (((int)packet[30] << 16) | ((int)packet[31] << 8) | ((int)packet[32])) / 1000f;
+			tmpVDGPS = ((packet[28] << 8) | (packet[29])) / 100f;
+			tmpSOG = ((packet[30] << 16) | (packet[31] << 8) | (packet[32])) / 1000f;
 		}
 
 
@@ -163,9 +163,9 @@ class MiroViaPacketProcessor : PacketProcessor
 	
 	protected override bool ProcessRoundingTimePacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpVID = ((int)packet[3] << 8) | ((int)packet[4]);
-		int tmpMarkNumber = ((int)packet[5]);
-		float tmpTime = (((int)packet[6] << 24) | ((int)packet[7] << 16) | ((int)packet[8] << 8) | ((int)packet[9])) / 100f;
+		int tmpVID = (packet[3] << 8) | (packet[4]);
+		int tmpMarkNumber = (packet[5]);
+		float tmpTime = ((packet[6] << 24) | (packet[7] << 16) | (packet[8] << 8) | (packet[9])) / 100f;
 		
 		if (tmpTime > 0)
 		{
@@ -177,10 +177,10 @@ class MiroViaPacketProcessor : PacketProcessor
 	
 	protected override bool ProcessBuoyPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpVID = ((int)packet[3] << 8) | ((int)packet[4]);
-		int tmpState = ((int)packet[5] << 8) | ((int)packet[6]);
+		int tmpVID = (packet[3] << 8) | (packet[4]);
+		int tmpState = (packet[5] << 8) | (packet[6]);
 		byte tmpModel = packet[7];
-		float tmpChron = (((int)packet[8] << 24) | ((int)packet[9] << 16) | ((int)packet[10] << 8) | ((int)packet[11])) / 100f;
+		float tmpChron = ((packet[8] << 24) | (packet[9] << 16) | (packet[10] << 8) | (packet[11])) / 100f;
 		
 		byte[] reverse = new byte[4];
 		Array.Copy (packet, 12, reverse, 0, 4);
@@ -194,7 +194,7 @@ class MiroViaPacketProcessor : PacketProcessor
 		float tmpTheta = -1;
 		if (packet.Length >= 22)
 		{
-			tmpTheta = (((int)packet[20] << 8) | ((int)packet[21])) / 100f;
+			tmpTheta = ((packet[20] << 8) | (packet[21])) / 100f;
 		}
 		
 		race.AddBuoyData (tmpVID, tmpState, tmpModel, tmpPosX, tmpPosY, tmpChron, tmpTheta);
@@ -207,9 +207,9 @@ class MiroViaPacketProcessor : PacketProcessor
 	if (packet.Length < 3)
 	return false;
 
-	int audioPacketID = (int)packet[0];
-	int VID = (int)packet[1];
-	int noChannels = (int)packet[2];
+	int audioPacketID = packet[0];
+	int VID = packet[1];
+	int noChannels = packet[2];
 
 	Debug.Log ("Got Audio Packet");
 	Debug.Log ("packet: ");
@@ -223,8 +223,8 @@ class MiroViaPacketProcessor : PacketProcessor
 	return false;
 
 	for(int i=0; i < noChannels; i++){
-	if(!AssignBoatAudioChannel(race, i, VID, (int) packet[3 + i]))
-	Debug.Log ("Could not Process Audio Packet: " + (int) packet[3 + i] + " on Boat " + i + " on version: " + VID);
+	if(!AssignBoatAudioChannel(race, i, VID, packet[3 + i]))
+	Debug.Log ("Could not Process Audio Packet: " + packet[3 + i] + " on Boat " + i + " on version: " + VID);
 	}
 
 	return true;
@@ -243,11 +243,11 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected bool ProcessBuoyPacketV2(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpMarkType = (int)packet[1];
-		int tmpVID = ((int)packet[4] << 8) | ((int)packet[5]);
-		int tmpState = ((int)packet[6] << 8) | ((int)packet[7]);
+		int tmpMarkType = packet[1];
+		int tmpVID = (packet[4] << 8) | (packet[5]);
+		int tmpState = (packet[6] << 8) | (packet[7]);
 		byte tmpModel = packet[8];
-		float tmpChron = (((int)packet[9] << 24) | ((int)packet[10] << 16) | ((int)packet[11] << 8) | ((int)packet[12])) / 100f;
+		float tmpChron = ((packet[9] << 24) | (packet[10] << 16) | (packet[11] << 8) | (packet[12])) / 100f;
 		
 		byte[] reverse = new byte[4];
 		Array.Copy (packet, 13, reverse, 0, 4);
@@ -258,9 +258,9 @@ class MiroViaPacketProcessor : PacketProcessor
 		Array.Reverse (reverse);
 		float tmpPosY = ((float)((long)BitConverter.ToUInt32 (reverse, 0) - 2147483648)) / 1000f;
 		
-		float tmpTheta = (((int)packet[21] << 8) | ((int)packet[22])) / 100f;
-		int minLegVisible = (int)packet[23];
-		int maxLegVisible = (int)packet[24];
+		float tmpTheta = ((packet[21] << 8) | (packet[22])) / 100f;
+		int minLegVisible = packet[23];
+		int maxLegVisible = packet[24];
 		
 		race.AddBuoyData(tmpVID, tmpState, tmpModel, tmpPosX, tmpPosY, tmpChron, tmpTheta, minLegVisible, maxLegVisible);
 		
@@ -270,7 +270,7 @@ class MiroViaPacketProcessor : PacketProcessor
 	protected override bool ProcessAdvantageLinePacket(YachtRace race, byte[] packet, bool processForward)
 	{
 		int tmpSide = packet[3];
-		float tmpTime = (int)((packet[4] << 16) | (packet[5] << 8) | (packet[6]));
+		float tmpTime = ((packet[4] << 16) | (packet[5] << 8) | (packet[6]));
 
 		race.AddAdvantageLineState(new AdvLineState(tmpSide, tmpTime));
 		return true;
@@ -278,10 +278,10 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override bool ProcessPenaltyPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int tmpVID = ((int)packet[3] << 8) | ((int)packet[4]);
-		float tmpTime = (((int)packet[5] << 16) | ((int)packet[6] << 8) | ((int)packet[7])) / 10f;
-		int tmpNumber = (int)packet[8];
-		int tmpType = (int)packet[9];
+		int tmpVID = (packet[3] << 8) | (packet[4]);
+		float tmpTime = ((packet[5] << 16) | (packet[6] << 8) | (packet[7])) / 10f;
+		int tmpNumber = packet[8];
+		int tmpType = packet[9];
 
 		race.AddPenaltyData (tmpVID, tmpTime, tmpNumber, tmpType);
 
@@ -297,8 +297,8 @@ class MiroViaPacketProcessor : PacketProcessor
 	{
 		try
 		{
-			int head = (int)packet[3];
-			int length = (int)packet[4];
+			int head = packet[3];
+			int length = packet[4];
 			string message = Encoding.ASCII.GetString(packet, 5, length);
 			Debug.Log("Message: " + message + length + head);
 		}
@@ -317,19 +317,19 @@ class MiroViaPacketProcessor : PacketProcessor
 			return false;
 		}
 
-		float tmpTime = (((int)packet[3] << 24) | ((int)packet[4] << 16) | ((int)packet[5] << 8) | ((int)packet[6])) / 100f;
+		float tmpTime = ((packet[3] << 24) | (packet[4] << 16) | (packet[5] << 8) | (packet[6])) / 100f;
 		byte cornerNum = packet[7];
 		int index = 0;
 
-		if (packet.Length < 8 + (int)cornerNum * 8)
+		if (packet.Length < 8 + cornerNum * 8)
 		{
 			return false;
 		}
 
 		float tmpPosX, tmpPosY;
-		Vector3[] vec3arr = new Vector3[(int)cornerNum];
+		Vector3[] vec3arr = new Vector3[cornerNum];
 		byte[] reverse = new byte[4];
-		for(int i = 0; i < (int)cornerNum; i++)
+		for(int i = 0; i < cornerNum; i++)
 		{
 			index = i * 8;
 			//x coordinates
@@ -425,7 +425,7 @@ class MiroViaPacketProcessor : PacketProcessor
 			
 			foreach (PosRotTime pos in yw.contr.Positions)
 			{
-				if (Reduce && !(Mathf.Approximately ((float)pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin))
+				if (Reduce && !(Mathf.Approximately (pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin))
 				{
 					continue;
 				}
@@ -521,7 +521,7 @@ class MiroViaPacketProcessor : PacketProcessor
 			{
 				List<byte> mip = new List<byte> ();
 				
-				int buoyState = (int)pos.state;
+				int buoyState = pos.state;
 				uint chron = (uint)(pos.chron * 100f);
 				uint posX = (uint)(pos.positionX * 1000f + 2147483648f);
 				uint posY = (uint)(pos.positionY * 1000f + 2147483648f);
@@ -563,7 +563,7 @@ class MiroViaPacketProcessor : PacketProcessor
 
 			foreach (BuoyPosRotTime pos in bw.contr.Positions)
 			{
-				if (Reduce && !(Mathf.Approximately ((float)pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin || (pos.state & 1) == 0))
+				if (Reduce && !(Mathf.Approximately (pos.chron % 2f, 0) || Mathf.Abs(pos.chron % 2f - 2) <= StartupConfig.Instance.writeoutTimeMargin || (pos.state & 1) == 0))
 				{
 					continue;
 				}
@@ -685,10 +685,10 @@ class MiroViaPacketProcessor : PacketProcessor
 
 	protected override void ProcessWindPointPacket(YachtRace race, byte[] packet, bool processForward)
 	{
-		int raceId = (int)packet[1];
-		int vehicleId = (int)packet[2];
-		int windPointKey = (int)packet[3];
-		float timeStamp = (((int)packet[4] << 24) | ((int)packet[5] << 16) | ((int)packet[6] << 8) | ((int)packet[7])) / 100f;
+		int raceId = packet[1];
+		int vehicleId = packet[2];
+		int windPointKey = packet[3];
+		float timeStamp = ((packet[4] << 24) | (packet[5] << 16) | (packet[6] << 8) | (packet[7])) / 100f;
 		
 		byte[] reverse = new byte[4];
 		Array.Copy (packet, 8, reverse, 0, 4);
@@ -697,8 +697,8 @@ class MiroViaPacketProcessor : PacketProcessor
 		Array.Copy (packet, 12, reverse, 0, 4);
 		double tmpPosYd = PacketProcessor.BitPosition (reverse) / 10000f;
 
-		float tmpspeed = (((int)packet[16] << 8) | ((int)packet[17])) / 100f;
-		float tmptheta = (((int)packet[18] << 8) | ((int)packet[19])) / 100f;
+		float tmpspeed = ((packet[16] << 8) | (packet[17])) / 100f;
+		float tmptheta = ((packet[18] << 8) | (packet[19])) / 100f;
 
 		float tmpPosX = 0;
 		float tmpPosY = 0;
