@@ -27,7 +27,7 @@ public class BuoyController : MonoBehaviour {
 	private BuoyMarkIndent ourMarkIndent;
 	
 	private Vector3 targPos;
-	private int i;
+	private int sampleIndex;
 	private TimeController RaceTimeLink;
 	private YachtRace raceLink;
 	private Transform camTrans;
@@ -402,10 +402,10 @@ public class BuoyController : MonoBehaviour {
 		//For intermediate time during a race, find interpolated position:
 		float t = RaceTimeLink.raceTime;
 		if (isBoat) transformLink.eulerAngles = new Vector3(transformLink.eulerAngles.x, raceLink.getWindRot(), transformLink.eulerAngles.z);
-		// Only steps forward; scrubbing time backwards never moves i back.
-		while(t > PRTArr[i].chron && i < PRTArr.Count-2)
+		// Only steps forward; scrubbing time backwards never moves sampleIndex back.
+		while(t > PRTArr[sampleIndex].chron && sampleIndex < PRTArr.Count-2)
 		{
-			i++;
+			sampleIndex++;
 			inPos = false;
 		}
 		if (!firstPosDone){
@@ -415,7 +415,7 @@ public class BuoyController : MonoBehaviour {
 		}
 		
 		if (!inPos){
-			targPos = PRTArr[i].pos3();
+			targPos = PRTArr[sampleIndex].pos3();
 			// Eases towards the sample rather than snapping, at moveSpeed per second of frame
 			// time.
 			transformLink.position = Vector3.Lerp (transformLink.position, targPos, Time.deltaTime * moveSpeed);

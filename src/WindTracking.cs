@@ -33,7 +33,7 @@ public class WindPointController : MonoBehaviour {
 	private BuoyMarkIndent ourMarkIndent;
 	public List<WindPointPosRotTime> PRTArr = new List<WindPointPosRotTime>();
 	private Vector3 targPos;
-	private int i = 0;
+	private int sampleIndex = 0;
 	private TimeController RaceTimeLink;
 	private YachtRace raceLink;
 	private Transform camTrans;
@@ -225,9 +225,9 @@ public class WindPointController : MonoBehaviour {
 			gameObject.transform.eulerAngles = new Vector3(gameObject.transform.eulerAngles.x, raceLink.getWindRot(), gameObject.transform.eulerAngles.z);
 		}
 		// The index only moves forward, so this path does not follow time going backwards.
-		while (chron > PRTArr[i].chron && i < PRTArr.Count-2)
+		while (chron > PRTArr[sampleIndex].chron && sampleIndex < PRTArr.Count-2)
         {
-            i ++;
+            sampleIndex ++;
             inPos = false;
         }
 		if(!firstPosDone)
@@ -239,8 +239,8 @@ public class WindPointController : MonoBehaviour {
 		}
 		if (!inPos)
 		{
-			targPos = PRTArr[i].pos3();
-			targWindSpeed = PRTArr[i].speed;
+			targPos = PRTArr[sampleIndex].pos3();
+			targWindSpeed = PRTArr[sampleIndex].speed;
 			// Eases toward the sample instead of jumping to it. At 60 fps each frame closes about
 			// 8% of the gap, because 5/60 is about 0.083.
 			currentWindSpeed = Mathf.Lerp(currentWindSpeed, targWindSpeed, Time.deltaTime * moveSpeed);
