@@ -510,7 +510,7 @@ public class PacketProcessorU4 : TorronixPacketProcessor
         float latitude;
         float longitude;
 
-        Vector3[] points = new Vector3[(int)numMarks];
+        Vector3[] points = new Vector3[numMarks];
         // One 4-byte buffer is reused for both coordinates. Each value is fully decoded before the
         // next copy overwrites it.
         byte[] lat_lon = new byte[4];
@@ -747,7 +747,7 @@ public class PacketProcessorU5 : TorronixPacketProcessor
         float latitude;
         float longitude;
 
-        Vector3[] points = new Vector3[(int)numMarks];
+        Vector3[] points = new Vector3[numMarks];
         byte[] lat_lon = new byte[4];
         for (int i = 0; i < numMarks; i++)
         {

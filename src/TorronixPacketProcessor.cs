@@ -233,7 +233,7 @@ public class TorronixPacketProcessor : MiroViaPacketProcessorV2
 		if (packet.Length < 9 + noPoints * 8)
 			return false;
 		int segmentCount = 0;		
-		Vector3[] arrBounds = new Vector3[(int)noPoints];
+		Vector3[] arrBounds = new Vector3[noPoints];
 
 		float boundX = 0f;
 		float boundZ = 0f;
