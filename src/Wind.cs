@@ -75,15 +75,15 @@ public class Wind : MonoBehaviour
 		if(spawnIdx>10) spawnIdx=0;
 		
 		float drad= UnityEngine.Random.Range(dist/2f,dist);
-		float thter = (stateLink.getWindRot()+theta)*Mathf.PI/180f;
-		Vector3 pos = this.stateLink.GetCenterOfMass() + new Vector3(drad*Mathf.Sin(thter), 0.1f, drad*Mathf.Cos(thter));
+		float angleRad = (stateLink.getWindRot()+theta)*Mathf.PI/180f;
+		Vector3 pos = this.stateLink.GetCenterOfMass() + new Vector3(drad*Mathf.Sin(angleRad), 0.1f, drad*Mathf.Cos(angleRad));
 		
 		Vector3 delta = pos - transformLink.position;
 		lastPos = pos;
 		GameObject w = UnityEngine.Object.Instantiate(windArrow, this.transformLink.position + delta, Quaternion.AngleAxis(stateLink.getWindRot()+180f, Vector3.up)) as GameObject;
-		WindArrow rapp = w.GetComponent<WindArrow>();
+		WindArrow arrow = w.GetComponent<WindArrow>();
 		// Stored squared because WindArrow compares it with sqrMagnitude.
-		rapp.maxDistance = dist * dist;
+		arrow.maxDistance = dist * dist;
 		// The scl argument is overwritten here; scale comes from the distance to the camera / 60,
 		// clamped to 3..10.
 		scl = Mathf.Clamp((w.transform.position - camTrans.position).magnitude/60f, 3f, 10f);
