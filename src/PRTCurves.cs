@@ -69,11 +69,10 @@ public class PRTCurves {
         pitchAng.AddKey(time, pitch);
 
         //handle the foiling variables
-        float tempFoilValue = foilPercentageValue;
         // The sign of the foil value marks foiling; only its magnitude is stored as the
         // percentage.
-        isFoiling.Add(tempFoilValue > 0 ? true : false);
-        foilPercentage.AddKey(time, Mathf.Abs(tempFoilValue));
+        isFoiling.Add(foilPercentageValue > 0 ? true : false);
+        foilPercentage.AddKey(time, Mathf.Abs(foilPercentageValue));
 
         sails.Add(sailID);
 
@@ -122,9 +121,7 @@ public class PRTCurves {
 
         float t = (time - timeA) / (timeB - timeA);
 
-        float angle = Mathf.LerpAngle(rotation.Evaluate(timeA), rotation.Evaluate(timeB), t);
-
-        return angle;
+        return Mathf.LerpAngle(rotation.Evaluate(timeA), rotation.Evaluate(timeB), t);
     }
 
     public float getHeelAngle(float time)
